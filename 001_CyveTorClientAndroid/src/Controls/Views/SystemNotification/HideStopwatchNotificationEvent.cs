@@ -1,0 +1,28 @@
+using System;
+using Oblatix.CyveTor.Shared;
+using Oblatix.CyveTor.Shared.Tags.Labels;
+using CyveTor.Client.Android.Stopwatch;
+
+namespace CyveTor.Client.Android.Notifications.SystemNotifications
+{
+    public class HideStopwatchNotificationEvent : IStopwatchNotificationEvent
+    {
+        public DateTimeOffset EventTime { get; }
+        public TimeSpan StopwatchDuration { get; }
+        public StopwatchContext StopwatchContext { get; }
+        public string Color { get; }
+        public string DisplayName { get; }
+
+        public HideStopwatchNotificationEvent(StopwatchContext stopwatchContext, string color)
+        {
+            EventTime = Clock.Now();
+            StopwatchDuration = stopwatchContext == null
+                ? TimeSpan.Zero
+                : EventTime - stopwatchContext.StopwatchTime;
+            StopwatchContext = stopwatchContext;
+            Color = color;
+            
+            DisplayName = TimeSpanFormatter.Format(StopwatchDuration, true);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+internal class ValueHolder
+{
+    public string Value { get; set; }
+}

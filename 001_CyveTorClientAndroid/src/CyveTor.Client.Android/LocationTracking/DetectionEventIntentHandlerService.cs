@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Gms.Location;
+using CyveTor.Places.Models;
+using CyveTor.Shared.Android.ServiceLocator;
+
+namespace CyveTor.Client.Android.LocationTracking
+{
+    [BroadcastReceiver]
+    public class DetectionEventIntentHandlerService : BroadcastReceiver
+    {
+        public const string PositionDetectionIntent = "com.oblatix.cyvetor.positionDetection";
+        public const string ActivityDetectionIntent = "com.oblatix.cyvetor.activityDetection";
+
+        private IObserver<PositionDetectionEvent> positionDetectionEventObserver;
+        private IObserver<PositionDetectionUnavailableEvent> positionDetectionUnvailableEventObserver;
+        private IObserver<ActivityDetectionEvent> activityDetectionEventObserver;
+
+        public DetectionEventIntentHandlerService()
+        {
+            positionDetectionEventObserver =
+                ServiceLocator.Current.GetInstance<IObserver<PositionDetectionEvent>>();
+            
+            positionDetectionUnvailableEventObserver =
+                ServiceLocator.Current.GetInstance<IObserver<PositionDetectionUnavailableEvent>>();
+            
+            activityDetectionEventObserver =
+                ServiceLocator.Current.GetInstance<IObserver<ActivityDetectionEvent>>();
+        }
+
+        private Tuple<string, int> GetConfidence(DetectedActivity detectedActivity)
+        {
+            return new Tuple<string, int>(detectedActivity.Type.ToString(), detectedActivity.Confidence);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            positionDetectionEventObserver = null;
+            positionDetectionUnvailableEventObserver = null;
+            activityDetectionEventObserver = null;
+            base.Dispose(disposing);
+        }
+
+        public override void OnReceive(Context context, Intent intent)
+        {
+            switch (intent.Action)
+            {
+                case PositionDetectionIntent:
+                    LocationResult locationResult = LocationResult.ExtractResult(intent);
+                    try
+                    {
+                        IEnumerable<global::Android.Locations.Location> locations =
+                            locationResult != null ? locationResult.Locations : null;
+                        foreach (global::Android.Locations.Location location in locations ?? Enumerable.Empty<global::Android.Locations.Location>())
+                        {
+                            positionDetectionEventObserver.OnNext(new PositionDetectionEvent(
+                                DateTimeExtensions.CreateDate(location.Time),
+                                new GeoPoint(location.Latitude, location.Longitude),
+                                location.Accuracy));
+                        }
+                    }
+                    finally
+                    {
+                        locationResult?.Dispose();
+                    }
+                                
+                    LocationAvailability locationAvailability = LocationAvailability.ExtractLocationAvailability(intent);
+
+                    try
+                    {
+                        if (locationAvailability != null && !locationAvailability.IsLocationAvailable)
+                        {
+                            positionDetectionUnvailableEventObserver.OnNext(new PositionDetectionUnavailableEvent(DateTime.UtcNow));
+                        }
+                    }
+                    finally
+                    {
+                        locationAvailability?.Dispose();
+                    }
+                    
+                    break;
+                case ActivityDetectionIntent:                    
+                    ActivityRecognitionResult activityResult = ActivityRecognitionResult.ExtractResult(intent);
+
+                    try
+                    {
+                        activityDetectionEventObserver.OnNext(new ActivityDetectionEvent(
+                            DateTimeExtensions.CreateDate(activityResult.Time),
+                            activityResult.ProbableActivities.Select(GetConfidence).ToArray()));
+                    }
+                    finally
+                    {
+                        activityResult?.Dispose();
+                    }
+                                    
+                    break;
+            }
+        }
+    }
+}

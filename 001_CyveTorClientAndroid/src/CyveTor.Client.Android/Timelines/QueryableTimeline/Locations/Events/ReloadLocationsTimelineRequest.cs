@@ -1,0 +1,6 @@
+namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.Events
+{
+    public class ReloadLocationsTimelineRequest
+    {
+    }
+}

@@ -1,0 +1,5 @@
+using Autofac;
+
+internal class ServicesModule : Module
+{
+}

@@ -1,0 +1,22 @@
+using CyveTor.Client.HttpRequestSending;
+
+namespace CyveTor.Client.Android.HttpRequestSending
+{
+    public class AndroidHttpRequestRestrictionHandler : IHttpRequestRestrictionHandler
+    {
+        private readonly Synchronization.ConditionManager _conditionManager;
+
+        public AndroidHttpRequestRestrictionHandler(Synchronization.ConditionManager conditionManager)
+        {
+            _conditionManager = conditionManager;
+        }
+
+        public void AssertRestrictions()
+        {
+            if (_conditionManager.HasFlag(Synchronization.SynchronizationCondition.CanConnectToCloud))
+                return;
+
+            throw new HttpRequestRestrictionException($"Missing condition {Synchronization.SynchronizationCondition.CanConnectToCloud}");
+        }
+    }
+}

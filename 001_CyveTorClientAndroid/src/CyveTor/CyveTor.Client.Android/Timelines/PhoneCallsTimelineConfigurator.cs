@@ -1,0 +1,84 @@
+using Oblatix.CyveTor.Shared;
+using Oblatix.CyveTor.Shared.AppSettings;
+using CyveTor.Client.Android.Providers.TimelineSource;
+using CyveTor.Client.Android.Synchronization;
+using CyveTor.Client.Android.Timelines.ServerTagTimeline;
+using CyveTor.Client.Android.Timelines.ServerTagTimeline.Events;
+using CyveTor.Client.Synchronization;
+using CyveTor.Client.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CyveTor.Client.Android.Timelines
+{
+	public class PhoneCallsTimelineConfigurator
+	{
+		private readonly GlobalAppSettings globalAppSettings;
+		private readonly QueryableTimelineService queryableTimelineService;
+		private readonly TimelineSynchronizationScheduler synchronizationScheduler;
+		private readonly ChangeLogSchema schema;
+		private readonly string serverTimelineKey;
+
+		public ChangeLogSchema[] ConfigureSettings(IGlobalAppSettingsUpdater updater)
+		{
+			var length = updater.GetLocalStoreTimelines().Concat(new LocalStoreTimeline[]
+			{
+				LocalStoreTimeline.Create(this.schema.Type.Name)
+			}).ToArray();
+			updater.SetLocalStoreTimelines(length);
+			var server = updater.GetServer();
+			var configuration = server.Timelines.Append(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey)).ToArray();
+			var server2 = server.SetTimelines(configuration);
+			updater.SetServer(server2);
+			return new ChangeLogSchema[]
+			{
+				this.schema
+			};
+		}
+
+		public async Task StartTrackingAsync(CancellationToken cancellationToken)
+		{
+			using (var updater = await globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
+			{
+				var schemas = ConfigureSettings(updater);
+				await updater.CommitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+			}
+			queryableTimelineService.InvalidateQueryableTimelineCacheAsync(new TimelineInitializedEvent[]
+			{
+				new TimelineInitializedEvent(new TimelineInfo(schema, null, null))
+			}, false, CancellationToken.None).ContinueWith(OnCacheInvalidated, cancellationToken).Forget();
+		}
+
+		public async Task StopTrackingAsync(CancellationToken cancellationToken)
+		{
+			using (var updater = await globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
+			{
+				var source = updater.GetLocalStoreTimelines();
+				var value = source.Concat(new LocalStoreTimeline[]
+				{
+					LocalStoreTimeline.Create(this.schema.Type.Name)
+				}).ToArray();
+				updater.SetLocalStoreTimelines(value);
+				var server = updater.GetServer();
+				var configuration = server.Timelines.Append(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey)).ToArray();
+				var server2 = server.SetTimelines(configuration);
+				updater.SetServer(server2);
+				await updater.CommitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+			}
+			queryableTimelineService.InvalidateQueryableTimelineCacheAsync(new TimelineInitializedEvent[]
+			{
+				new TimelineInitializedEvent(new TimelineInfo(this.schema, null, null))
+			}, false, CancellationToken.None).Forget();
+		}
+
+		private void OnCacheInvalidated(Task task)
+		{
+			if (!task.IsFaulted)
+			{
+				synchronizationScheduler.ScheduleSynchronization();
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
+{
+    public enum NotificationBehaviour
+    {
+        Default,
+        ExpiresAfterPeriod,
+        ExpireOnCancel
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
+{
+    public enum NotificationDismissalType
+    {
+        Swipe,
+        Action,
+        Timeout,
+        Manual,
+        Consecutive
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
+{
+    public enum NotificationTarget
+    {
+        Toast,
+        Snackbar
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveTor.Client.Android.Permissions
+{
+    public enum CyveTorFeature
+    {
+        PhoneCalls,
+        Locations,
+        PhoneUsage,
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyveTor.Client.Android.ServerCommunication.ClientState
+{
+    public enum ClientStateSynchronizationStatusChangeType
+    {
+        Started,
+        Completed,
+        Canceled,
+        ErrorOccured
+    }
+}

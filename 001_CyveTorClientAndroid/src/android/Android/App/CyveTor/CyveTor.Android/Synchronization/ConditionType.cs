@@ -1,0 +1,11 @@
+namespace CyveTor.Client.Android.Synchronization
+{
+    public enum ConditionType
+    {
+        None,
+        DeviceActive,
+        PrioritizedServerSynchronization,
+        BackgroundServerSynchronization,
+        OnMainScreenLoadSynchronization
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace CyveTor.Client.Android.Synchronization
+{
+    [Flags]
+    public enum SynchronizationCondition
+    {
+        NoConditions = 0,
+        WifiAvailable = 1 << 0,
+        AtleastDataTransferAvailable = 1 << 1,
+        ContextAvailable = 1 << 2,
+        ScreenOn = 1 << 3,
+        ScreenUnlocked = 1 << 4,
+        FirstReloadCompleted = 1 << 5
+    }
+}

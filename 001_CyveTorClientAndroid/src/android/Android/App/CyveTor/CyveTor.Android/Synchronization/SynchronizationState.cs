@@ -1,0 +1,9 @@
+namespace CyveTor.Client.Android.Synchronization
+{
+    public enum SynchronizationState
+    {
+        Unsynchronized,
+        ProcessingRequest,
+        WaitingForRequest
+    }
+}

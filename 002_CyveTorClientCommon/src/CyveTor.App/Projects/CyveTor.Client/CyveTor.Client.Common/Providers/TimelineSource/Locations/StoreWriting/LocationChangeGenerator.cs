@@ -1,0 +1,247 @@
+namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
+{
+    using ActivityCreation;
+    using Oblatix.CyveTor.Shared;
+    using Oblatix.CyveTor.Shared.Helpers;
+    using Oblatix.CyveTor.Shared.Profiling;
+    using Shared.Storage;
+    using Shared.Storage.Properties;
+    using Shared.Storage.Reporting;
+    using Shared.Storage.Timelines;
+    using Shared.Storage.Timelines.ChangeLogs;
+    using Shared.Storage.Timelines.Locking;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    public class LocationChangeGenerator
+    {
+        private readonly LocationChangeFactory createChanges;
+        private readonly Shared.Storage.TimelineEntities.GroupReader groupReader;
+        private readonly TimelineLockService lockService;
+        private LocationProcessingTimelineState timelineState;
+
+        public LocationChangeGenerator(
+            LocationChangeFactory changeFactory,
+            Shared.Storage.TimelineEntities.GroupReader groupReader,
+            TimelineLockService timelineLockService)
+        {
+            this.createChanges = changeFactory;
+            this.groupReader = groupReader;
+            this.lockService = timelineLockService;
+        }
+
+        public async Task<SingleTimelineLock> LockAndGetTimelineForUpdateAsync(string[] timelineKeys, CancellationToken cancellationToken)
+        {
+            using (Profiler.Task("LockAndGetTimelineForUpdate", null))
+            {
+                var timelineKey =
+                    timelineKeys.FirstOrDefault()
+                    ?? throw new InvalidOperationException("Can't get any timeline key");
+
+                var @lock =
+                    await this.lockService.LockAndGetTimelineForUpdateAsync(
+                            timelineKey,
+                            TimeSpan.FromSeconds(2),
+                            cancellationToken)
+                        .ConfigureAwait(false);
+                return @lock;
+            }
+        }
+
+        public async Task<LocationProcessingTimelineState> GetTimelineState(Timeline timeline, CancellationToken cancellationToken)
+        {
+            if (this.timelineState != null)
+            {
+                var lastCachedChange = this.timelineState.Changes.LastOrDefault();
+                var isCacheCurrent = lastCachedChange == null
+                    ? timeline.GetLastChangeId() == null
+                    : lastCachedChange.ChangeId.Equals(timeline.GetLastChangeId());
+                if (isCacheCurrent)
+                {
+                    return this.timelineState.CloneForTimeline(timeline);
+                }
+            }
+
+            var groupsResult = await this.groupReader.GetGroupsAsync(
+                timeline,
+                true,
+                cancellationToken).ConfigureAwait(false);
+            var updatedState = new LocationProcessingTimelineState(timeline);
+            groupsResult.Groups.Each(ReportGroup);
+
+            return updatedState;
+
+            void ReportGroup(KeyValuePair<int, ReportGroup> group)
+            {
+                updatedState.UpdateGroup(group.Value.Key, group.Value.GroupId, ((bool?)group.Value.Other.GetValueOrDefault(WellKnownProperties.Grouper_HasUserProperties)).GetValueOrDefault());
+                updatedState.UpdatePlaceLocation(group.Value.GroupType, group.Value.Key, group.Value.GetPlaceLocation());
+            }
+        }
+
+        public void CacheUpdatedTimelineState(LocationProcessingTimelineState timelineState)
+        {
+            this.timelineState = timelineState;
+        }
+
+        public void CreateChanges(LocationProcessingTimelineState timelineState, IEnumerable<object> commands)
+        {
+            commands.Each(
+                v =>
+                {
+                    switch (v)
+                    {
+                        case LocationTimelineActivity activity:
+                            this.HandleActivity(activity, timelineState);
+                            break;
+                    }
+                });
+        }
+
+        private bool HandleActivity(LocationTimelineActivity activity, LocationProcessingTimelineState timelineState)
+        {
+            if (activity == null)
+            {
+                return false;
+            }
+
+            foreach (var detail in activity.Details)
+            {
+                this.HandleCreateIntent(detail.GroupEntity, timelineState);
+                var groupId = this.GetExistingGroupId(timelineState, detail.GroupKey);
+                if (!groupId.HasValue)
+                {
+                    throw new Exception("#137 Group must have entity id - " + timelineState.TimelineKey + " - " + detail.GroupKey);
+                }
+
+                Change activityChange;
+                string groupType = detail.GroupEntity.GroupType;
+                switch (groupType)
+                {
+                    case WellKnownGroupTypes.Place:
+                        if (!timelineState.SkipActivityJoin
+                            && TryGetLastChangeForActivity(groupId.Value, out var lastChange, out var lastInterval))
+                        {
+                            activityChange = this.createChanges.UpdatePlaceActivityChange(
+                                lastChange,
+                                timelineState.UpdateLastChangeId,
+                                lastInterval.StartLocal,
+                                activity.EndTime);
+
+                            if (activityChange == null)
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            activityChange = this.createChanges.CreatePlaceActivityChange(
+                                timelineState.Timeline,
+                                timelineState.UpdateLastChangeId,
+                                timelineState.UpdateLastEntityId,
+                                detail.Start,
+                                groupId.Value,
+                                activity.StartTime,
+                                activity.EndTime);
+                        }
+
+                        break;
+
+                    case WellKnownGroupTypes.Movement:
+                        activityChange = this.createChanges.CreateMovementActivityChange(
+                            timelineState.Timeline,
+                            timelineState.UpdateLastChangeId,
+                            timelineState.UpdateLastEntityId,
+                            detail.Start,
+                            groupId.Value,
+                            activity.StartTime,
+                            activity.EndTime,
+                            detail.Distance());
+                        break;
+
+                    default:
+                        throw new InvalidOperationException("#137 Unknown group type: " + groupType);
+                }
+
+                timelineState.AddChange(activityChange, groupType, detail.GroupKey);
+            }
+
+            return true;
+
+            bool TryGetLastChangeForActivity(
+                int activityGroupId,
+                out Change foundChange,
+                out ActivityTimeInterval activityTimeInterval)
+            {
+                activityTimeInterval = null;
+                foundChange = timelineState.LastActivityChange;
+
+                if (foundChange == null
+                    || foundChange.NewValues.GetValueOrDefault<int?>(EntityPropertyNames.Id, null) != activityGroupId)
+                {
+                    return false;
+                }
+
+                activityTimeInterval = foundChange.NewValues.GetActivityTimeInterval();
+                return activityTimeInterval.End == activity.StartTime;
+            }
+        }
+
+        private void HandleCreateIntent(LocationTimelineGroup groupEntity, LocationProcessingTimelineState timelineState)
+        {
+            if (groupEntity == null)
+            {
+                return;
+            }
+
+            var existingGroupId = this.GetExistingGroupId(timelineState, groupEntity.GroupKey);
+
+            if (existingGroupId.HasValue)
+            {
+                return;
+            }
+
+            Change groupChange;
+            string groupType = groupEntity.GroupType;
+            switch (groupType)
+            {
+                case WellKnownGroupTypes.Place:
+                    groupChange = this.createChanges.CreatePlaceGroupChange(
+                        timelineState.UpdateLastChangeId(),
+                        timelineState.UpdateLastEntityId(),
+                        groupEntity.GroupName,
+                        groupEntity.Color.ToRgbString(),
+                        null,
+                        groupEntity.IsDeleted,
+                        groupEntity.ActivityInfluence,
+                        null,
+                        groupEntity.GroupKey,
+                        groupEntity.NewGroupId);
+                    break;
+
+                case WellKnownGroupTypes.Movement:
+                    groupChange = this.createChanges.CreateMovementGroupChange(
+                        timelineState.UpdateLastChangeId(),
+                        timelineState.UpdateLastEntityId(),
+                        groupEntity.GroupName,
+                        groupEntity.Color.ToRgbString(),
+                        null,
+                        groupEntity.IsDeleted,
+                        groupEntity.ActivityInfluence,
+                        null,
+                        groupEntity.GroupKey);
+                    break;
+
+                default:
+                    throw new InvalidOperationException("#137 Unknown group type: " + groupEntity.GroupType);
+            }
+
+            timelineState.AddChange(groupChange, groupEntity.GroupType, groupEntity.GroupKey);
+        }
+
+        private int? GetExistingGroupId(LocationProcessingTimelineState timelineState, string groupKey)
+            => timelineState.TryGetGroupEntityIdByGroupKey(groupKey, out var existingGroupId) ? (int?)existingGroupId : null;
+    }
+}

@@ -1,0 +1,5 @@
+internal struct IntRange
+{
+    public int Low;
+    public int High;
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CyveTor.Client.Common.EventDatabase.Locations.Types
+{
+    public interface ILocationEventDatabaseEntry
+    {
+        DateTime UtcTimestamp { get; }
+    }
+}

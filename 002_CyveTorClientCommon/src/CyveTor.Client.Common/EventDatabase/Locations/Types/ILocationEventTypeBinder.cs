@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Common.EventDatabase.Locations.Types
+{
+    public interface ILocationEventTypeBinder : IEventTypeBinder<ILocationEventDatabaseEntry, object>
+    {
+        string ContentType { get; }
+        string SourceType { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
+{
+    public enum LatLngGeometryType
+    {
+        SinglePoint,
+        Rectangle
+    }
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CyveTor.Places.Models;
+using CyveTor.Places.Positions;
+
+namespace CyveTor.Places.Activity
+{
+    public class PlacesFromActivitiesService
+    {
+        /// <summary>
+        /// Segments position points on groups by activity intervals and creates a place or a path for each group.
+        /// </summary>
+        public static ITimelinePart[] GetTimeline(ActivityInterval[] activities, PositionDetectionEvent[] positions)
+        {
+            var state = new TimelineBuildState
+            {
+                Activities = activities,
+                Index = 0,
+                PendingPositions = new List<PositionDetectionEvent>(),
+                Parts = new List<ITimelinePart>()
+            };
+
+            int placePosition = 0;
+
+            // go through all activities
+            while (state.Index < activities.Length && placePosition < positions.Length)
+            {
+                // does position time belongs to this activity interval?
+                if (positions[placePosition].DateOfRecord < activities[state.Index].StartTime)
+                {
+                    AddTimelineParts(ref state);
+                    placePosition += 1;
+                }
+                else if (positions[placePosition].DateOfRecord > activities[state.Index].EndTime)
+                {
+                    // if not try to create new place or path
+                    AddTimelineParts(ref state);
+                    state.Index += 1;
+                }
+                else
+                {
+                    state.PendingPositions.Add(positions[placePosition]);
+                    placePosition += 1;
+                }
+            }
+
+            // if there are positions left for the current activity interval
+            if (Enumerable.Any(state.PendingPositions) &&
+                (state.Index < activities.Length))
+            {
+                AddTimelineParts(ref state);
+            }
+
+            return state.Parts.ToArray();
+        }
+
+        private static void AddTimelineParts(ref TimelineBuildState comparerState)
+        {
+            try
+            {
+                var activityType = comparerState.Activities[comparerState.Index].
+                    MatchActivityToActionType();
+
+                ITimelinePart timelinePart = activityType == ActivityType.Fix
+                    ? CreatePlace(comparerState.Activities[comparerState.Index], comparerState.PendingPositions)
+                    : CreatePath(comparerState.Activities[comparerState.Index], comparerState.PendingPositions);
+
+                var lastPart = comparerState.Parts.LastOrDefault();
+
+                bool merge = false;
+
+                if (!Enumerable.Any(comparerState.PendingPositions))
+                {
+                    merge = true;
+                    if (lastPart is TimelinePlace && timelinePart is TimelinePath)
+                    {
+                        merge = false;
+                    }
+                }
+                else
+                {
+                    if (lastPart != null)
+                    {
+                        if (lastPart.TimelinePartType == timelinePart.TimelinePartType)
+                        {
+                            merge = true;
+                        }
+                    }
+                }
+
+                if (merge)
+                {
+                    if (lastPart != null)
+                    {
+                        comparerState.Parts.Remove(lastPart);
+                        comparerState.Parts.Add(TimelinePartsExtensions.MergeTimelineParts(lastPart, timelinePart));
+                    }
+                }
+                else
+                {
+                    comparerState.Parts.Add(timelinePart);
+                }
+            }
+            finally
+            {
+                // empty list of position events because they should be in one place and only one place
+                comparerState.PendingPositions = new List<PositionDetectionEvent>();
+            }
+        }
+        private static ITimelinePart CreatePlace(ActivityInterval activity, List<PositionDetectionEvent> pmPositions)
+        {
+            return new TimelinePlace(
+                GetBestPosition(pmPositions.ToArray()),
+                pmPositions.ToArray(),
+                activity.StartTime,
+                activity.EndTime);
+        }
+        private static ITimelinePart CreatePath(ActivityInterval activity, List<PositionDetectionEvent> pmPositions)
+        {
+            return new TimelinePath(
+                activity.MatchActivityToActionType(),
+                activity.StartTime,
+                activity.EndTime,
+                pmPositions.ToArray());
+        }
+
+        /// <summary>
+        /// Returns event with accuracy under 18 that is nearest to all positions in it's interval.
+        /// If there was no single position with accuracy under 18 it returns event with most accurate single position.
+        /// </summary>
+        public static PositionDetectionEvent GetBestPosition(PositionDetectionEvent[] positions)
+        {
+            (PositionDetectionEvent bestPosition, double averageAccuracy)? bestPositionCandidate = null;
+            foreach (var position in positions.Where(x => x.Accuracy < 18))
+            {
+                PositionDetectionEvent pp = position;
+                var averageAccuracy = positions.
+                    Sum(c => MeasurementManager.CountDistance(pp.Latitude, c.Latitude));
+
+                if (bestPositionCandidate == null)
+                {
+                    bestPositionCandidate = (pp, averageAccuracy);
+                    continue;
+                }
+
+                if (averageAccuracy >= bestPositionCandidate.Value.averageAccuracy) continue;
+
+                bestPositionCandidate = (pp, averageAccuracy);
+            }
+
+            if (bestPositionCandidate == null)
+            {
+                return positions.OrderBy(c => c.Accuracy).FirstOrDefault();
+            }
+
+            return bestPositionCandidate.Value.bestPosition;
+        }
+
+        private struct TimelineBuildState
+        {
+            public ActivityInterval[] Activities;
+            public int Index;
+            public List<PositionDetectionEvent> PendingPositions;
+            public List<ITimelinePart> Parts;
+        }
+    }
+}

@@ -1,0 +1,380 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using CyveTor.Core.Extensions;
+using CyveTor.Places.Models;
+
+namespace CyveTor.Places.Position
+{
+	public static partial class FixPositionIntervals
+	{
+		public static PositionInterval[] GetPositionIntervals(PositionPoint[] positionPoints, TimeSpan maxSpan)
+		{
+			PositionPoint previousPosition = null;
+			var result = new List<PositionInterval>();
+			for (int i = 0; i < positionPoints.Length; i++)
+			{
+				var position = positionPoints[i];
+				if (previousPosition != null)
+				{
+					if ((position.DateTime - previousPosition.DateTime) <= maxSpan)
+						result.Add(new PositionInterval(new[] { previousPosition, position }));
+				}
+				previousPosition = position;
+			}
+
+			return result.ToArray();
+		}
+
+		public static PositionInterval[] MergeStillIntervals(PositionInterval[] positionIntervals,
+															double tolerance,
+															double? minAccuracy)
+		{
+			var positionIntervals2 = positionIntervals
+										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
+										.ToArray();
+
+			for (var i = 0; i < positionIntervals2.Length; i++)
+			{
+				var previousInterval = positionIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var currentInterval = positionIntervals2.Skip(i).FirstOrDefault();
+
+				if (previousInterval == null || currentInterval == null || currentInterval.Object.Start - previousInterval.Object.End != TimeSpan.Zero)
+					continue;
+
+				if (minAccuracy != null && currentInterval.Object.EndPoint.HorizontalAccuracy > minAccuracy)
+					continue;
+
+				if (previousInterval.Object.StartPoint.Location.DistanceInMeters(currentInterval.Object.EndPoint.Location) >= tolerance)
+					continue;
+
+				Merge(previousInterval, currentInterval);
+			}
+
+			positionIntervals2 = positionIntervals2
+									.Where(interval => interval.Delete == false)
+									.ToArray();
+
+			return positionIntervals2.Select(interval => interval.Object).ToArray();
+		}
+
+		public static PositionInterval[] MergeUnknownMovementIntervals(PositionInterval[] positionIntervals)
+		{
+			var positionIntervals2 = positionIntervals
+										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
+										.ToArray();
+
+			for (var i = 0; i < positionIntervals2.Length; i++)
+			{
+				var previousInterval = positionIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var currentInterval = positionIntervals2.Skip(i).FirstOrDefault();
+				var endInterval = positionIntervals2.Skip(i)
+										.TakeWhile(interval => interval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) != MovingInHorizontal.True)
+										.LastOrDefault();
+
+				if (previousInterval == null || currentInterval == null || currentInterval.Object.Start - previousInterval.Object.End != TimeSpan.Zero)
+					continue;
+
+				if (previousInterval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) == MovingInHorizontal.True ||
+					currentInterval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) == MovingInHorizontal.True)
+					continue;
+
+				if (previousInterval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) == MovingInHorizontal.Unknown ||
+					currentInterval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) == MovingInHorizontal.Unknown &&
+					AreEquivalentIntervals(previousInterval.Object, currentInterval.Object) ||
+					endInterval == null ||
+					endInterval.Object.End - previousInterval.Object.End < TimeSpan.FromMinutes(7))
+				{
+					Merge(previousInterval, currentInterval);
+				}
+			}
+
+			positionIntervals2 = positionIntervals2
+									.Where(interval => interval.Delete == false)
+									.ToArray();
+
+			return positionIntervals2.Select(interval => interval.Object).ToArray();
+		}
+
+		static PositionPoint AsPositionPoint(this PositionDetectionEvent logEntry)
+		{
+			return new PositionPoint(logEntry.DateTime, logEntry.Location, logEntry.LocationAccuracy);
+		}
+
+		static void Merge(ObjectWithDeleteStatus<PositionInterval> a,
+							ObjectWithDeleteStatus<PositionInterval> b,
+							PositionPoint[] positionPoints = null)
+		{
+			b.Object = new PositionInterval(positionPoints ??
+								a.Object.PositionPoints.Union(b.Object.PositionPoints).OrderBy(positionPoint => positionPoint.DateTime).ToArray());
+			a.Delete = true;
+		}
+
+		static PositionInterval Merge(PositionInterval intervalA, PositionInterval intervalB)
+		{
+			return new PositionInterval(
+				intervalA.PositionPoints.Union(intervalB.PositionPoints).OrderBy(positionPoint => positionPoint.DateTime).ToArray()
+			);
+		}
+
+		public static PositionInterval[] MergeSequentialIntervals(PositionInterval[] activityIntervals,
+									Func<PositionInterval, PositionInterval, IEnumerable<PositionInterval>, bool> filter)
+		{
+			var activityIntervals2 = activityIntervals
+										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
+										.ToArray();
+
+			for (var i = 0; i < activityIntervals2.Length; i++)
+			{
+				var previousInterval = activityIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var remainingIntervals = activityIntervals2.Skip(i);
+				if (previousInterval == null)
+					continue;
+
+				var currentInterval = activityIntervals2.Skip(i).FirstOrDefault();
+
+				if (currentInterval == null || currentInterval.Object.Start - previousInterval.Object.End != TimeSpan.Zero)
+					continue;
+
+				if (filter(previousInterval.Object, currentInterval.Object, remainingIntervals.Select(interval => interval.Object)) == false)
+					continue;
+
+				Merge(previousInterval, currentInterval);
+			}
+
+			activityIntervals2 = activityIntervals2
+									.Where(interval => interval.Delete == false)
+									.ToArray();
+			
+			return activityIntervals2.Select(interval => interval.Object).ToArray();
+		}
+
+		public static PositionPoint[] CreatePositionPoints(PositionDetectionEvent[] positionLogEntries)
+		{
+			return positionLogEntries.Select(row => row.AsPositionPoint()).ToArray();
+		}
+
+		public static PositionPoint[] FixPositionPoints(PositionPoint[] positionPoints,
+														ActivityInterval[] activityIntervals,
+														TimeSpan minTimeOnPlace,
+														double minAccuracy)
+		{
+			var result = new List<PositionPoint>();
+			var lowAccuracies = new List<PositionPoint>();
+			PositionPoint position = null;
+
+			for (var i = 0; i < positionPoints.Length; i++)
+			{
+				position = positionPoints[i];
+
+				if (position.HorizontalAccuracy > minAccuracy)
+				{
+					lowAccuracies.Add(position);
+				}
+				else
+				{
+					if (lowAccuracies.Any())
+					{
+						var fixedPositions = FixLowAccuracy(lowAccuracies.ToArray(),
+															result.LastOrDefault(),
+															position,
+															activityIntervals,
+															positionPoints,
+															minTimeOnPlace);
+						result.AddRange(fixedPositions);
+						lowAccuracies.Clear();
+					}
+
+					result.Add(position);
+				}
+			}
+
+			if (lowAccuracies.Any())
+			{
+				result.AddRange(
+					FixLowAccuracy(lowAccuracies.ToArray(),
+								   result.LastOrDefault(),
+								   position,
+								   activityIntervals,
+								   positionPoints,
+								   minTimeOnPlace));
+				lowAccuracies.Clear();
+			}
+
+			return result.ToArray();
+		}
+
+		static PositionPoint[] FixLowAccuracy(PositionPoint[] lowAccuracies,
+											  PositionPoint previousPosition,
+											  PositionPoint nextPosition,
+											  ActivityInterval[] activityIntervals,
+											  PositionPoint[] allPositions,
+											  TimeSpan maxSpan)
+		{
+			var anchorPoint = previousPosition ?? lowAccuracies.First();
+			var points = new[] { anchorPoint }
+							.Union(lowAccuracies)
+							.Union(new[] { nextPosition })
+							.ToArray();
+
+			if (anchorPoint.IsSameLocation(nextPosition))
+			{
+				return GenerateFillData(new PositionInterval(points), null, null, nextPosition)
+						.Where(position =>
+							(previousPosition == null || previousPosition.DateTime < position.DateTime) &&
+							nextPosition.DateTime > position.DateTime)
+						.ToArray();
+			}
+
+			var spanInterval = new PositionInterval(points);
+
+			var activities = activityIntervals
+								.Where(activity =>
+										activity.End >= spanInterval.Start &&
+										activity.Start <= spanInterval.End)
+								.ToArray();
+
+			activities = TimelineService.MergeSequentialIntervals(activities,
+							(current, next, all) =>
+								all.FirstOrDefault(other =>
+									TimelineService.selectStillActivity(current) &&
+									TimelineService.selectSameActivity(current, other, 16) &&
+									other.Start - current.End < maxSpan) != null);
+
+			activities = TimelineService.MergeSequentialIntervals(activities,
+							(current, next, all) =>
+							{
+								if (TimelineService.selectStillActivity(current) &&
+									current.MostProbableActivity.Confidence >= 16 &&
+									current.Duration > TimeSpan.FromMinutes(7))
+									return false;
+
+								if (TimelineService.selectStillActivity(next) &&
+									next.MostProbableActivity.Confidence >= 50)
+									return !(next.Duration > TimeSpan.FromMinutes(7));
+
+								return true;
+							});
+
+			var leadingInterval = new PositionInterval(
+									allPositions
+										.SkipWhile(position => position.DateTime < spanInterval.Start.Subtract(TimeSpan.FromMinutes(16)))
+										.TakeWhile(position => position.DateTime <= spanInterval.Start)
+										.ToArray());
+
+			var trailingInterval = new PositionInterval(
+									allPositions
+										.SkipWhile(position => position.DateTime < spanInterval.End)
+										.TakeWhile(position => position.DateTime <= spanInterval.End.Add(TimeSpan.FromMinutes(16)))
+										.ToArray());
+
+			var pointGroups = activities
+								.Select(activity =>
+								{
+									var activityPositions = PositionInterval.Create(
+															points
+																.Where(position =>
+																	position.DateTime >= activity.Start &&
+																	position.DateTime <= activity.End)
+																.ToArray());
+									var isStill = activity.IsStill() == StillState.True &&
+												  activity.MostProbableActivity.Confidence >= 16;
+
+									return new Couple<PositionInterval, bool>(activityPositions, isStill);
+								})
+								.Select((pair, index) =>
+									new Duo<PositionInterval, PositionPoint[]>(
+										pair.First,
+										pair.Second
+											? GenerateFillData(pair.First, leadingInterval, trailingInterval, null)
+											: null))
+								.ToArray();
+
+			return pointGroups
+					.SelectMany((group, index) =>
+						group.Second ??
+						InterpolatePoints(group.First,
+										  index > 0
+											? pointGroups[index - 1].Second?.LastOrDefault()
+											: anchorPoint,
+										  index + 1 < pointGroups.Length
+											? pointGroups[index + 1].Second?.FirstOrDefault()
+											: nextPosition))
+					.Where(position =>
+						(previousPosition == null || previousPosition.DateTime < position.DateTime) &&
+						nextPosition.DateTime > position.DateTime)
+					.ToArray();
+		}
+
+		private static PositionPoint FixLowAccuracy(PositionPoint positionPoint,
+								PositionPoint start,
+								PositionPoint[] middle,
+								PositionPoint end,
+								double minAccuracy,
+								ActivityInterval[] allActivities)
+		{
+			var next = end ?? middle.Last();
+			if (next != null && next.DateTime - positionPoint.DateTime < TimeSpan.FromMinutes(7))
+				return positionPoint;
+
+			var first = middle.First();
+			if (!start.IsSameLocation(first))
+				return start.InterpolateTo(first, positionPoint.DateTime, null);
+
+			var interval = new PositionInterval(new[] { start, positionPoint }.Union(middle).ToArray());
+			var activities = allActivities
+								.Where(activity =>
+										activity.End >= interval.Start &&
+										activity.Start <= interval.End)
+								.Select(activity => activity.Activities)
+								.DefaultIfEmpty(null)
+								.Aggregate((current, other) =>
+										current == null ? null : current.Merge(other))
+								.ProbableActivities;
+
+			if (interval.GetMovement(null).Speed.IsStill() == StillState.True &&
+				activities.IsStill() == StillState.True)
+				return new PositionPoint(positionPoint.DateTime, start.Location, start.HorizontalAccuracy);
+
+			return start.InterpolateTo(next, positionPoint.DateTime, 50);
+		}
+
+		internal static bool AreEquivalentIntervals(PositionInterval first, PositionInterval second)
+		{
+			var reference = first.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) != MovingInHorizontal.Unknown
+								? first
+								: second;
+
+			return reference.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) !=
+				   Merge(first, second).IsMovingInHorizontal(TimeSpan.FromMinutes(7));
+		}
+
+		internal static PositionPoint[] InterpolatePoints(PositionInterval onPlaceInterval,
+														PositionPoint startPositionPoint,
+														PositionPoint endPositionPoint)
+		{
+			if (onPlaceInterval == null)
+				return new PositionPoint[] { };
+
+			var start = startPositionPoint ?? onPlaceInterval.StartPoint;
+			var end = endPositionPoint ?? onPlaceInterval.EndPoint;
+			var duration = (end.DateTime - start.DateTime).TotalSeconds;
+
+			return onPlaceInterval.PositionPoints
+				.Except(new[] { end, start })
+				.Select(position =>
+				{
+					var ratio = (position.DateTime - start.DateTime).TotalSeconds / duration;
+
+					return new PositionPoint(
+						position.DateTime,
+						new GeoPoint(start.Location.Latitude + (end.Location.Latitude - start.Location.Latitude) * ratio,
+									 start.Location.Longitude + (end.Location.Longitude - start.Location.Longitude) * ratio),
+						Math.Max(end.HorizontalAccuracy, start.HorizontalAccuracy)
+					);
+				})
+				.ToArray();
+		}
+	}
+}

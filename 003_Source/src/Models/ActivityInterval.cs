@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using CyveTor.Places.DebugLogging;
+
+namespace CyveTor.Places.Models
+{
+	public class ActivityInterval : ILog
+	{
+		ProbableActivity[] probableActivities;
+		Lazy<ProbableActivity> mostProbableActivity;
+
+		public DateTime Start { get; set; }
+		public DateTime End { get; set; }
+
+		public ActivityType ActivityType
+		{
+			get { return MostProbableActivity.ActivityType; }
+		}
+
+		public ProbableActivity MostProbableActivity
+		{
+			get { return mostProbableActivity.Value; }
+		}
+		
+		public ProbableActivity[] ProbableActivities
+		{
+			get { return this.probableActivities; }
+			set
+			{
+				probableActivities = value;
+				mostProbableActivity = new Lazy<ProbableActivity>(() => ProbableActivities.OrderByDescending(x => x.Value).First());
+			}
+		}
+
+		public TimeSpan Duration
+		{
+			get { return End - Start; }
+		}
+
+		public string Log(bool useUtcTime)
+		{
+			var detectedActivities = string.Join
+				(
+					", ",
+					ProbableActivities.OrderByDescending(a => a.Value)
+										.Select(a => $"{a.ActivityType.ToString()}={a.Value}")
+				);
+
+			string start = (useUtcTime ? Start.FormatUtcTime() : Start.ToLocalTime().FormatUtcTime());
+			string end = (useUtcTime ? End.FormatUtcTime() : End.ToLocalTime().FormatUtcTime());
+			return $"start = {start} | end = {end} | duration = {End - Start} | activity = {this.ActivityType} | detected: {detectedActivities}";
+		}
+		
+		public string LogShort(bool useUtcTime)
+		{
+			return "start = " + (useUtcTime ? Start.FormatUtcTime() : Start.ToLocalTime().FormatUtcTime()) +
+			       " | end = " + (useUtcTime ? End.FormatUtcTime() : End.ToLocalTime().FormatUtcTime()) +
+			       " | activity = " + this.ActivityType;
+		}
+
+		internal int? FindMatchingValue(ProbableActivity[] detectedActivities)
+		{
+			var matchedActivity = ProbableActivities
+				.Where(pa => detectedActivities.Any(da => da.ActivityType == pa.ActivityType))
+				.OrderByDescending(x => x.Value)
+				.FirstOrDefault();
+				
+			if (matchedActivity == null)
+				return null;
+
+			return (int) matchedActivity.ActivityType;
+		}
+
+		public ActivityInterval Clone()
+		{
+			var clone = new ActivityInterval()
+			{
+				Start = Start,
+				End = End,
+				ProbableActivities = ProbableActivities
+					.Select(probableActivity => ProbableActivity.Clone(probableActivity))
+					.ToArray()
+			};
+
+			return clone;
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+using CyveTor.Places.DebugLogging;
+
+namespace CyveTor.Places.Models
+{
+	public class GeoRect
+	{
+		GeoPoint northEast;
+		GeoPoint southWest;
+
+		public GeoPoint NorthEast
+		{
+			get { return northEast; }
+			set { northEast = value; }
+		}
+		
+		public GeoPoint SouthWest
+		{
+			get { return this.southWest; }
+			set { this.southWest = value; }
+		}
+
+		public GeoPoint[] BothPoints
+		{
+			get { return new [] {NorthEast, SouthWest}; }
+		}
+
+		public GeoRect(GeoPoint northEast, GeoPoint southWest)
+		{
+			this.NorthEast = northEast;
+			this.SouthWest = southWest;
+		}
+		
+		internal bool Contains(GeoPoint point)
+		{
+			return NorthEast.Lat >= point.Lat && NorthEast.Lon >= point.Lon && SouthWest.Lat <= point.Lat && SouthWest.Lon <= point.Lon; 
+		}
+
+		public static GeoRect GetBoundsFromPoint(GeoPoint point)
+		{
+			double radius = PositionConstants.RadiusInMeters / (111.319 * 1000);
+			double latRadius = Math.Abs((PositionConstants.RadiusInMeters / 111.319 / 1000) * Math.Cos(point.Lat));
+
+			var topLeft = new GeoPoint(point.Lat + radius, point.Lon + latRadius);
+			var bottomRight = new GeoPoint(point.Lat - radius, point.Lon - latRadius);
+			
+			return new GeoRect(topLeft, bottomRight);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using CyveTor.Places.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CyveTor.Places
+{
+    public class CleanDataService
+    {
+        const int MaximalVelocity = 400;
+
+        public static ILocationEvent[] CleanData(ILocationEvent[] events)
+        {
+            var piEvents = events.OfType<PositionDetectionEvent>().ToArray();
+            var activityEvents = events.OfType<ActivityDetectionEvent>().ToArray();
+
+            var outlierPoints = GetOutliers(piEvents);
+            var tiltingActivities = GetTiltingActivities(activityEvents);
+
+            var filteredEvents = events
+                .Except(outlierPoints)
+                .Except(tiltingActivities)
+                .OrderBy(l => l.DateTime)
+                ;
+
+            return filteredEvents.ToArray();
+        }
+
+        public static ActivityDetectionEvent[] GetTiltingActivities(ActivityDetectionEvent[] events)
+        {
+            return events.Where(m => m.ProbableActivities?.FirstOrDefault()?.Activity == ActivityClassEnum.Tilting).ToArray();
+        }
+
+        static PositionDetectionEvent[] RemoveOutliers(PositionDetectionEvent[] ev)
+        {
+            return ev.Where(m => m.Accuracy < MaximalVelocity).ToArray();
+        }
+
+        static PositionDetectionEvent[] RemoveMultiupliedPoints(PositionDetectionEvent[] events)
+        {
+            if (events.Length == 0)
+                return events;
+
+            var multipliedEvents = new List<PositionDetectionEvent>();
+            var earleEvents = new List<PositionDetectionEvent>();
+            PositionDetectionEvent lastEvent = events[0];
+            earleEvents.Add(lastEvent);
+            for (int i = 1; i < events.Length - 1; i++)
+            {
+                if (events[i].Equals(lastEvent))
+                {
+                    multipliedEvents.Add(events[i]);
+                    continue;
+                }
+                lastEvent = events[i];
+                earleEvents.Add(lastEvent);
+            }
+            return earleEvents.ToArray();
+        }
+
+        public static PositionDetectionEvent[] RemoveOutliersByAngle(PositionDetectionEvent[] points)
+        {
+            return points.Except(GetOutliersByAngle(points)).ToArray();
+        }
+
+        public static PositionDetectionEvent[] GetOutliersByAngle(PositionDetectionEvent[] points)
+        {
+            List<PositionDetectionEvent> outliers = new List<PositionDetectionEvent>();
+            for (int i = 1; i < points.Length - 1; i++)
+            {
+                var angle = Math.Abs(AngleFinder.FindAngle(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint()));
+                if (angle >= Math.PI / 2)
+                    continue;
+                outliers.Add(points[i]);
+            }
+            return outliers.ToArray();
+        }
+
+        public static PositionDetectionEvent[] GetOutliers(PositionDetectionEvent[] points)
+        {
+            List<PositionDetectionEvent> outliers = new List<PositionDetectionEvent>();
+            for (int i = 1; i < points.Length - 1; i++)
+            {
+                var angle = AngleFinder.FindAngle(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint());
+                if (angle >= Math.PI / 2)
+                    continue;
+
+                var currentDistance = GeoLocationCalculator.GetDistance(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint());
+                var nextDistance = GeoLocationCalculator.GetDistance(points[i].ToGeoPoint(), points[i + 1].ToGeoPoint());
+                var betweenPointDistance = GeoLocationCalculator.GetDistance(points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint());
+                var timeDiff = points[i + 1].DateTime - points[i - 1].DateTime;
+
+                if (currentDistance > 100 && nextDistance > 100
+                    && betweenPointDistance * Math.Sqrt(2) < currentDistance
+                    && betweenPointDistance * Math.Sqrt(2) < nextDistance)
+                {
+                    outliers.Add(points[i]);
+                }
+            }
+            return outliers.ToArray();
+        }
+
+
+        public static Velocitiy[] GetVelocitiesBetweenPoints(PositionDetectionEvent[] points)
+        {
+            List<Velocitiy> velocities = new List<Velocitiy>();
+            for (int i = 0; i < points.Length - 1; i++)
+            {
+                velocities.Add(new Velocitiy()
+                {
+                    Velocity = GeoLocationCalculator.GetVelocityInStepps(points[i], points[i + 1]),
+                    Seconds = (int)(points[i + 1].DateTime - points[i].DateTime).TotalSeconds
+                });
+            }
+            return velocities.ToArray();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+internal struct IntPair
+{
+	public int Left;
+	public int Right;
+}

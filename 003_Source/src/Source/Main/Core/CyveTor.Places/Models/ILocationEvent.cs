@@ -1,0 +1,8 @@
+namespace CyveTor.Places.Models
+{
+    using System;
+
+	public interface ILocationEvent {
+		DateTime UtcTimestamp { get; }
+	}
+}
