@@ -112,13 +112,13 @@ namespace CyveTor.Places.Activity
             var positionInterval = overlappingIntervals.Length == 1
               ? overlappingIntervals.Single()
               : overlappingIntervals
-                .SelectMany(it => it.GetPositionPoints().Where(point => point.Time >= rangeStart && point.Time <= rangeEnd))
+                .SelectMany(it => it.Points.Where(point => point.Timestamp >= rangeStart && point.Timestamp <= rangeEnd))
                 .ToArray()
                 .ToPositionInterval();
             if (positionInterval == null)
               return false;
 
-            return positionInterval.GetActivityType() == ActivityType.Still;
+            return positionInterval.MostProbableActivityType() == ActivityType.Still;
           default:
             throw new ArgumentOutOfRangeException(nameof(type), type, null);
         }
@@ -185,12 +185,12 @@ namespace CyveTor.Places.Activity
         var combined = intervals
           .Select(it => it.GetProbableActivitiesWithDuration())
           .Select(it => new ProbableActivitiesWithDuration(
-            GetPersonAndModelForActivity(windowStart, windowEnd, it.GetProbableActivities(), positionIntervals, positionPoints, true).start,
-            it.GetDuration()))
+            GetPersonAndModelForActivity(windowStart, windowEnd, it.ProbableActivities, positionIntervals, positionPoints, true).start,
+            it.Duration))
           .ToArray()
-          .CombineByDuration();
+          .SumMergeProbableActivities();
 
-        var mostProbable = combined.GetMostProbableActivity();
+        var mostProbable = combined.MostProbableActivity();
         var isMovement = mostProbable != null
                          && mostProbable.GetActivityType() != ActivityType.Still
                          && mostProbable.GetValue() >= 60;
@@ -257,11 +257,11 @@ namespace CyveTor.Places.Activity
         var combined = intervals
           .Select(it => it.GetProbableActivitiesWithDuration())
           .Select(it => new ProbableActivitiesWithDuration(
-            GetPersonAndModelForActivity(windowStart, windowEnd, it.GetProbableActivities(), positionIntervals, positionPoints, true).start,
-            it.GetDuration()))
+            GetPersonAndModelForActivity(windowStart, windowEnd, it.ProbableActivities, positionIntervals, positionPoints, true).start,
+            it.Duration))
           .ToArray()
-          .Aggregate((first, second) => first.Merge(second, 50))
-          .GetProbableActivities();
+          .Aggregate((first, second) => first.MergeProbableActivities(second, 50))
+          .ProbableActivities;
 
         return (combined.Any(), combined);
       }
@@ -279,9 +279,9 @@ namespace CyveTor.Places.Activity
     {
       foreach (var activity in activities)
       {
-        var extractPlaceThreshold = activity.GetProbableActivities().ExtractPlaceThreshold(placeThreshold);
+        var extractPlaceThreshold = activity.GetProbableActivities().GetActivityTypeWithCertainty(placeThreshold);
         if (extractPlaceThreshold == ActivityType.Still
-            && activity.GetDuration() > nonPlaceDuration
+            && activity.Duration > nonPlaceDuration
             )
           continue;
 
@@ -298,7 +298,7 @@ namespace CyveTor.Places.Activity
     {
       foreach (var activityInterval in activityIntervals)
       {
-        ConjunctIntervalMovementWithGpxData(activityInterval, positionIntervals, positionPoints);
+        JoinSensorDataWithGpxData(activityInterval, positionIntervals, positionPoints);
       }
       return activityIntervals;
     }
@@ -315,7 +315,7 @@ namespace CyveTor.Places.Activity
     {
       foreach (var activityInterval in activityIntervals.Where(it => it.GetActivityType() != ActivityType.Still))
       {
-        ActivityInterval stillInterval = activityInterval.CopyWithoutProbableActivity();
+        ActivityInterval stillInterval = activityInterval.Clone();
         // Join sensor data with the copy so that the original stays untouched until the result is known
         JoinSensorDataWithGpxData(stillInterval, positionIntervals, positionPoints);
         if (!allowNewStillActivity
@@ -345,7 +345,7 @@ namespace CyveTor.Places.Activity
       if (!startProbableActivities.Any())
         return;
 
-      activityInterval.ProbableActivities = startProbableActivities.Merge(endProbableActivities);
+      activityInterval.ProbableActivities = startProbableActivities.MergeProbableActivities(endProbableActivities);
     }
 
     /// <summary>
@@ -363,7 +363,7 @@ namespace CyveTor.Places.Activity
       if (moreThanOneHour == false)
         return (start, end, hasDominantPositionInterval);
 
-      if (start.GetMostProbableActivity().GetActivityType() != ActivityType.Unknown)
+      if (start.MostProbableActivity().GetActivityType() != ActivityType.Unknown)
         return (start, end, hasDominantPositionInterval);
 
       if (hasDominantPositionInterval)
@@ -372,17 +372,17 @@ namespace CyveTor.Places.Activity
       var stillActivity = activityProbableActivities.SingleOrDefault(it => it.GetActivityType() == ActivityType.Still)
                           ?? new ProbableActivity() { ActivityType = ActivityType.Still, Value = 0 };
 
-      if (activityProbableActivities.GetMostProbableActivity().GetValue() >= 60
-          && activityProbableActivities.GetActivityType() != ActivityType.Still)
+      if (activityProbableActivities.MostProbableActivity().GetValue() >= 60
+          && activityProbableActivities.MostProbableActivityType() != ActivityType.Still)
       {
-        start = new ProbableActivity[] { new ProbableActivity() { ActivityType = activityProbableActivities.GetActivityType(), Value = 75 } };
+        start = new ProbableActivity[] { new ProbableActivity() { ActivityType = activityProbableActivities.MostProbableActivityType(), Value = 75 } };
         return (start, end, hasDominantPositionInterval);
       }
 
       var positionInterval = PositionInterval.Create(activityStart, activityEnd, positionPoints);
       if (positionInterval == null
           || stillActivity.GetValue() >= 80
-          || positionInterval.GetActivityType() == ActivityType.Still)
+          || positionInterval.MostProbableActivityType() == ActivityType.Still)
       {
         return (activityProbableActivities, end, hasDominantPositionInterval);
       }
@@ -419,10 +419,10 @@ namespace CyveTor.Places.Activity
       if (dominantInterval != null)
         hasDominantPositionInterval = true;
 
-      var positionActivities = dominantInterval?.Interval.GetProbableActivities()
+      var positionActivities = dominantInterval?.Interval.CalculateProbableActivities()
                                ?? weightedIntervals
                                  .Where(it => it.Weight >= 0.1)
-                                 .Select(it => it.Interval.GetProbableActivities()
+                                 .Select(it => it.Interval.CalculateProbableActivities()
                                    .Select(activity => new ProbableActivity()
                                    {
                                      ActivityType = activity.GetActivityType(),
@@ -430,7 +430,7 @@ namespace CyveTor.Places.Activity
                                    })
                                    .ToArray())
                                  .DefaultIfEmpty(sensorActivities)
-                                 .Aggregate((first, second) => first.Merge(second));
+                                 .Aggregate((first, second) => first.MergeProbableActivities(second));
 
       if (sensorActivities.All(it => it.GetActivityType() == ActivityType.Unknown))
         sensorActivities = positionActivities;
@@ -447,14 +447,14 @@ namespace CyveTor.Places.Activity
 
     private static PositionDetectionEvent[] GetAllUseableDateTimes(DateTime start, DateTime end, PositionDetectionEvent[] positionDetectionEvents, TimeSpan timeSpan)
     {
-      return positionDetectionEvents.Where(it => start - timeSpan <= it.Time && it.Time <= end + timeSpan)
+      return positionDetectionEvents.Where(it => start - timeSpan <= it.UtcTimestamp && it.UtcTimestamp <= end + timeSpan)
         .ToArray();
     }
 
     private static void Join(ObjectWithDeleteStatus<ActivityInterval> current, ObjectWithDeleteStatus<ActivityInterval> next, ProbableActivity[] probableActivities = null)
     {
       var newInterval = next.Object;
-      newInterval.ProbableActivities = probableActivities ?? next.Object.GetProbableActivities(current.Object);
+      newInterval.ProbableActivities = probableActivities ?? next.Object.MergeProbableActivities(current.Object);
 
       if (current.Object.GetStart() > next.Object.GetStart())
         newInterval.End = current.Object.GetEnd();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyveTor.Places.Models;
-using CyveTor.Places.Positions;
 
 namespace CyveTor.Places.Activity
 {
@@ -27,12 +26,12 @@ namespace CyveTor.Places.Activity
             while (state.Index < activities.Length && placePosition < positions.Length)
             {
                 // does position time belongs to this activity interval?
-                if (positions[placePosition].DateOfRecord < activities[state.Index].StartTime)
+                if (positions[placePosition].UtcTimestamp < activities[state.Index].Start)
                 {
                     AddTimelineParts(ref state);
                     placePosition += 1;
                 }
-                else if (positions[placePosition].DateOfRecord > activities[state.Index].EndTime)
+                else if (positions[placePosition].UtcTimestamp > activities[state.Index].End)
                 {
                     // if not try to create new place or path
                     AddTimelineParts(ref state);
@@ -60,9 +59,9 @@ namespace CyveTor.Places.Activity
             try
             {
                 var activityType = comparerState.Activities[comparerState.Index].
-                    MatchActivityToActionType();
+                    ActivityType;
 
-                ITimelinePart timelinePart = activityType == ActivityType.Fix
+                ITimelinePart timelinePart = activityType == ActivityType.Still
                     ? CreatePlace(comparerState.Activities[comparerState.Index], comparerState.PendingPositions)
                     : CreatePath(comparerState.Activities[comparerState.Index], comparerState.PendingPositions);
 
@@ -82,7 +81,7 @@ namespace CyveTor.Places.Activity
                 {
                     if (lastPart != null)
                     {
-                        if (lastPart.TimelinePartType == timelinePart.TimelinePartType)
+                        if (lastPart.GetType() == timelinePart.GetType())
                         {
                             merge = true;
                         }
@@ -113,15 +112,15 @@ namespace CyveTor.Places.Activity
             return new TimelinePlace(
                 GetBestPosition(pmPositions.ToArray()),
                 pmPositions.ToArray(),
-                activity.StartTime,
-                activity.EndTime);
+                activity.Start,
+                activity.End);
         }
         private static ITimelinePart CreatePath(ActivityInterval activity, List<PositionDetectionEvent> pmPositions)
         {
             return new TimelinePath(
-                activity.MatchActivityToActionType(),
-                activity.StartTime,
-                activity.EndTime,
+                activity.ActivityType,
+                activity.Start,
+                activity.End,
                 pmPositions.ToArray());
         }
 
@@ -136,7 +135,7 @@ namespace CyveTor.Places.Activity
             {
                 PositionDetectionEvent pp = position;
                 var averageAccuracy = positions.
-                    Sum(c => MeasurementManager.CountDistance(pp.Latitude, c.Latitude));
+                    Sum(c => pp.Location.DistanceTo(c.Location));
 
                 if (bestPositionCandidate == null)
                 {

@@ -11,19 +11,19 @@ namespace CyveTor.Places.Models
                 switch (activityType)
                 {
                     case "F" + "i" + "x":
-                        return ActivityType.Fix;
+                        return ActivityType.Still;
                     case "T" + "r" + "a" + "i" + "n":
-                        return ActivityType.Train;
+                        return ActivityType.InVehicle;
                     case "B" + "u" + "s":
-                        return ActivityType.Bus;
+                        return ActivityType.InVehicle;
                     case "B" + "i" + "k" + "e":
-                        return ActivityType.Bike;
+                        return ActivityType.OnBicycle;
                     case "W" + "a" + "l" + "k":
-                        return ActivityType.Walk;
+                        return ActivityType.Walking;
                     case "P" + "l" + "a" + "n" + "e":
-                        return ActivityType.Plane;
+                        return ActivityType.InVehicle;
                     case "C" + "a" + "b" + "l" + "e" + "C" + "a" + "r":
-                        return ActivityType.CableCar;
+                        return ActivityType.InVehicle;
                 }
 
             }

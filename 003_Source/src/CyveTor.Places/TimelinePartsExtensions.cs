@@ -25,14 +25,14 @@ namespace CyveTor.Places.Activity
 
                 if (lastPart is TimelinePlace thisPlace &&
                     part is TimelinePlace nextPlace &&
-                    (nextPlace.StartDate - thisPlace.EndDate) <= TimeSpan.FromHours(4))
+                    (nextPlace.Start - thisPlace.End) <= TimeSpan.FromHours(4))
                 {
                     var distance = new PositionInterval(new[]
                     {
-                        new PositionPoint(thisPlace.Position.Latitude, thisPlace.Position.Longtitude, thisPlace.Position.Accuracy),
-                        new PositionPoint(nextPlace.Position.Latitude, nextPlace.Position.Longtitude, nextPlace.Position.Accuracy)
+                        new PositionPoint(thisPlace.End, thisPlace.CenterPoint.Location, thisPlace.CenterPoint.Accuracy),
+                        new PositionPoint(nextPlace.Start, nextPlace.CenterPoint.Location, nextPlace.CenterPoint.Accuracy)
                     }).
-                        GetDistance();
+                        DistanceStartToEnd;
                     if (distance <= 18)
                     {
                         merge = true;
@@ -42,7 +42,7 @@ namespace CyveTor.Places.Activity
                 if (lastPart != null)
                 {
                     if (lastPart is TimelinePath thisPath && part is TimelinePath nextPath &&
-                        (nextPath.StartDate - thisPath.EndDate) <= TimeSpan.FromHours(5))
+                        (nextPath.Start - thisPath.End) <= TimeSpan.FromHours(5))
                     {
                         if (thisPath.ActivityType == nextPath.ActivityType)
                         {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyveTor.Core.Extensions;
+using CyveTor.Places.Activity;
 using CyveTor.Places.Models;
 using CyveTor.Places.Position;
 
@@ -8,30 +10,30 @@ namespace CyveTor.Places
 {
     public class TimelineService
     {
-        public static Func<ActivityInterval, ActivityInterval, int, bool> selectSameActivity = (first, second, duration) => Holder48.a(first, second, duration);
-        public static Func<ActivityInterval, bool> selectMovementActivity = activity => Holder40.a(activity) != ActivityType.Still && Holder40.a(activity) != default(ActivityType);
-        public static Func<ActivityInterval, bool> selectStillActivity = activity => Holder40.a(activity) == ActivityType.Still;
+        public static Func<ActivityInterval, ActivityInterval, int, bool> selectSameActivity = (first, second, duration) => first.IsSameActivityType(second, duration);
+        public static Func<ActivityInterval, bool> selectMovementActivity = activity => activity.ActivityType != ActivityType.Still && activity.ActivityType != default(ActivityType);
+        public static Func<ActivityInterval, bool> selectStillActivity = activity => activity.ActivityType == ActivityType.Still;
 
         public static ITimelinePart[] GetTimeline(ILocationEvent[] events, KnownPlace[] knownPlaces,
             double minPlaceDistance,
             TimeSpan? minTimeOnPlace = null, double minAccuracy = 500)
         {
-            events = events.OrderBy(x => Holder120.a(x)).ToArray();
+            events = events.OrderBy(x => x.UtcTimestamp).ToArray();
 
-            var lastEvent = events.LastOrDefault(e => e is PositionDetectionEvent positionEvent && Holder01.a(positionEvent) <= minAccuracy);
+            var lastEvent = events.LastOrDefault(e => e is PositionDetectionEvent positionEvent && positionEvent.Accuracy <= minAccuracy);
 
             if (lastEvent != null)
             {
-                var endDate = Holder120.a(events.Last()).AddHours(ConstantPool.GetDouble(15));
-                var cutoff = endDate >= Holder120.a(lastEvent) ? endDate : Holder120.a(lastEvent);
+                var endDate = events.Last().UtcTimestamp.AddHours(ConstantPool.GetDouble(15));
+                var cutoff = endDate >= lastEvent.UtcTimestamp ? endDate : lastEvent.UtcTimestamp;
 
                 events = events
-                    .TakeWhile(e => Holder120.a(e) <= cutoff).ToArray();
+                    .TakeWhile(e => e.UtcTimestamp <= cutoff).ToArray();
             }
 
-            var data = Holder22.a(events).Select(CleanDataService.CleanData);
+            var data = SplitIntoParts(events).Select(CleanDataService.CleanData);
 
-            return Holder23.a(data
+            return TimelinePartsExtensions.MergeSameNearParts(data
                 .Select(dataPart => dataPart)
                 .SelectMany(dataPart =>
                     GetTimelinePart(dataPart, minPlaceDistance, minTimeOnPlace ?? TimeSpan.FromMinutes(ConstantPool.GetDouble(7)),
@@ -44,15 +46,15 @@ namespace CyveTor.Places
         {
             var clusterTime = TimeSpan.FromMinutes(ConstantPool.GetDouble(6));
             var onlyPositionEvents = events.OfType<PositionDetectionEvent>().ToArray();
-            var activityIntervals = Holder25.a(events.OfType<ActivityDetectionEvent>().ToArray(), new PositionInterval[0]);
+            var activityIntervals = ActivityIntervals.GetActivityIntervals(events.OfType<ActivityDetectionEvent>().ToArray(), new PositionInterval[0]);
             Func<PositionInterval, PositionInterval, bool> intervalMatcher = (previous, current) =>
-                Holder43.a(previous, TimeSpan.Zero) == Holder43.a(current, TimeSpan.Zero);
+                previous.IsMovingInHorizontal(TimeSpan.Zero) == current.IsMovingInHorizontal(TimeSpan.Zero);
 
-            var positionPoints = Holder26.a(Holder05.a(onlyPositionEvents), activityIntervals,
+            var positionPoints = FixPositionIntervals.FixPositionPoints(FixPositionIntervals.CreatePositionPoints(onlyPositionEvents), activityIntervals,
                 minTimeOnPlace, minAccuracy);
 
-            var positionIntervals = Holder30.a(
-                Holder29.a(Holder28.a(Holder27.a(positionPoints, clusterTime), minPlaceDistance, minPlaceDistance)),
+            var positionIntervals = FixPositionIntervals.MergeSequentialIntervals(
+                FixPositionIntervals.MergeUnknownMovementIntervals(FixPositionIntervals.MergeStillIntervals(FixPositionIntervals.GetPositionIntervals(positionPoints, clusterTime), minPlaceDistance, minPlaceDistance)),
                 (previous, current, rest) => intervalMatcher(previous, current));
 
             return (positionIntervals, positionPoints);
@@ -66,12 +68,12 @@ namespace CyveTor.Places
             ActivityInterval[] intervals;
 
             if (positionIntervals.Length > ConstantPool.GetInt32(13))
-                Holder24.a(positionIntervals[ConstantPool.GetInt32(13)], default(TimeSpan?));
+                positionIntervals[ConstantPool.GetInt32(13)].CalculateProbableActivities(default(TimeSpan?));
 
             var maxGap = TimeSpan.FromMinutes(ConstantPool.GetDouble(16));
 
             var onlyActivityDetectionEvents = events.OfType<ActivityDetectionEvent>().ToArray();
-            intervals = Holder25.a(onlyActivityDetectionEvents, positionIntervals);
+            intervals = ActivityIntervals.GetActivityIntervals(onlyActivityDetectionEvents, positionIntervals);
 
             if (!intervals.Any())
             {
@@ -88,52 +90,52 @@ namespace CyveTor.Places
 
             void RefineActivities()
             {
-                intervals = Holder49.a(intervals, (previous, next) =>
-                    Holder34.a(previous) < TimeSpan.FromSeconds(ConstantPool.GetDouble(5)));
-                intervals = Holder49.a(intervals, IsCloseInTime);
-                intervals = Holder50.a(intervals, IsContinuousWithActivities);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
+                    previous.Duration < TimeSpan.FromSeconds(ConstantPool.GetDouble(5)));
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, IsCloseInTime);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, IsContinuousWithActivities);
             }
 
             void RefinePositionIntervals()
             {
-                intervals = Holder53.a(intervals, positionIntervals, positionPoints);
-                intervals = Holder49.a(intervals, (previous, next) =>
+                intervals = FixActivityIntervals.ConjunctMovementWithGpxData(intervals, positionIntervals, positionPoints);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
                     selectMovementActivity(previous) && selectSameActivity(previous, next, ConstantPool.GetInt32(14)));
-                intervals = Holder55.a(Holder54.a(intervals), positionIntervals);
-                intervals = Holder49.a(intervals, (previous, next) =>
+                intervals = FixActivityIntervals.ConjunctMergeStillWithGpxData(ActivityIntervalExtensions.Clone(intervals), positionIntervals);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
                     selectStillActivity(previous) && selectSameActivity(previous, next, ConstantPool.GetInt32(14)));
-                intervals = Holder49.a(intervals, (previous, next) =>
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
                     selectMovementActivity(previous) && selectSameActivity(previous, next, ConstantPool.GetInt32(14)));
             }
 
             void MergeShortGaps()
             {
-                intervals = Holder56.a(intervals, positionIntervals, positionPoints, maxGap);
-                intervals = Holder57.a(intervals, positionIntervals, positionPoints, minTimeOnPlace);
-                intervals = Holder49.a(intervals, (previous, next) =>
+                intervals = FixActivityIntervals.MergeConjunctSequentialMovementWithGpxData(intervals, positionIntervals, positionPoints, maxGap);
+                intervals = FixActivityIntervals.MergeConjunctSequentialShortStillWithGpxData(intervals, positionIntervals, positionPoints, minTimeOnPlace);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
                     selectStillActivity(previous) && selectSameActivity(previous, next, ConstantPool.GetInt32(14)));
-                intervals = Holder56.a(intervals, positionIntervals, positionPoints, maxGap);
+                intervals = FixActivityIntervals.MergeConjunctSequentialMovementWithGpxData(intervals, positionIntervals, positionPoints, maxGap);
             }
 
             void RemoveShortActivities()
             {
-                intervals = Holder50.a(intervals, IsCloseWithin);
-                intervals = Holder58.a(intervals, ConstantPool.GetInt32(15), minTimeOnPlace);
-                intervals = Holder50.a(intervals, HasStillSegment);
-                intervals = Holder56.a(intervals, positionIntervals, positionPoints, maxGap);
-                intervals = Holder49.a(intervals, IsCloseToPrevious);
-                intervals = Holder50.a(intervals, IsMergeableGap);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, IsCloseWithin);
+                intervals = FixActivityIntervals.CleanStillFromNonPlaceActivities(intervals, ConstantPool.GetInt32(15), minTimeOnPlace);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, HasStillSegment);
+                intervals = FixActivityIntervals.MergeConjunctSequentialMovementWithGpxData(intervals, positionIntervals, positionPoints, maxGap);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, IsCloseToPrevious);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, IsMergeableGap);
             }
 
             void FilterEmptyIntervals()
             {
-                intervals = Holder50.a(intervals, (previous, next, following) =>
-                    Holder39.a(previous, next, following, TimeSpan.FromMinutes(ConstantPool.GetDouble(7))));
-                intervals = Holder60.a(intervals, positionIntervals, positionPoints, false);
-                intervals = Holder56.a(intervals, positionIntervals, positionPoints, maxGap);
-                intervals = Holder49.a(intervals, (previous, next) =>
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next, following) =>
+                    AreSameActivityIntervals(previous, next, following, TimeSpan.FromMinutes(ConstantPool.GetDouble(7))));
+                intervals = FixActivityIntervals.JoinMovementSensorDataWithGpxData(intervals, positionIntervals, positionPoints, false);
+                intervals = FixActivityIntervals.MergeConjunctSequentialMovementWithGpxData(intervals, positionIntervals, positionPoints, maxGap);
+                intervals = FixActivityIntervals.MergeSequentialIntervals(intervals, (previous, next) =>
                     selectMovementActivity(previous) && selectSameActivity(previous, next, 0));
-                intervals = intervals.Where(interval => Holder40.a(interval) != default(ActivityType)).ToArray();
+                intervals = intervals.Where(interval => interval.ActivityType != default(ActivityType)).ToArray();
             }
 
             bool IsCloseInTime(ActivityInterval previous, ActivityInterval next)
@@ -143,7 +145,7 @@ namespace CyveTor.Places
                 {
                     return false;
                 }
-                return Holder51.a(next) - Holder52.a(previous) < maxGap;
+                return next.Start - previous.End < maxGap;
             }
 
             bool IsContinuousWithActivities(ActivityInterval previous, ActivityInterval next, IEnumerable<ActivityInterval> following)
@@ -151,7 +153,7 @@ namespace CyveTor.Places
                 return following.FirstOrDefault(candidate =>
                     selectStillActivity(previous) &&
                     selectSameActivity(previous, candidate, ConstantPool.GetInt32(12)) &&
-                    Holder51.a(candidate) - Holder52.a(previous) < minTimeOnPlace) != null;
+                    candidate.Start - previous.End < minTimeOnPlace) != null;
             }
 
             bool IsCloseWithin(ActivityInterval previous, ActivityInterval next, IEnumerable<ActivityInterval> following)
@@ -161,7 +163,7 @@ namespace CyveTor.Places
 
             bool IsMergeableGap(ActivityInterval previous, ActivityInterval next, IEnumerable<ActivityInterval> following)
             {
-                return Holder59.a(previous, next, following, minTimeOnPlace);
+                return IsStillSegmentAdjacent(previous, next, following, minTimeOnPlace);
             }
 
             bool IsCloseToPrevious(ActivityInterval previous, ActivityInterval next)
@@ -171,10 +173,10 @@ namespace CyveTor.Places
 
             bool IsSameActivityAtInterval(ActivityInterval previous, ActivityInterval next, int duration)
             {
-                var previousInterval = Holder61.a(previous);
-                var nextInterval = Holder61.a(next);
-                Holder62.a(previousInterval, positionIntervals, positionPoints);
-                Holder62.a(nextInterval, positionIntervals, positionPoints);
+                var previousInterval = previous.Clone();
+                var nextInterval = next.Clone();
+                FixActivityIntervals.JoinSensorDataWithGpxData(previousInterval, positionIntervals, positionPoints);
+                FixActivityIntervals.JoinSensorDataWithGpxData(nextInterval, positionIntervals, positionPoints);
                 if (!selectStillActivity(previousInterval))
                 {
                     return false;
@@ -190,24 +192,24 @@ namespace CyveTor.Places
                 }
 
                 var opens = following
-                    .TakeWhile(interval => Holder41.a(Holder35.a(interval), ActivityType.Still, ConstantPool.GetDouble(17)))
+                    .TakeWhile(interval => interval.ProbableActivities.IsOneOfOptions(ActivityType.Still, ConstantPool.GetDouble(17)))
                     .ToArray();
                 if (!opens.Any())
                 {
                     return false;
                 }
 
-                var from = Holder51.a(opens.First());
-                var to = Holder52.a(opens.Last());
+                var from = opens.First().Start;
+                var to = opens.Last().End;
                 if (to - from < minTimeOnPlace)
                 {
                     return false;
                 }
 
-                var place = Holder63.a(positionPoints
-                    .Where(point => Holder44.a(point) >= from && Holder44.a(point) <= to)
+                var place = PositionInterval.CreateIntervalOrNull(positionPoints
+                    .Where(point => point.Timestamp >= from && point.Timestamp <= to)
                     .ToArray());
-                if (place == null || Holder64.a(place) > ConstantPool.GetDouble(18))
+                if (place == null || place.DistanceStartToEnd > ConstantPool.GetDouble(18))
                 {
                     return false;
                 }
@@ -231,19 +233,19 @@ namespace CyveTor.Places
                 var nextStill = following
                     .Skip(movement.Length)
                     .Take(1)
-                    .SingleOrDefault(interval => Holder40.a(interval) == ActivityType.Still);
+                    .SingleOrDefault(interval => interval.ActivityType == ActivityType.Still);
                 if (nextStill == null)
                 {
                     return false;
                 }
 
-                if (Holder51.a(nextStill) - Holder52.a(previous) >= timeLimit)
+                if (nextStill.Start - previous.End >= timeLimit)
                 {
                     return false;
                 }
 
-                var place = Holder65.a(Holder51.a(previous), Holder52.a(nextStill), positionPoints);
-                if (place != null && Holder64.a(place) > minPlaceDistance)
+                var place = PositionIntervalHelper.CreateFromRange(previous.Start, nextStill.End, positionPoints);
+                if (place != null && place.DistanceStartToEnd > minPlaceDistance)
                 {
                     return false;
                 }
@@ -273,10 +275,10 @@ namespace CyveTor.Places
             }
 
             var positionEvents = positionPoints.Select(point =>
-                    new PositionDetectionEvent(Holder44.a(point), Holder45.a(point), Holder46.a(point)))
+                    new PositionDetectionEvent(point.Timestamp, point.Location, point.Accuracy))
                 .ToArray();
 
-            var timelines = Holder31.a(activityIntervals, positionEvents);
+            var timelines = PlacesFromActivitiesService.GetTimeline(activityIntervals, positionEvents);
 
             if (!timelines.Any())
             {
@@ -289,17 +291,64 @@ namespace CyveTor.Places
                     switch (t)
                     {
                         case TimelinePath path:
-                            return path.WithPoints(Holder47.a(Holder18.a(path).ToArray()));
+                            return path.WithPoints(CleanDataService.RemoveOutliersByAngle(path.Points.ToArray()));
                         default:
                             return t;
                     }
                 })
                 .ToArray();
 
-            timelines = Holder32.a(timelines);
-            Holder33.a(timelines.OfType<TimelinePlace>().ToArray(), knownPlaces);
+            timelines = FixTimelineParts(timelines);
+            AssignKnownPlaces(timelines.OfType<TimelinePlace>().ToArray(), knownPlaces);
 
             return timelines;
+        }
+
+        /// <summary>
+        /// Splits the events where tracking started anew or positions became unavailable: what was recorded
+        /// on either side of such a break is worked out on its own, and the parts are joined again afterwards.
+        /// </summary>
+        private static IEnumerable<ILocationEvent[]> SplitIntoParts(ILocationEvent[] events)
+        {
+            var part = new List<ILocationEvent>();
+            foreach (var locationEvent in events)
+            {
+                if (locationEvent is TrackingStartedEvent || locationEvent is PositionDetectionUnavailableEvent)
+                {
+                    if (part.Any())
+                        yield return part.ToArray();
+                    part = new List<ILocationEvent>();
+                    continue;
+                }
+
+                part.Add(locationEvent);
+            }
+
+            if (part.Any())
+                yield return part.ToArray();
+        }
+
+        /// <summary>
+        /// Walks that never left a place are folded into it, one-point unknown paths become places,
+        /// touching places that are the same are merged, and paths are joined to their neighbouring places.
+        /// </summary>
+        private static ITimelinePart[] FixTimelineParts(ITimelinePart[] timelineParts)
+        {
+            return FixTimelineDataService.ModifyPathsToIncludePlaceNeighbouringLocations(
+                FixTimelineDataService.MergeSameNeighbouringPlaces(
+                    FixTimelineDataService.NormalizeParts(
+                        FixTimelineDataService.MergeWalkingPathsInSamePlace(timelineParts))));
+        }
+
+        /// <summary>
+        /// Gives each place the known place that contains its centre.
+        /// </summary>
+        private static void AssignKnownPlaces(TimelinePlace[] places, KnownPlace[] knownPlaces)
+        {
+            foreach (var place in places)
+            {
+                place.KnownPlace = knownPlaces.FirstOrDefault(knownPlace => knownPlace.Contains(place.CenterPoint.Location));
+            }
         }
 
         internal static bool AreSameActivityIntervals(ActivityInterval first, ActivityInterval last,
@@ -313,10 +362,10 @@ namespace CyveTor.Places
             if (!selectMovementActivity(last))
                 return false;
 
-            if (Holder34.a(first) <= maxDuration)
+            if (first.Duration <= maxDuration)
                 return true;
 
-            if (Holder34.a(last) > maxDuration)
+            if (last.Duration > maxDuration)
                 return false;
 
             if (middle == null)
@@ -325,7 +374,7 @@ namespace CyveTor.Places
             if (!selectMovementActivity(middle))
                 return true;
 
-            if (Holder36.a(Holder35.a(first), Holder35.a(middle), Holder35.a(last)))
+            if (first.ProbableActivities.IsProbableActivitiesMoreSimilarThanOther(middle.ProbableActivities, last.ProbableActivities))
                 return false;
 
             return true;
@@ -344,13 +393,12 @@ namespace CyveTor.Places
                 .TakeWhile(activity => selectStillActivity(activity))
                 .ToArray();
 
-            if (new TimeSpan(stillIntervals.Sum(interval => Holder34.a(interval).Ticks)) >= minTimeOnStill)
+            if (new TimeSpan(stillIntervals.Sum(interval => interval.Duration.Ticks)) >= minTimeOnStill)
                 return false;
 
             foreach (var interval in stillIntervals)
             {
-                interval.ProbableActivities = Holder37.a(Holder35.a(interval),
-                    probableActivity => Holder42.a(probableActivity) != ActivityType.Still);
+                interval.ProbableActivities = interval.ProbableActivities.NormalizeProbableActivities(probableActivity => probableActivity.ActivityType != ActivityType.Still);
             }
 
             return true;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CyveTor.Core.Extensions;
+using CyveTor.Places.Activity;
 using CyveTor.Places.Models;
 
 namespace CyveTor.Places.Position
@@ -46,7 +47,7 @@ namespace CyveTor.Places.Position
 				if (minAccuracy != null && currentInterval.Object.EndPoint.HorizontalAccuracy > minAccuracy)
 					continue;
 
-				if (previousInterval.Object.StartPoint.Location.DistanceInMeters(currentInterval.Object.EndPoint.Location) >= tolerance)
+				if (previousInterval.Object.StartPoint.Location.DistanceTo(currentInterval.Object.EndPoint.Location) >= tolerance)
 					continue;
 
 				Merge(previousInterval, currentInterval);
@@ -99,7 +100,7 @@ namespace CyveTor.Places.Position
 
 		static PositionPoint AsPositionPoint(this PositionDetectionEvent logEntry)
 		{
-			return new PositionPoint(logEntry.DateTime, logEntry.Location, logEntry.LocationAccuracy);
+			return new PositionPoint(logEntry.UtcTimestamp, logEntry.Location, logEntry.Accuracy);
 		}
 
 		static void Merge(ObjectWithDeleteStatus<PositionInterval> a,
@@ -218,7 +219,7 @@ namespace CyveTor.Places.Position
 							.Union(new[] { nextPosition })
 							.ToArray();
 
-			if (anchorPoint.IsSameLocation(nextPosition))
+			if (anchorPoint.PositionsOverlaps(nextPosition))
 			{
 				return GenerateFillData(new PositionInterval(points), null, null, nextPosition)
 						.Where(position =>
@@ -235,23 +236,23 @@ namespace CyveTor.Places.Position
 										activity.Start <= spanInterval.End)
 								.ToArray();
 
-			activities = TimelineService.MergeSequentialIntervals(activities,
+			activities = FixActivityIntervals.MergeSequentialIntervals(activities,
 							(current, next, all) =>
 								all.FirstOrDefault(other =>
 									TimelineService.selectStillActivity(current) &&
 									TimelineService.selectSameActivity(current, other, 16) &&
 									other.Start - current.End < maxSpan) != null);
 
-			activities = TimelineService.MergeSequentialIntervals(activities,
+			activities = FixActivityIntervals.MergeSequentialIntervals(activities,
 							(current, next, all) =>
 							{
 								if (TimelineService.selectStillActivity(current) &&
-									current.MostProbableActivity.Confidence >= 16 &&
+									current.MostProbableActivity.Value >= 16 &&
 									current.Duration > TimeSpan.FromMinutes(7))
 									return false;
 
 								if (TimelineService.selectStillActivity(next) &&
-									next.MostProbableActivity.Confidence >= 50)
+									next.MostProbableActivity.Value >= 50)
 									return !(next.Duration > TimeSpan.FromMinutes(7));
 
 								return true;
@@ -279,7 +280,7 @@ namespace CyveTor.Places.Position
 																	position.DateTime <= activity.End)
 																.ToArray());
 									var isStill = activity.IsStill() == StillState.True &&
-												  activity.MostProbableActivity.Confidence >= 16;
+												  activity.MostProbableActivity.Value >= 16;
 
 									return new Couple<PositionInterval, bool>(activityPositions, isStill);
 								})
@@ -319,25 +320,25 @@ namespace CyveTor.Places.Position
 				return positionPoint;
 
 			var first = middle.First();
-			if (!start.IsSameLocation(first))
-				return start.InterpolateTo(first, positionPoint.DateTime, null);
+			if (!start.PositionsOverlaps(first))
+				return PositionPointHelper.CalculateHalfwayPoint(start, first, positionPoint.DateTime, null);
 
 			var interval = new PositionInterval(new[] { start, positionPoint }.Union(middle).ToArray());
 			var activities = allActivities
 								.Where(activity =>
 										activity.End >= interval.Start &&
 										activity.Start <= interval.End)
-								.Select(activity => activity.Activities)
+								.Select(activity => activity.GetProbableActivitiesWithDuration())
 								.DefaultIfEmpty(null)
 								.Aggregate((current, other) =>
-										current == null ? null : current.Merge(other))
+										current == null ? null : current.MergeProbableActivities(other))
 								.ProbableActivities;
 
-			if (interval.GetMovement(null).Speed.IsStill() == StillState.True &&
+			if (interval.Speed.IsStill() == StillState.True &&
 				activities.IsStill() == StillState.True)
 				return new PositionPoint(positionPoint.DateTime, start.Location, start.HorizontalAccuracy);
 
-			return start.InterpolateTo(next, positionPoint.DateTime, 50);
+			return PositionPointHelper.CalculateHalfwayPoint(start, next, positionPoint.DateTime, 50);
 		}
 
 		internal static bool AreEquivalentIntervals(PositionInterval first, PositionInterval second)
@@ -369,8 +370,8 @@ namespace CyveTor.Places.Position
 
 					return new PositionPoint(
 						position.DateTime,
-						new GeoPoint(start.Location.Latitude + (end.Location.Latitude - start.Location.Latitude) * ratio,
-									 start.Location.Longitude + (end.Location.Longitude - start.Location.Longitude) * ratio),
+						new GeoPoint(start.Location.Lat + (end.Location.Lat - start.Location.Lat) * ratio,
+									 start.Location.Lon + (end.Location.Lon - start.Location.Lon) * ratio),
 						Math.Max(end.HorizontalAccuracy, start.HorizontalAccuracy)
 					);
 				})

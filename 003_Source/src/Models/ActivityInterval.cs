@@ -14,7 +14,7 @@ namespace CyveTor.Places.Models
 
 		public ActivityType ActivityType
 		{
-			get { return MostProbableActivity.ActivityType; }
+			get { return MostProbableActivity?.ActivityType ?? default(ActivityType); }
 		}
 
 		public ProbableActivity MostProbableActivity
@@ -28,7 +28,7 @@ namespace CyveTor.Places.Models
 			set
 			{
 				probableActivities = value;
-				mostProbableActivity = new Lazy<ProbableActivity>(() => ProbableActivities.OrderByDescending(x => x.Value).First());
+				mostProbableActivity = new Lazy<ProbableActivity>(() => ProbableActivities.OrderByDescending(x => x.Value).FirstOrDefault());
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace CyveTor.Places.Models
 				Start = Start,
 				End = End,
 				ProbableActivities = ProbableActivities
-					.Select(probableActivity => ProbableActivity.Clone(probableActivity))
+					.Select(probableActivity => probableActivity.Clone())
 					.ToArray()
 			};
 

@@ -37,6 +37,18 @@ namespace CyveTor.Places.Models
 			}
 		}
 
+		/// <summary>
+		/// Great-circle distance in metres (haversine on a sphere of the earth's mean radius).
+		/// </summary>
+		public double DistanceTo(GeoPoint other)
+		{
+			const double earthRadius = 6371008.8;
+			double toRadians = Math.PI / 180;
+			double dLat = (other.Lat - Lat) * toRadians, dLon = (other.Lon - Lon) * toRadians;
+			double h = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(Lat * toRadians) * Math.Cos(other.Lat * toRadians) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+			return 2 * earthRadius * Math.Asin(Math.Min(1, Math.Sqrt(h)));
+		}
+
 		public override string ToString()
 		{
 			return $"{nameof (Lat)}: {Lat}, {nameof (Lon)}: {Lon}";

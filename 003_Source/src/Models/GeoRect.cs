@@ -39,7 +39,7 @@ namespace CyveTor.Places.Models
 		public static GeoRect GetBoundsFromPoint(GeoPoint point)
 		{
 			double radius = PositionConstants.RadiusInMeters / (111.319 * 1000);
-			double latRadius = Math.Abs((PositionConstants.RadiusInMeters / 111.319 / 1000) * Math.Cos(point.Lat));
+			double latRadius = Math.Abs((PositionConstants.RadiusInMeters / 111.319 / 1000) / Math.Cos(point.Lat * Math.PI / 180));
 
 			var topLeft = new GeoPoint(point.Lat + radius, point.Lon + latRadius);
 			var bottomRight = new GeoPoint(point.Lat - radius, point.Lon - latRadius);

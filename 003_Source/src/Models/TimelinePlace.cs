@@ -31,7 +31,7 @@ namespace CyveTor.Places.Models
             this.Start = start;
             this.End = end;
             if (centerPoint != null)
-                this._bounds = GeoRect.FromPoints(this.CenterPoint.GetDisplayPosition());
+                this._bounds = GeoRect.GetBoundsFromPoint(this.CenterPoint.Location);
         }
 
         public string Log(bool useUtcTime)
@@ -73,7 +73,7 @@ namespace CyveTor.Places.Models
 
         public ITimelinePart WithPoints(PositionDetectionEvent[] points)
         {
-            var first = points.OrderBy(p => p.PositionAccuracy).First();
+            var first = points.OrderBy(p => p.Accuracy).First();
 
             return new TimelinePlace(first, points, Start, End)
             {

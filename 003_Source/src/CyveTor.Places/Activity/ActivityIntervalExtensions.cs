@@ -28,7 +28,7 @@ namespace CyveTor.Places.Activity {
         public static bool IsSameActivityTypeLegacy(this ActivityInterval interval,
                                                     ActivityInterval otherInterval,
                                                     int matchingThreshold) {
-            return interval.GetActivityType() == otherInterval.GetActivityType();
+            return interval.ActivityType == otherInterval.ActivityType;
         }
 
         public static ActivityType? GetActivityTypeWithCertainty(

@@ -25,12 +25,12 @@ namespace CyveTor.Places.Activity {
             if (data.PreviousEvent != null) {
                 PositionInterval lastPositionInterval = positionIntervals.LastOrDefault();
                 if (lastPositionInterval != null
-                    && lastPositionInterval.GetEnd() > data.PreviousEvent.GetStart()) {
-                    DateTime start = lastPositionInterval.GetEnd();
+                    && lastPositionInterval.End > data.PreviousEvent.UtcTimestamp) {
+                    DateTime start = lastPositionInterval.End;
                     AddActivity(new ActivityDetectionEvent(
                                     start,
                                     new[] {
-                                        new Tuple<string, int>(ActivityType.Stationary.ToString(), 100)
+                                        new Tuple<string, int>(ActivityType.Still.ToString(), 100)
                                     }),
                                 ref data);
                 }
@@ -48,8 +48,8 @@ namespace CyveTor.Places.Activity {
                                         ref IntervalBuilder data) {
             List<ActivityInterval> points = data.Intervals;
             ActivityInterval interval = new ActivityInterval {
-                Start = data.PreviousEvent.GetStart(),
-                End = previousHippoActivity.GetStart()
+                Start = data.PreviousEvent.UtcTimestamp,
+                End = previousHippoActivity.UtcTimestamp
             };
             ActivityInterval currentInterval = interval;
             ProbableActivity[] array = previousHippoActivity.ProbableActivities

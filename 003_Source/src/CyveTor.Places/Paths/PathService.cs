@@ -8,10 +8,10 @@ namespace CyveTor.Places.Paths {
             List<PositionDetectionEvent> buffer = new List<PositionDetectionEvent>();
             PositionDetectionEvent firstPoint = points[0];
             for (int i = 0; i < points.Length; i += 1) {
-                if (points[i].Position.GetValue().Accuracy < 200) {
+                if (points[i].Accuracy < 200) {
                     foreach (PositionDetectionEvent point in buffer) {
-                        if (point.Position.GetValue().GetDistanceFrom(firstPoint.Position.GetValue())
-                             < points[i].Position.GetValue().GetDistanceFrom(firstPoint.Position.GetValue())) {
+                        if (point.Location.DistanceTo(firstPoint.Location)
+                             < points[i].Location.DistanceTo(firstPoint.Location)) {
                             newPoints.Add(point);
                         }
                     }

@@ -20,7 +20,7 @@ namespace CyveTor.Places
                 var currentPath = mergedParts[i].Object as TimelinePath;
                 if (currentPath != null)
                 {
-                    if (currentPath.GetActivityType() == ActivityType.Unknown)
+                    if (currentPath.ActivityType == ActivityType.Unknown)
                     {
                         var previousPlacePart = mergedParts.Take(i).LastOrDefault(o => !o.Delete);
                         TimelinePlace previousPlace = previousPlacePart?.Object is TimelinePlace ? (TimelinePlace)previousPlacePart.Object : null;
@@ -40,7 +40,7 @@ namespace CyveTor.Places
                         mergedParts[i].Delete = true;
                         if (previousPlace != null)
                         {
-                            previousPlace.End = nextPlace != null ? nextPlace.GetEnd() : currentPath.GetEnd();
+                            previousPlace.End = nextPlace != null ? nextPlace.End : currentPath.End;
 
                             if (nextPlace != null)
                             {
@@ -49,7 +49,7 @@ namespace CyveTor.Places
                         }
                         else
                         {
-                            nextPlace.Start = currentPath.GetStart();
+                            nextPlace.Start = currentPath.Start;
                         }
                     }
                 }
@@ -72,11 +72,11 @@ namespace CyveTor.Places
                     {
                         if (timelineParts[i - 1] is TimelinePath)
                         {
-                            if (currentPath.GetActivityType() == ActivityType.Walking ||
-                                currentPath.GetActivityType() == ActivityType.Cycling)
+                            if (currentPath.ActivityType == ActivityType.Walking ||
+                                currentPath.ActivityType == ActivityType.OnBicycle)
                             {
-                                var previousDetections = ((TimelinePath) timelineParts[i - 1]).GetPositionDetectionEvents();
-                                var previousDetection = previousDetections.OrderByDescending(o => o.GetTime()).FirstOrDefault();
+                                var previousDetections = ((TimelinePath) timelineParts[i - 1]).Points;
+                                var previousDetection = previousDetections.OrderByDescending(o => o.UtcTimestamp).FirstOrDefault();
                                 if (previousDetection != null)
                                 {
                                     currentPath.InsertPoint(previousDetection);
@@ -85,7 +85,7 @@ namespace CyveTor.Places
                         }
                         else
                         {
-                            currentPath.InsertPoint(((TimelinePlace) timelineParts[i - 1]).ToPositionDetectionEvent());
+                            currentPath.InsertPoint(((TimelinePlace) timelineParts[i - 1]).CenterPoint);
                         }
                     }
 
@@ -93,11 +93,11 @@ namespace CyveTor.Places
                     {
                         if (timelineParts[i + 1] is TimelinePath)
                         {
-                            if (currentPath.GetActivityType() == ActivityType.Walking ||
-                                currentPath.GetActivityType() == ActivityType.Cycling)
+                            if (currentPath.ActivityType == ActivityType.Walking ||
+                                currentPath.ActivityType == ActivityType.OnBicycle)
                             {
-                                var nextDetections = ((TimelinePath) timelineParts[i + 1]).GetPositionDetectionEvents();
-                                var nextDetection = nextDetections.OrderBy(o => o.GetTime())
+                                var nextDetections = ((TimelinePath) timelineParts[i + 1]).Points;
+                                var nextDetection = nextDetections.OrderBy(o => o.UtcTimestamp)
                                     .FirstOrDefault();
                                 if (nextDetection != null)
                                 {
@@ -107,7 +107,7 @@ namespace CyveTor.Places
                         }
                         else
                         {
-                            currentPath.AddPoint(((TimelinePlace)timelineParts[i + 1]).ToPositionDetectionEvent());
+                            currentPath.AddPoint(((TimelinePlace)timelineParts[i + 1]).CenterPoint);
                         } 
                     }
                 }
@@ -126,10 +126,10 @@ namespace CyveTor.Places
         {
             var path = timelinePart as TimelinePath;
             if (path != null &&
-                path.GetPositionDetectionEvents().Length == 1 &&
-                path.GetActivityType() == ActivityType.Unknown)
+                path.Points.Length == 1 &&
+                path.ActivityType == ActivityType.Unknown)
             {
-                return new TimelinePlace(path.GetPositionDetectionEvents()[0], path.GetPositionDetectionEvents(), path.GetStart(), path.GetEnd());
+                return new TimelinePlace(path.Points[0], path.Points, path.Start, path.End);
             }
             return timelinePart;
         }
@@ -156,11 +156,11 @@ namespace CyveTor.Places
 
                     if (firstPlace != null && secondPlace != null)
                     {
-                        if (firstPlace.GetEnd() == secondPlace.GetStart() &&
-                            firstPlace.ToPositionDetectionEvent().GetGeoPoint().DistanceInMeters(secondPlace.ToPositionDetectionEvent().GetGeoPoint()) <= maxDistanceBetweenPlacesInMeters)
+                        if (firstPlace.End == secondPlace.Start &&
+                            firstPlace.CenterPoint.Location.DistanceTo(secondPlace.CenterPoint.Location) <= maxDistanceBetweenPlacesInMeters)
                         {
                             // Update the endpoint of the first found eligible place with the endpoint of the second place
-                            previousPlacePart.Object = firstPlace.WithEndTime(secondPlace.GetEnd());
+                            previousPlacePart.Object = firstPlace.WithEndTime(secondPlace.End);
 
                             mergedParts[i].Delete = true;
                         }
@@ -178,24 +178,24 @@ namespace CyveTor.Places
         {
             if (place1 != null && place2 != null)
             {
-                bool twoPlacesAreCloseEnough = place1.ToPositionDetectionEvent().GetGeoPoint().DistanceInMeters(place2.ToPositionDetectionEvent().GetGeoPoint()) <= maxDistanceBetweenPlacesInMeters;
+                bool twoPlacesAreCloseEnough = place1.CenterPoint.Location.DistanceTo(place2.CenterPoint.Location) <= maxDistanceBetweenPlacesInMeters;
                 if (!twoPlacesAreCloseEnough)
                 {
                     return false;
                 }
             }
-            bool pathHasInaccurateDetections = pathBetweenPlaces.GetPositionDetectionEvents().Any(o => o.GetAccuracy() > ConstantPool.GetDouble(3));
+            bool pathHasInaccurateDetections = pathBetweenPlaces.Points.Any(o => o.Accuracy > ConstantPool.GetDouble(3));
             if (pathHasInaccurateDetections)
             {
                 return false;
             }
-            GeoPoint firstLocationOfPath = place1 != null ? place1.GetFirstLocation()?.GetGeoPoint() : null;
-            if (firstLocationOfPath != null && PlacesAreCloseEnough(firstLocationOfPath, pathBetweenPlaces.GetPositionDetectionEvents().Select(o => o.GetGeoPoint()), maxDistanceBetweenPlacesInMeters))
+            GeoPoint firstLocationOfPath = place1 != null ? place1.Points.FirstOrDefault()?.Location : null;
+            if (firstLocationOfPath != null && PlacesAreCloseEnough(firstLocationOfPath, pathBetweenPlaces.Points.Select(o => o.Location), maxDistanceBetweenPlacesInMeters))
             {
                 return true;
             }
-            GeoPoint lastLocationOfPath = place2 != null ? place2.GetFirstLocation()?.GetGeoPoint() : null;
-            if (lastLocationOfPath != null && PlacesAreCloseEnough(lastLocationOfPath, pathBetweenPlaces.GetPositionDetectionEvents().Select(o => o.GetGeoPoint()), maxDistanceBetweenPlacesInMeters))
+            GeoPoint lastLocationOfPath = place2 != null ? place2.Points.FirstOrDefault()?.Location : null;
+            if (lastLocationOfPath != null && PlacesAreCloseEnough(lastLocationOfPath, pathBetweenPlaces.Points.Select(o => o.Location), maxDistanceBetweenPlacesInMeters))
             {
                 return true;
             }
@@ -208,7 +208,7 @@ namespace CyveTor.Places
             {
                 return false;
             }
-            return !points.Any(point => location.DistanceInMeters(point) > maxDistance);
+            return !points.Any(point => location.DistanceTo(point) > maxDistance);
         }
     }
 }

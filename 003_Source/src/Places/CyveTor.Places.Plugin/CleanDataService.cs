@@ -20,7 +20,7 @@ namespace CyveTor.Places
             var filteredEvents = events
                 .Except(outlierPoints)
                 .Except(tiltingActivities)
-                .OrderBy(l => l.DateTime)
+                .OrderBy(l => l.UtcTimestamp)
                 ;
 
             return filteredEvents.ToArray();
@@ -28,7 +28,7 @@ namespace CyveTor.Places
 
         public static ActivityDetectionEvent[] GetTiltingActivities(ActivityDetectionEvent[] events)
         {
-            return events.Where(m => m.ProbableActivities?.FirstOrDefault()?.Activity == ActivityClassEnum.Tilting).ToArray();
+            return events.Where(m => m.ProbableActivities?.FirstOrDefault()?.ActivityType == ActivityType.Tilting).ToArray();
         }
 
         static PositionDetectionEvent[] RemoveOutliers(PositionDetectionEvent[] ev)
@@ -68,7 +68,7 @@ namespace CyveTor.Places
             List<PositionDetectionEvent> outliers = new List<PositionDetectionEvent>();
             for (int i = 1; i < points.Length - 1; i++)
             {
-                var angle = Math.Abs(AngleFinder.FindAngle(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint()));
+                var angle = Math.Abs(AngleFinder.FindAngle(points[i].Location, points[i - 1].Location, points[i + 1].Location));
                 if (angle >= Math.PI / 2)
                     continue;
                 outliers.Add(points[i]);
@@ -81,14 +81,14 @@ namespace CyveTor.Places
             List<PositionDetectionEvent> outliers = new List<PositionDetectionEvent>();
             for (int i = 1; i < points.Length - 1; i++)
             {
-                var angle = AngleFinder.FindAngle(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint());
+                var angle = AngleFinder.FindAngle(points[i].Location, points[i - 1].Location, points[i + 1].Location);
                 if (angle >= Math.PI / 2)
                     continue;
 
-                var currentDistance = GeoLocationCalculator.GetDistance(points[i].ToGeoPoint(), points[i - 1].ToGeoPoint());
-                var nextDistance = GeoLocationCalculator.GetDistance(points[i].ToGeoPoint(), points[i + 1].ToGeoPoint());
-                var betweenPointDistance = GeoLocationCalculator.GetDistance(points[i - 1].ToGeoPoint(), points[i + 1].ToGeoPoint());
-                var timeDiff = points[i + 1].DateTime - points[i - 1].DateTime;
+                var currentDistance = points[i].Location.DistanceTo(points[i - 1].Location);
+                var nextDistance = points[i].Location.DistanceTo(points[i + 1].Location);
+                var betweenPointDistance = points[i - 1].Location.DistanceTo(points[i + 1].Location);
+                var timeDiff = points[i + 1].UtcTimestamp - points[i - 1].UtcTimestamp;
 
                 if (currentDistance > 100 && nextDistance > 100
                     && betweenPointDistance * Math.Sqrt(2) < currentDistance
@@ -109,7 +109,7 @@ namespace CyveTor.Places
                 velocities.Add(new Velocitiy()
                 {
                     Velocity = GeoLocationCalculator.GetVelocityInStepps(points[i], points[i + 1]),
-                    Seconds = (int)(points[i + 1].DateTime - points[i].DateTime).TotalSeconds
+                    Seconds = (int)(points[i + 1].UtcTimestamp - points[i].UtcTimestamp).TotalSeconds
                 });
             }
             return velocities.ToArray();

@@ -7,7 +7,7 @@ namespace CyveTor.Places.Position
     {
         public static string GetGoogleMapsFormat(this GeoPoint geoPoint)
         {
-            return geoPoint.Latitude.ToString().Replace(",", ".") + "," + geoPoint.Longitude.ToString().Replace(",", ".");
+            return geoPoint.Lat.ToString().Replace(",", ".") + "," + geoPoint.Lon.ToString().Replace(",", ".");
         }
     }
 }

@@ -56,7 +56,7 @@ namespace CyveTor.Places.Position
             );
 
             return string.Format(
-                "Start: {0}, End: {1}, Activities: {2}, Start => Accuracy:{3} Speed:{4}, End => Accuracy:{5} Speed:{6}",
+                "Start: {0}, End: {1}, Activities: {2}, Start => Location:{3} Accuracy:{4}, End => Location:{5} Accuracy:{6}",
                 useUtcTime ? Start.ToString("yyyy/MM/dd HH:mm:ss") : Start.ToLocalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 useUtcTime ? End.ToString("yyyy/MM/dd HH:mm:ss") : End.ToLocalTime().ToString("yyyy/MM/dd HH:mm:ss"),
                 activityTypes,

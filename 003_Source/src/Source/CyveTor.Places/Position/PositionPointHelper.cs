@@ -80,8 +80,8 @@ namespace CyveTor.Places.Position
             var timestamp = halfwayTimestamp ?? position1.Timestamp + TimeSpan.FromTicks((position2.Timestamp - position1.Timestamp).Ticks / 2);
 
             var location = new GeoPoint(
-                (position1.Location.Latitude + position2.Location.Latitude) / 2d,
-                (position1.Location.Longitude + position2.Location.Longitude) / 2d
+                (position1.Location.Lat + position2.Location.Lat) / 2d,
+                (position1.Location.Lon + position2.Location.Lon) / 2d
             );
 
             return new PositionPoint(

@@ -6,7 +6,7 @@ namespace CyveTor.Places.Models
 	{
 		public static ProbableActivitiesWithDuration GetProbableActivitiesWithDuration(this ActivityInterval activityInterval)
 		{
-			return new ProbableActivitiesWithDuration(activityInterval.ProbableActivities(), activityInterval.Duration);
+			return new ProbableActivitiesWithDuration(activityInterval.ProbableActivities, activityInterval.Duration);
 		}
 
 		public static ProbableActivitiesWithDuration MergeProbableActivities(this ProbableActivitiesWithDuration probableActivities, ProbableActivitiesWithDuration otherProbableActivities, double? conjunctionThreshold = null)

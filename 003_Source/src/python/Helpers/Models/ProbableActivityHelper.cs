@@ -7,13 +7,13 @@ namespace CyveTor.Places.Models
     {
         public static ProbableActivity MostProbableActivity(this ActivityDetectionEvent activityDetectionEvent)
         {
-            return activityDetectionEvent.ProbableActivity.MostProbableActivity();
+            return activityDetectionEvent.ProbableActivities.MostProbableActivity();
         }
 
         public static ActivityType MostProbableActivityType(this ProbableActivity[] probableActivities)
         {
             var mostProbableActivity = probableActivities.MostProbableActivity();
-			return mostProbableActivity == null ? ActivityType.None : mostProbableActivity.ActivityType;
+			return mostProbableActivity == null ? ActivityType.Unknown : mostProbableActivity.ActivityType;
         }
 
         public static ProbableActivity MostProbableActivity(this ProbableActivity[] probableActivities)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Security.Cryptography;
 
 internal class DecryptionHelper {
@@ -46,7 +47,7 @@ internal class DecryptionHelper {
 				{
 					if (compressed)
 					{
-						ActivityTables.a(cryptoStream, memoryStream);
+						Decompress(cryptoStream, memoryStream);
 					}
 					else
 					{
@@ -58,7 +59,7 @@ internal class DecryptionHelper {
 			{
 				if (compressed)
 				{
-					ActivityTables.a(fileStream, memoryStream);
+					Decompress(fileStream, memoryStream);
 				}
 				else
 				{
@@ -70,6 +71,12 @@ internal class DecryptionHelper {
 		}
 
 		return memoryStream;
+	}
+
+	private static void Decompress(Stream input, Stream output) {
+		using (var gzip = new GZipStream(input, CompressionMode.Decompress, leaveOpen: true)) {
+			Copy(gzip, output);
+		}
 	}
 
 	private static void Copy(Stream input, Stream output) {

@@ -1,0 +1,9 @@
+namespace CyveTor.Core.Extensions
+{
+	public enum MovingInHorizontal
+	{
+		Unknown,
+		True,
+		False
+	}
+}

@@ -1,0 +1,9 @@
+namespace CyveTor.Core.Extensions
+{
+	public enum StillState
+	{
+		Unknown,
+		True,
+		False
+	}
+}

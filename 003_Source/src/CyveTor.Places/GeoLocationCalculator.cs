@@ -1,0 +1,15 @@
+using CyveTor.Places.Models;
+
+namespace CyveTor.Places
+{
+    public static class GeoLocationCalculator
+    {
+        /// <summary>
+        /// Metres per second from one detection to the next.
+        /// </summary>
+        public static double GetVelocityInStepps(PositionDetectionEvent from, PositionDetectionEvent to)
+        {
+            return from.Location.DistanceTo(to.Location) / (to.UtcTimestamp - from.UtcTimestamp).TotalSeconds;
+        }
+    }
+}
