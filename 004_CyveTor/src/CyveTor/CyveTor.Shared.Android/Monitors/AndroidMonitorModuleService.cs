@@ -25,7 +25,7 @@ namespace CyveTor.Shared.Android.Monitors
         public Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
         {
             _androidSystemEventMonitor.StartListening();
-            return Task.FromResult(StartupServiceStartResult.Started);
+            return Task.FromResult(StartupServiceStartResult.Success);
         }
 
         /// <inheritdoc />

@@ -54,6 +54,7 @@ namespace CyveTor.Shared.Android.Monitors
         /// </summary>
         public void StartListening()
         {
+            ScreenUsageMonitor.StartListening();
             ConnectionStatusMonitor.StartListening();
         }
 
@@ -62,6 +63,7 @@ namespace CyveTor.Shared.Android.Monitors
         /// </summary>
         public void StopListening()
         {
+            ScreenUsageMonitor.StopListening();
             ConnectionStatusMonitor.StopListening();
         }
 

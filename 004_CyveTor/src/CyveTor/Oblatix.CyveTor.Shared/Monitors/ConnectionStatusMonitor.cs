@@ -115,7 +115,7 @@ namespace Oblatix.CyveTor.Shared.Monitors
             {
                 if (networkInfo != null && networkInfo.IsConnected)
                 {
-                    currentStatus = networkInfo.Type == ConnectivityType.Wifi ? ConnectionStatus.Wifi : ConnectionStatus.Online;
+                    currentStatus = networkInfo.Type == ConnectivityType.Wifi ? ConnectionStatus.Wifi : ConnectionStatus.Data;
                 }
                 else
                 {

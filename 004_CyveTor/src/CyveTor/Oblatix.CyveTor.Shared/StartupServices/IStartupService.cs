@@ -1,0 +1,28 @@
+namespace Oblatix.CyveTor.Shared.StartupServices
+{
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// A service that the application starts when it starts and stops when it stops.
+    /// </summary>
+    public interface IStartupService
+    {
+        Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken);
+
+        Task StopAsync(CancellationToken cancellationToken);
+    }
+
+    /// <summary>
+    /// Collects the startup services of the application, in the order they start.
+    /// </summary>
+    public interface IStartupServiceRegistry
+    {
+        IStartupServiceRegistry Add<T>() where T : IStartupService;
+    }
+
+    public enum StartupServiceStartResult
+    {
+        Success
+    }
+}

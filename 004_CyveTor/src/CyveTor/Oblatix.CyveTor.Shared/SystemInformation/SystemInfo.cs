@@ -1,0 +1,59 @@
+namespace Oblatix.CyveTor.Shared.SystemInformation
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    using Android.OS;
+
+    using Oblatix.CyveTor.Shared.DeviceInformation;
+
+    /// <summary>
+    /// The application and the system it runs on.
+    /// </summary>
+    public class SystemInfo
+    {
+        public static SystemInfo Current { get; } = new SystemInfo();
+
+        public string ApplicationName => "CyveTor";
+
+        public Version ApplicationVersion => typeof(SystemInfo).Assembly.GetName().Version;
+
+        public string OperatingSystem => "Android";
+
+        public Version OperatingSystemVersion => new Version((int)Build.VERSION.SdkInt, 0);
+
+        public string Platform => RuntimeInformation.OSArchitecture.ToString();
+    }
+
+    /// <summary>
+    /// The environment (this installation on this device) that timelines are created in and published from.
+    /// </summary>
+    public class SystemEnvironment
+    {
+        private SystemEnvironment(string environmentId, string deviceName, string deviceSystemName, string applicationVersion)
+        {
+            EnvironmentId = environmentId;
+            DeviceName = deviceName;
+            DeviceSystemName = deviceSystemName;
+            ApplicationVersion = applicationVersion;
+        }
+
+        public string EnvironmentId { get; }
+
+        public string DeviceName { get; }
+
+        public string DeviceSystemName { get; }
+
+        public string ApplicationVersion { get; }
+
+        public string DotNet => RuntimeInformation.FrameworkDescription;
+
+        public string DeviceAddress => null;
+
+        [Obsolete("The environment of a timeline comes from the timeline; this is the environment of this installation.")]
+        public static SystemEnvironment CreateCurrent(SystemInfo systemInfo, DeviceInfo deviceInfo)
+        {
+            return new SystemEnvironment(deviceInfo.EnvironmentId, deviceInfo.DeviceName, deviceInfo.DeviceSystemName, systemInfo.ApplicationVersion.ToString());
+        }
+    }
+}

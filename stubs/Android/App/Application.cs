@@ -1,0 +1,58 @@
+// Stand-in for Android.App.Application and the manifest attributes of Mono.Android.
+using System;
+using Android.Content;
+
+namespace Android.App
+{
+    public class Application : Context
+    {
+        public static Context Context { get; private set; } = new Context();
+
+        public Application()
+        {
+            Context = this;
+        }
+
+        public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this()
+        {
+        }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnTerminate()
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Name { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public string Permission { get; set; }
+        public bool Exported { get; set; }
+        public bool Enabled { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public int Priority { get; set; }
+    }
+}
