@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Security.Cryptography;
 
 internal class StreamDecryptor
@@ -41,7 +42,7 @@ internal class StreamDecryptor
             try
             {
                 if (isCompressed)
-                    p.a(cryptoStream, result);
+                    Decompress(cryptoStream, result);
                 else
                     CopyStream(cryptoStream, result);
             }
@@ -53,7 +54,7 @@ internal class StreamDecryptor
         }
         else if (isCompressed)
         {
-            p.a(input, result);
+            Decompress(input, result);
         }
         else
         {
@@ -62,6 +63,12 @@ internal class StreamDecryptor
 
         result.Position = 0L;
         return result;
+    }
+
+    private static void Decompress(Stream source, Stream destination)
+    {
+        using (var gzip = new GZipStream(source, CompressionMode.Decompress, leaveOpen: true))
+            CopyStream(gzip, destination);
     }
 
     private static void CopyStream(Stream source, Stream destination)

@@ -44,7 +44,7 @@ namespace CyveTor.Client.Common.EventDatabase
 
             builder.UpdateContainer(container);
 
-            return Task.FromResult(StartupServiceStartResult.Ok);
+            return Task.FromResult(StartupServiceStartResult.Success);
         }
 
         public Task StopAsync(

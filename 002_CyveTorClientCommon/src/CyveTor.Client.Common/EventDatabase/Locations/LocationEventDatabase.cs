@@ -27,7 +27,7 @@ namespace CyveTor.Client.Common.EventDatabase.Locations
 
         public async Task WriteEventAsync(object databaseEntry, CancellationToken cancellationToken)
         {
-            var typeBinder = this.eventTypeBinders.Values.FirstOrDefault(p => p.ContentType == databaseEntry.GetType().Name);
+            var typeBinder = this.eventTypeBinders.Values.FirstOrDefault(p => p.SourceType == databaseEntry.GetType().Name);
             if (typeBinder == null)
             {
                 throw new NotSupportedException();
@@ -39,7 +39,7 @@ namespace CyveTor.Client.Common.EventDatabase.Locations
 
         public async Task<object[]> GetEventsAsync(DateTime fromUtcTimestamp, DateTime toUtcTimestamp, CancellationToken cancellationToken)
         {
-            var events = await this.sqliteEventDatabase.GetEventsAsync(fromUtcTimestamp, toUtcTimestamp, sortAscending: true, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+            var events = await this.sqliteEventDatabase.GetEventsAsync(fromUtcTimestamp, toUtcTimestamp, orderAscending: true, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
             return events.Select(p => this.DeserializeDtoEntry(p)).ToArray();
         }
 

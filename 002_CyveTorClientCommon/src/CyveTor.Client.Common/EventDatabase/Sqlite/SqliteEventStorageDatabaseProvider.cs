@@ -1,6 +1,5 @@
 using Oblatix.CyveTor.Shared.AppSettings;
 using Shared.Storage.Databases;
-using Shared.Storage.DocumentDb.Sql;
 using Shared.Storage.Sqlite;
 
 namespace CyveTor.Client.Common.EventDatabase.Sqlite
@@ -24,7 +23,7 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
         public string CreateEventSql()
         {
             var sql = @"
-";
+INSERT INTO Events (UtcTimestamp, Name, Content) VALUES (@utcTimestamp, @name, @content)";
             return sql;
         }
 
@@ -32,8 +31,8 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
         {
             var sql =
                 @"
-"
-                + (orderAscending ? "" : "");
+SELECT Name, Content FROM Events WHERE UtcTimestamp >= @fromUtcTimestamp AND UtcTimestamp <= @toUtcTimestamp ORDER BY UtcTimestamp"
+                + (orderAscending ? " ASC, Id ASC" : " DESC, Id DESC");
 
             return sql;
         }
@@ -42,7 +41,7 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
         {
             var sql =
                 @"
-";
+DELETE FROM Events WHERE UtcTimestamp <= @toUtcTimestamp";
             return sql;
         }
     }

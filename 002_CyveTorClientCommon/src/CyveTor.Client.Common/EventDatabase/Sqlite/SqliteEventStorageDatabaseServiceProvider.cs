@@ -4,7 +4,6 @@ using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AppSettings;
 
 using Shared.Storage.DocumentDb;
-using Shared.Storage.DocumentDb.Sql;
 using Shared.Storage.Databases;
 using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.DatabaseInitialization.Sql;
@@ -26,7 +25,7 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
             builder.Register(context => new SqliteEventDatabase(context.Resolve<SqliteSqlDatabaseProvider>(), context.Resolve<SqliteEventStorageDatabaseProvider>())).As<IEventDatabase>().SingleInstance();
 
             builder.RegisterDatabaseUpdater(
-                context => context.Resolve<SqliteEventStorageDatabaseProvider>().GetConnectionInfo(),
+                context => context.Resolve<SqliteEventStorageDatabaseProvider>().ConnectionInfo,
                 "CyveTor.Client.Common.EventDatabase.Sqlite.Sqlite.sql",
                 new ISqlDatabaseVersionUpdater[]
                 {

@@ -8,8 +8,8 @@ namespace CyveTor.Client.Common.Providers.TimelineSource
         Task<IQueryableTimelineUpdateState> BeforeUpdateAsync(string[] timelineKeys, System.DateTime updateStartUtcTime,
             CancellationToken token);
 
-        Task<string[]> InvalidateAsync(Shared.Storage.Timelines.Timeline[] localTimelines,
-            Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] trackedSchemas,
+        Task<string[]> InvalidateAsync(global::Shared.Storage.Timelines.Timeline[] localTimelines,
+            global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] trackedSchemas,
             CancellationToken cancellationToken);
 
         Task UpdateAsync(IQueryableTimelineUpdateState updateState, System.DateTime? lastActivityUtcTime, CancellationToken cancellationToken);
@@ -19,10 +19,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource
     {
         System.DateTime UpdateStartUtcTime { get; }
 
-        Shared.Storage.Timelines.Timeline[] Timelines { get; }
+        global::Shared.Storage.Timelines.Timeline[] Timelines { get; }
         bool RequiresSynchronization { get; }
 
-        void SetTimelines(Shared.Storage.Timelines.Timeline[] updatedTimelines);
+        void SetTimelines(global::Shared.Storage.Timelines.Timeline[] updatedTimelines);
         void SetRequiresSynchronization();
     }
 

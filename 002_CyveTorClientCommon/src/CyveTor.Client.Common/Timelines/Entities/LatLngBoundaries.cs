@@ -76,9 +76,9 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 
 		internal static LatLngPoint[] ToPointArray(double[][] locs) => locs.Select(ToPoint).ToArray();
 
-		internal static LatLngPointGeometry[] ToPointGeometries(double[][] points) => points.Select(e => new LatLngPointGeometry(ToPoint(e))).ToArray();
+		internal static LatLngPointGeometry[] ToPointGeometries(double[][] points) => points.Select(e => LatLngPointGeometry.Create(ToPoint(e))).ToArray();
 
-		internal static LatLngRectangleGeometry[] ToRectangleGeometries(double[][][] rectangles) => rectangles.Select(e => new LatLngRectangleGeometry(ToPointArray(e))).ToArray();
+		internal static LatLngRectangleGeometry[] ToRectangleGeometries(double[][][] rectangles) => rectangles.Select(e => LatLngRectangleGeometry.Create(ToPointArray(e))).ToArray();
 
 		internal static string[] ToPointStrings(LatLngPoint[] locs) => locs.Select(FormatPoint).ToArray();
 
@@ -90,7 +90,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 
 		private static double[][] ParseRing(string value) => value.Split(';').Select(ParseCoordinates).ToArray();
 
-		private static string FormatPoint(LatLngPoint point) => $"{point.Lat.ToString(CultureInfo.InvariantCulture)}{Shared.Storage.Timelines.ChangeLogs.Fields.InnerSeparator}{point.Lng.ToString(CultureInfo.InvariantCulture)}";
+		private static string FormatPoint(LatLngPoint point) => $"{point.Lat.ToString(CultureInfo.InvariantCulture)}{(global::Shared.Storage.Timelines.ChangeLogs.Fields.InnerSeparator)}{point.Lng.ToString(CultureInfo.InvariantCulture)}";
 
 		private static string FormatPoints(LatLngPoint[] points) => string.Join(InnerSeparator, points.Select(FormatPoint));
 	}

@@ -52,7 +52,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 
 		internal static string[] ToStrings(LatLngPoint[] movement)
 		{
-			return movement.Select(e => $"{e.Lat.ToString(System.Globalization.CultureInfo.InvariantCulture)}{Shared.Storage.Timelines.ChangeLogs.Fields.InnerSeparator}{e.Lng.ToString(System.Globalization.CultureInfo.InvariantCulture)}").ToArray();
+			return movement.Select(e => $"{e.Lat.ToString(System.Globalization.CultureInfo.InvariantCulture)}{(global::Shared.Storage.Timelines.ChangeLogs.Fields.InnerSeparator)}{e.Lng.ToString(System.Globalization.CultureInfo.InvariantCulture)}").ToArray();
 		}
 
 		private static double[] ParseCoordinates(string value)

@@ -38,17 +38,17 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
             var queryableActivities = activities.Cast<QueriedActivity>().ToArray();
             var changesToInsert = new List<Change>();
             var sequence = GetLastChangeId(changesToInsert, timeline);
-            var groupsMap = await PlaceQueriedActivity(timeline, queryableActivities.Select(x => (QueriedActivityIdentifier)x).GroupBy(x => x.QueryId).Select(x => x.First()).ToArray(), 
+            var groupsMap = await PlaceQueriedActivity(timeline, queryableActivities.Select(x => x.Identifier).GroupBy(x => x.Key).Select(x => x.First()).ToArray(), 
                 changesToInsert, sequence, GetGroupEntityId(changesToInsert, timeline), cancellationToken).ConfigureAwait(false);
-            foreach (var queryableActivity in queryableActivities.OrderBy(x => x.Timestamp))
+            foreach (var queryableActivity in queryableActivities.OrderBy(x => x.StartUtcTime))
             {
-                var from = new DateTimeOffset(queryableActivity.Timestamp.ToLocalTime()).RemoveMilliseconds();
-                var to = new DateTimeOffset(queryableActivity.Timestamp.AddSeconds(queryableActivity.Duration.TotalSeconds).ToLocalTime()).RemoveMilliseconds();
-                changesToInsert.Add(Change.CreateNew(GetLastChangeId(changesToInsert, timeline).Next(),  
+                var from = new DateTimeOffset(queryableActivity.StartUtcTime.ToLocalTime()).RemoveMilliseconds();
+                var to = new DateTimeOffset(queryableActivity.EndUtcTime.ToLocalTime()).RemoveMilliseconds();
+                changesToInsert.Add(Change.CreateNew(GetLastChangeId(changesToInsert, timeline)?.Next() ?? RandomSequence.CreateNew(),  
                     EntityTypes.Activity, GetGroupEntityId(changesToInsert, timeline) + 1, EntityValues.CreateNonNullValues(
-                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.QueryId, queryableActivity.QueryId),
-                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.Name, queryableActivity.Name),
-                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.GroupEntityId, groupsMap[queryableActivity.QueryId]),
+                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.QueryId, queryableActivity.Identifier.Key),
+                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.Name, queryableActivity.DisplayName),
+                        new KeyValuePair<string, object>(AndroidTrackerEntityKeys.GroupEntityId, groupsMap[queryableActivity.Identifier.Key]),
                         ActivityTimeInterval.CreateValidOrNull(from, to).CreateFieldValue()
                     )));
             }
@@ -88,23 +88,23 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
             foreach (var activity in activities)
             {
                 var entityId = await _timelineService.GetEntityIdByEntityKeyAsync(timeline.TimelineKey, 
-                    EntityTypes.Group, activity.QueryId, cancellationToken).ConfigureAwait(false);
+                    EntityTypes.Group, activity.Key, cancellationToken).ConfigureAwait(false);
                 if (entityId != null)
                 {
-                    result.Add(activity.QueryId, (int)entityId);
+                    result.Add(activity.Key, (int)entityId);
                     continue;
                 }
 
-                sequence = sequence.Next();
+                sequence = sequence?.Next() ?? RandomSequence.CreateNew();
                 groupId++;
-                var randomColor = ColorHelper.ToRgbString(RandomColorGenerator.GetRandomColor(activity.QueryId.ToLowerInvariant()));
+                var randomColor = ColorHelper.ToRgbString(RandomColorGenerator.GetRandomColor(activity.Key.ToLowerInvariant()));
                 changes.Add(Change.CreateNew(sequence, EntityTypes.Group, groupId, EntityValues.CreateNonNullValues(
-                    new KeyValuePair<string, object>(AndroidTrackerEntityKeys.QueryId, activity.TimelineDisplayItemType),
-                    new KeyValuePair<string, object>(AndroidTrackerEntityKeys.Name, activity.QueryId),
+                    new KeyValuePair<string, object>(AndroidTrackerEntityKeys.QueryId, activity.Key),
+                    new KeyValuePair<string, object>(AndroidTrackerEntityKeys.Name, activity.DisplayName),
                     new KeyValuePair<string, object>(AndroidTrackerEntityKeys.Color, randomColor)
                     )));
 
-                result.Add(activity.QueryId, groupId);
+                result.Add(activity.Key, groupId);
             }
             return result;
         }

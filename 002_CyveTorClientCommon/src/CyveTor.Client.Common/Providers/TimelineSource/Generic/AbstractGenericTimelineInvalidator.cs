@@ -14,8 +14,8 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
     using CyveTor.Client.ServerCommunication.V3.Resources;
     using CyveTor.Client.Synchronization;
 
-    using Shared.Storage.Timelines;
-    using Shared.Storage.Timelines.ChangeLogs.Schema;
+    using global::Shared.Storage.Timelines;
+    using global::Shared.Storage.Timelines.ChangeLogs.Schema;
 
     public abstract class AbstractGenericTimelineInvalidator
     {

@@ -6,41 +6,46 @@ using System.Linq;
 
 namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
 {
-    public class LocationTimelineHelper
+    public static class LocationTimelineHelper
     {
-        public static LatLngBoundaries ExtractLocations(ReportGroup group)
+        public static LatLngBoundaries ExtractLocations(this ReportGroup group)
         {
             switch (group.GroupType)
             {
                 case "g:lat-lng":
                     var latLongProperties = EntityValues.CreateNonNullValues(group.Other.ToArray().ToArray());
-                    return new LatLngBoundaries(latLongProperties);
+                    return LatLngBoundaries.Create(latLongProperties);
             }
             return null;
         }
 
-        public static LatLngBoundaries ExtractLocations(Change change)
+        public static LatLngBoundaries ExtractLocations(this Change change)
         {
             switch (change.NewValues.GetValue<string>("ActivityReportGroupType"))
             {
                 case "g:lat-lng":
-                    return new LatLngBoundaries(change.NewValues);
+                    return LatLngBoundaries.Create(change.NewValues);
             }
             return null;
         }
 
-        public static LatLngMovement ExtractMovement(ActivityReportActivity activity, ReportGroup group)
+        public static LatLngMovement ExtractMovement(this ActivityReportActivity activity, ReportGroup group)
         {
             switch (group.GroupType)
             {
                 case "g:speed":
                     var latLongProperties = EntityValues.CreateNonNullValues(new System.Collections.Generic.Dictionary<string, object>(activity.Other).ToArray());
-                    return new LatLngMovement(latLongProperties);
+                    return LatLngMovement.Create(latLongProperties);
             }
             return null;
         }
 
-        public static bool IsExpired(Change change)
+        public static LatLngBoundaries ExtractLocations(this ActivityReportActivity activity)
+        {
+            return LatLngBoundaries.Create(new EntityValues(activity.Other));
+        }
+
+        public static bool IsExpired(this Change change)
         {
             return change.NewValues.GetValueOrDefault("Expired", false);
         }

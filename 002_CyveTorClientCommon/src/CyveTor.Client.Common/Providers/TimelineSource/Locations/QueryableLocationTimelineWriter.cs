@@ -20,7 +20,6 @@ using Shared.Storage.Reporting.ActivityReport.ActivityReader;
 using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.Locking;
-using Shared.Storage.Timelines.Providers;
 
 namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
 {
@@ -71,8 +70,8 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
 
             foreach (var activity in activities.Cast<ILocationQueriedActivity>())
             {
-                var start = ((DateTimeOffset)activity.StartTime.ToLocalTime()).RemoveMilliseconds();
-                var end = ((DateTimeOffset)activity.EndTime.ToLocalTime()).RemoveMilliseconds();
+                var start = ((DateTimeOffset)activity.StartUtcTime.ToLocalTime()).RemoveMilliseconds();
+                var end = ((DateTimeOffset)activity.EndUtcTime.ToLocalTime()).RemoveMilliseconds();
                 
                 LocationTimelineActivity locationActivity;
                 if (!(activity is MovementQueriedActivity movementActivity))
@@ -80,12 +79,12 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
                     if (!(activity is PlaceQueriedActivity placeActivity))
                         throw new NotSupportedException();
                     if (activityStartTime == null)
-                        activityStartTime = activity.StartTime;
-                    locationActivity = timelineActivityFactory.CreatePlaceActivity(start, end, placeActivity.Coordinates, placeActivity.AccuracyInMeters);
+                        activityStartTime = activity.StartUtcTime;
+                    locationActivity = timelineActivityFactory.CreatePlaceActivity(start, end, placeActivity.GroupKey, placeActivity.Location);
                 }
                 else
                 {
-                    locationActivity = timelineActivityFactory.CreateMovementActivity(start, end, movementActivity.DistanceInMeters, movementActivity.Speed);
+                    locationActivity = timelineActivityFactory.CreateMovementActivity(start, end, movementActivity.GroupKey, movementActivity.Movement);
                 }
                 
                 if(locationActivity != null)
@@ -98,7 +97,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
             await PopulatePlacesLastChangeAsync(processingState, activityStartTime.Value, cancellationToken).ConfigureAwait(false);
 
             changeGenerator.CreateChanges(processingState, locationActivities);
-            await GetUpdatedTimelineAsync(processingState.Timeline, processingState.Changes, cancellationToken).ConfigureAwait(false);
+            await GetUpdatedTimelineAsync(processingState.Timeline, processingState.GetNewChanges(), cancellationToken).ConfigureAwait(false);
             changeGenerator.CacheUpdatedTimelineState(processingState);
         }
 
@@ -111,10 +110,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
             Oblatix.CyveTor.Shared.Logging.ApplicationLog.WriteInfo("Tracker location timeline writer is populating last place activity from activity report.", Array.Empty<object>());
 
             var report = await reportService.WaitForReportAsync(ReportNames.Get<ActivityReportGenerator>(), processingState.Timeline.PublishKey, 
-                    processingState.Timeline.GetLastChangeId(), TimeSpan.FromSeconds(5), cancellationToken)
+                    processingState.Timeline.GetLastChangeId()?.Sequence ?? 0, TimeSpan.FromSeconds(5), cancellationToken)
                     .ConfigureAwait(false);
 
-            if (!object.Equals(report?.SubscriptionPosition, processingState.Timeline.GetLastChangeId()))
+            if (!object.Equals(report?.SubscriptionPosition, processingState.Timeline.GetLastChangeId()?.Sequence ?? 0))
                 throw new InvalidOperationException("Report for key '" + processingState.Timeline.TimelineKey + "' have not been caught up. " +
                         string.Format("Set timeout is not long enough. SubscriptionPosition '{0}' was expected, report reports position on '{1}'",
                             processingState.Timeline.GetLastChangeId(), report?.SubscriptionPosition));

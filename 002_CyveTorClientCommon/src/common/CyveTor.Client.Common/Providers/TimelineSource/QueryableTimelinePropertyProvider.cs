@@ -4,15 +4,11 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Oblatix.CyveTor.Shared.Extensions;
 using Oblatix.CyveTor.Shared.Helpers;
 using Oblatix.CyveTor.Shared.Logging;
 using CyveTor.Client.Tracker.Storage.LocalStoreWriting;
 using Shared.Storage;
-using Shared.Storage.Rules.Changes;
 using Shared.Storage.Timelines;
-using Shared.Storage.Timelines.ChangeLogging;
-using Shared.Storage.Timelines.Helpers;
 
 namespace CyveTor.Client.Common.Providers.TimelineSource
 {
@@ -51,7 +47,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource
         /// </summary>
         public async Task<DateTime?> EnsureLastActivityEndUtcTimePropertyAsync(IQueryableTimelineUpdateState updateState, CancellationToken cancellationToken)
         {
-            var lastChangeTimelines = GetLastChangeTimelines(updateState.ChangedTimelines);
+            var lastChangeTimelines = GetLastChangeTimelines(updateState.Timelines);
             DateTime? lastActivityEndUtcTime = null;
 
             foreach (var changedTimeline in lastChangeTimelines)

@@ -15,7 +15,7 @@ namespace CyveTor.Client.Common.Providers.Poi
 
         public PoiIconCacheDatabase(IGlobalAppSettingsSnapshot snapshot)
         {
-            var cacheDir = snapshot.Get<string>(SettingsKey.IconCacheDir);
+            var cacheDir = snapshot.Get<string>(AppSettingsNames.IconCacheDir);
             if (cacheDir == null)
             {
                 cacheDir = Path.Combine(snapshot.TempDir(), "icons");

@@ -2,7 +2,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 {
     public enum LatLngGeometryType
     {
-        SinglePoint,
+        Point,
         Rectangle
     }
 }

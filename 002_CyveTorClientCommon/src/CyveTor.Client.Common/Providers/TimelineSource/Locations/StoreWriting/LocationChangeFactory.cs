@@ -32,9 +32,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 					new KeyValuePair<string, object>("Icon32", icon32),
 					new KeyValuePair<string, object>("GroupFolderId", folderId),
 					new KeyValuePair<string, object>("GroupTypeId", "1"),
+					new KeyValuePair<string, object>("ActivityReportGroupType", "g:lat-lng"),
 					new KeyValuePair<string, object>("Name", name),
 					new KeyValuePair<string, object>("GroupKey", key),
-					location.CreateLocationFieldValue()));
+					location.CreateFieldValue()));
 		}
 
 		public Change CreateMovementGroupChange(
@@ -59,6 +60,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 					new KeyValuePair<string, object>("Icon32", icon32),
 					new KeyValuePair<string, object>("GroupFolderId", folderId),
 					new KeyValuePair<string, object>("GroupTypeId", "2"),
+					new KeyValuePair<string, object>("ActivityReportGroupType", "g:speed"),
 					new KeyValuePair<string, object>("Name", name),
 					new KeyValuePair<string, object>("GroupKey", key)));
 		}
@@ -108,7 +110,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 					new KeyValuePair<string, object>("Name", name),
 					new KeyValuePair<string, object>("GroupId", groupId),
 					interval.CreateFieldValue(),
-					movement.CreateMovementFieldValue()));
+					movement.CreateFieldValue()));
 		}
 
 		public Change UpdatePlaceActivityChange(

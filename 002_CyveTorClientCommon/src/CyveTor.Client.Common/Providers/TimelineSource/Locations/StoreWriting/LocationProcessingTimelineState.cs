@@ -36,6 +36,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 		public ChangeLogSchema TimelineSchema => timeline.Schema;
 		public bool HasNewChanges => changes.Any();
 		public Change LastPlaceActivityChange { get; private set; }
+		public bool SkipActivityJoin { get; set; }
 
 		internal LocationProcessingTimelineState CloneForTimeline(Timeline timeline)
 		{
@@ -117,7 +118,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 				var isExpired = change.IsExpired();
 
 				UpdateGroup(entityKey, change.EntityId, isExpired);
-				UpdatePlaceLocation(groupType, entityKey, change.GetUpdatedPoints());
+				UpdatePlaceLocation(groupType, entityKey, change.ExtractLocations());
 			}
 			else if (change.EntityType == EntityTypes.Activity && groupType == LocationDocumentTypes.Place)
 			{

@@ -27,7 +27,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.ActivityCreat
                             RandomColorGenerator.GetRandomColor(),
                             null,
                             null,
-                            LocationTimelineTypes.Place,
+                            LocationDocumentTypes.Place,
                             string.Empty,
                             location
                             ))
@@ -54,7 +54,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.ActivityCreat
                             RandomColorGenerator.GetRandomColor(),
                             null,
                             null,
-                            LocationTimelineTypes.Movement,
+                            LocationDocumentTypes.Movement,
                             name,
                             null
                             ))

@@ -4,12 +4,12 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
     using Oblatix.CyveTor.Shared;
     using Oblatix.CyveTor.Shared.Helpers;
     using Oblatix.CyveTor.Shared.Profiling;
-    using Shared.Storage;
-    using Shared.Storage.Properties;
-    using Shared.Storage.Reporting;
-    using Shared.Storage.Timelines;
-    using Shared.Storage.Timelines.ChangeLogs;
-    using Shared.Storage.Timelines.Locking;
+    using global::Shared.Storage;
+    using global::Shared.Storage.Properties;
+    using global::Shared.Storage.Reporting;
+    using global::Shared.Storage.Timelines;
+    using global::Shared.Storage.Timelines.ChangeLogs;
+    using global::Shared.Storage.Timelines.Locking;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -19,13 +19,13 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
     public class LocationChangeGenerator
     {
         private readonly LocationChangeFactory createChanges;
-        private readonly Shared.Storage.TimelineEntities.GroupReader groupReader;
+        private readonly global::Shared.Storage.TimelineEntities.GroupReader groupReader;
         private readonly TimelineLockService lockService;
         private LocationProcessingTimelineState timelineState;
 
         public LocationChangeGenerator(
             LocationChangeFactory changeFactory,
-            Shared.Storage.TimelineEntities.GroupReader groupReader,
+            global::Shared.Storage.TimelineEntities.GroupReader groupReader,
             TimelineLockService timelineLockService)
         {
             this.createChanges = changeFactory;
@@ -55,7 +55,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
         {
             if (this.timelineState != null)
             {
-                var lastCachedChange = this.timelineState.Changes.LastOrDefault();
+                var lastCachedChange = this.timelineState.GetNewChanges().LastOrDefault();
                 var isCacheCurrent = lastCachedChange == null
                     ? timeline.GetLastChangeId() == null
                     : lastCachedChange.ChangeId.Equals(timeline.GetLastChangeId());
@@ -77,7 +77,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
             void ReportGroup(KeyValuePair<int, ReportGroup> group)
             {
                 updatedState.UpdateGroup(group.Value.Key, group.Value.GroupId, ((bool?)group.Value.Other.GetValueOrDefault(WellKnownProperties.Grouper_HasUserProperties)).GetValueOrDefault());
-                updatedState.UpdatePlaceLocation(group.Value.GroupType, group.Value.Key, group.Value.GetPlaceLocation());
+                updatedState.UpdatePlaceLocation(group.Value.GroupType == "g:lat-lng" ? LocationDocumentTypes.Place : LocationDocumentTypes.Movement, group.Value.Key, group.Value.ExtractLocations());
             }
         }
 
@@ -107,9 +107,9 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                 return false;
             }
 
-            foreach (var detail in activity.Details)
+            foreach (var detail in activity.TimelineDetails)
             {
-                this.HandleCreateIntent(detail.GroupEntity, timelineState);
+                this.HandleCreateIntent(detail.Group, timelineState);
                 var groupId = this.GetExistingGroupId(timelineState, detail.GroupKey);
                 if (!groupId.HasValue)
                 {
@@ -117,10 +117,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                 }
 
                 Change activityChange;
-                string groupType = detail.GroupEntity.GroupType;
+                string groupType = detail.Group.GroupType;
                 switch (groupType)
                 {
-                    case WellKnownGroupTypes.Place:
+                    case LocationDocumentTypes.Place:
                         if (!timelineState.SkipActivityJoin
                             && TryGetLastChangeForActivity(groupId.Value, out var lastChange, out var lastInterval))
                         {
@@ -138,10 +138,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                         else
                         {
                             activityChange = this.createChanges.CreatePlaceActivityChange(
-                                timelineState.Timeline,
+                                timelineState.TimelineSchema,
                                 timelineState.UpdateLastChangeId,
                                 timelineState.UpdateLastEntityId,
-                                detail.Start,
+                                detail.Name,
                                 groupId.Value,
                                 activity.StartTime,
                                 activity.EndTime);
@@ -149,16 +149,16 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 
                         break;
 
-                    case WellKnownGroupTypes.Movement:
+                    case LocationDocumentTypes.Movement:
                         activityChange = this.createChanges.CreateMovementActivityChange(
-                            timelineState.Timeline,
+                            timelineState.TimelineSchema,
                             timelineState.UpdateLastChangeId,
                             timelineState.UpdateLastEntityId,
-                            detail.Start,
+                            detail.Name,
                             groupId.Value,
                             activity.StartTime,
                             activity.EndTime,
-                            detail.Distance());
+                            detail.Points);
                         break;
 
                     default:
@@ -176,7 +176,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                 out ActivityTimeInterval activityTimeInterval)
             {
                 activityTimeInterval = null;
-                foundChange = timelineState.LastActivityChange;
+                foundChange = timelineState.LastPlaceActivityChange;
 
                 if (foundChange == null
                     || foundChange.NewValues.GetValueOrDefault<int?>(EntityPropertyNames.Id, null) != activityGroupId)
@@ -196,7 +196,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                 return;
             }
 
-            var existingGroupId = this.GetExistingGroupId(timelineState, groupEntity.GroupKey);
+            var existingGroupId = this.GetExistingGroupId(timelineState, groupEntity.Key);
 
             if (existingGroupId.HasValue)
             {
@@ -207,38 +207,38 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
             string groupType = groupEntity.GroupType;
             switch (groupType)
             {
-                case WellKnownGroupTypes.Place:
+                case LocationDocumentTypes.Place:
                     groupChange = this.createChanges.CreatePlaceGroupChange(
                         timelineState.UpdateLastChangeId(),
                         timelineState.UpdateLastEntityId(),
-                        groupEntity.GroupName,
+                        groupEntity.Name,
                         groupEntity.Color.ToRgbString(),
                         null,
-                        groupEntity.IsDeleted,
-                        groupEntity.ActivityInfluence,
+                        groupEntity.Icon16,
+                        groupEntity.Icon32,
                         null,
-                        groupEntity.GroupKey,
-                        groupEntity.NewGroupId);
+                        groupEntity.Key,
+                        groupEntity.Location);
                     break;
 
-                case WellKnownGroupTypes.Movement:
+                case LocationDocumentTypes.Movement:
                     groupChange = this.createChanges.CreateMovementGroupChange(
                         timelineState.UpdateLastChangeId(),
                         timelineState.UpdateLastEntityId(),
-                        groupEntity.GroupName,
+                        groupEntity.Name,
                         groupEntity.Color.ToRgbString(),
                         null,
-                        groupEntity.IsDeleted,
-                        groupEntity.ActivityInfluence,
+                        groupEntity.Icon16,
+                        groupEntity.Icon32,
                         null,
-                        groupEntity.GroupKey);
+                        groupEntity.Key);
                     break;
 
                 default:
                     throw new InvalidOperationException("#137 Unknown group type: " + groupEntity.GroupType);
             }
 
-            timelineState.AddChange(groupChange, groupEntity.GroupType, groupEntity.GroupKey);
+            timelineState.AddChange(groupChange, groupEntity.GroupType, groupEntity.Key);
         }
 
         private int? GetExistingGroupId(LocationProcessingTimelineState timelineState, string groupKey)

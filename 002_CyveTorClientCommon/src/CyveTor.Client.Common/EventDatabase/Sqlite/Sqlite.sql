@@ -1,0 +1,6 @@
+CREATE TABLE Events (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    UtcTimestamp TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    Content TEXT NOT NULL
+)

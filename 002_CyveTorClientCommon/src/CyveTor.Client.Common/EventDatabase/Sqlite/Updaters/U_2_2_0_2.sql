@@ -1,0 +1,1 @@
+CREATE INDEX IF NOT EXISTS IX_Events_UtcTimestamp ON Events (UtcTimestamp)

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Shared.Storage.DocumentDb;
+
+namespace CyveTor.Client.Storage.SslCertificates
+{
+    /// <summary>
+    /// A certificate the user trusted although it failed validation.
+    /// </summary>
+    public class SslCertificateException
+    {
+        public string Thumbprint { get; set; }
+
+        public DateTime TrustedUtc { get; set; }
+    }
+
+    public interface ISslCertificateExceptionDatabase
+    {
+        /// <summary>The exception for the certificate, or null when the user has not trusted it.</summary>
+        Task<SslCertificateException> GetAsync(string thumbprint, CancellationToken cancellationToken);
+
+        Task SaveAsync(string thumbprint, CancellationToken cancellationToken);
+    }
+
+    public class SslCertificateExceptionDatabase : ISslCertificateExceptionDatabase
+    {
+        private readonly DocumentDatabase _documentDatabase;
+
+        public SslCertificateExceptionDatabase(DocumentDatabase documentDatabase)
+        {
+            _documentDatabase = documentDatabase;
+            _documentDatabase.Configure(DocumentConfiguration.Create<SslCertificateException>().SetDocumentType("ssl_certificate_exception"));
+        }
+
+        public async Task<SslCertificateException> GetAsync(string thumbprint, CancellationToken cancellationToken)
+        {
+            return (await _documentDatabase.GetAsync<SslCertificateException>(DocumentQuery.All, cancellationToken).ConfigureAwait(false))
+                .FirstOrDefault(e => string.Equals(e.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Task SaveAsync(string thumbprint, CancellationToken cancellationToken)
+        {
+            return _documentDatabase.CreateAsync(new SslCertificateException { Thumbprint = thumbprint, TrustedUtc = DateTime.UtcNow }, cancellationToken);
+        }
+    }
+}

@@ -1,0 +1,63 @@
+namespace Shared.Storage.Reporting.ActivityReport.ActivityReader
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    using Shared.Storage.Reporting;
+    using Shared.Storage.Timelines;
+
+    public interface IActivityReader
+    {
+        Task<ActivityReaderResult> GetActivitiesAsync(Timeline timeline, DateTime from, DateTime to, bool includeAllGroups, CancellationToken cancellationToken);
+    }
+
+    /// <summary>
+    /// Activities of a period, ordered by start, with the groups and group lists they refer to.
+    /// </summary>
+    public class ActivityReaderResult
+    {
+        public IDictionary<int, ActivityReportActivity> Activities { get; set; } = new Dictionary<int, ActivityReportActivity>();
+
+        public IDictionary<int, ReportGroup> Groups { get; set; } = new Dictionary<int, ReportGroup>();
+
+        public IDictionary<int, ReportGroupList> GroupLists { get; set; } = new Dictionary<int, ReportGroupList>();
+    }
+
+    /// <summary>
+    /// Reads the activities of a timeline's report that overlap a period (times without a kind are local).
+    /// </summary>
+    public class ActivityReader : IActivityReader
+    {
+        private readonly IActivityReportDatabase _reportDatabase;
+
+        public ActivityReader(IActivityReportDatabase reportDatabase)
+        {
+            _reportDatabase = reportDatabase;
+        }
+
+        public async Task<ActivityReaderResult> GetActivitiesAsync(Timeline timeline, DateTime from, DateTime to, bool includeAllGroups, CancellationToken cancellationToken)
+        {
+            var report = await _reportDatabase.GetReportAsync(timeline.PublishKey, cancellationToken).ConfigureAwait(false);
+            if (report == null)
+            {
+                return new ActivityReaderResult();
+            }
+
+            DateTimeOffset start = from, end = to;
+            var activities = report.Activities.Values.Where(a => a.StartTime < end && a.EndTime > start).OrderBy(a => a.StartTime).ToArray();
+            var groupLists = activities.Where(a => a.GroupListId.HasValue && report.GroupLists.ContainsKey(a.GroupListId.Value))
+                .Select(a => report.GroupLists[a.GroupListId.Value]).Distinct().ToDictionary(l => l.GroupListId);
+            var groupIds = activities.Select(a => a.GroupId).Concat(groupLists.Values.SelectMany(l => l.GroupIds));
+            var groups = includeAllGroups ? report.Groups.Values : groupIds.Where(report.Groups.ContainsKey).Distinct().Select(id => report.Groups[id]);
+            return new ActivityReaderResult
+            {
+                Activities = activities.ToDictionary(a => a.ActivityId),
+                Groups = groups.ToDictionary(g => g.GroupId),
+                GroupLists = groupLists
+            };
+        }
+    }
+}

@@ -1,0 +1,208 @@
+namespace Shared.Storage.Tagging
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    using Oblatix.CyveTor.Shared.Helpers;
+    using Oblatix.CyveTor.Shared.Tags;
+
+    using Shared.Storage.Reporting;
+    using Shared.Storage.Reporting.ActivityReport;
+    using Shared.Storage.Reporting.ActivityReport.ActivityReader;
+    using Shared.Storage.Timelines;
+    using Shared.Storage.Timelines.ChangeLogs;
+
+    public enum TagMode
+    {
+        /// <summary>The new activity takes its time from the activities it overlaps: they are cut around it.</summary>
+        Intelligent
+    }
+
+    public class GroupColor
+    {
+        public string Color { get; set; }
+    }
+
+    public class TagActivityToSave
+    {
+        public TagActivityToSave(int? activityId, string tagCombination, string notes, ActivityTimeInterval interval)
+        {
+            ActivityId = activityId;
+            TagCombination = tagCombination;
+            Notes = notes;
+            Interval = interval;
+        }
+
+        public int? ActivityId { get; }
+        public string TagCombination { get; }
+        public string Notes { get; }
+        public ActivityTimeInterval Interval { get; }
+    }
+
+    public class SaveTagActivityResult
+    {
+        public Timeline Timeline { get; set; }
+
+        /// <summary>The activities of the period after the save.</summary>
+        public ActivityReaderResult ActivitiesAfterUpdate { get; set; }
+    }
+
+    public class DeleteTagActivityResult
+    {
+        public Timeline Timeline { get; set; }
+
+        public int DeletedActivityId { get; set; }
+    }
+
+    /// <summary>
+    /// Saves tag activities on a tag timeline: a group for each tag, a group list for each combination of tags, an activity for each entry.
+    /// </summary>
+    public class TagService
+    {
+        private readonly ITimelineService _timelineService;
+        private readonly ReportService _reportService;
+        private readonly IActivityReader _activityReader;
+
+        public TagService(ITimelineService timelineService, ReportService reportService, IActivityReader activityReader)
+        {
+            _timelineService = timelineService;
+            _reportService = reportService;
+            _activityReader = activityReader;
+        }
+
+        public async Task<SaveTagActivityResult> SaveAsync(Timeline timeline, TagActivityToSave[] activities, TagMode tagMode, DateTime fromDate, DateTime toDate,
+            Dictionary<string, GroupColor> groupColors, Dictionary<string, string> groupNames, CancellationToken cancellationToken)
+        {
+            var report = await WaitForReportAsync(timeline, cancellationToken).ConfigureAwait(false);
+            var writer = new ChangeWriter(timeline);
+            foreach (var activity in activities)
+            {
+                var tags = TagUtil.GetAllSingleTagsInSingleCasingFromTagCombination(activity.TagCombination);
+                var groupIds = tags.Select(tag => writer.EnsureEntity(EntityTypes.Group, report.Groups.Values.Select(g => (g.GroupId, g.Key)), tag.ToLowerInvariant(), () => new[]
+                {
+                    Value(EntityPropertyNames.Name, groupNames.TryGetValue(tag, out var name) ? name : tag),
+                    Value(EntityPropertyNames.Color, ColorOf(groupColors, tag))
+                })).ToArray();
+                var groupListKey = string.Join(TagUtil.Separator.ToString(), tags.Select(t => t.ToLowerInvariant()));
+                var groupListId = writer.EnsureEntity(EntityTypes.GroupList, report.GroupLists.Values.Select(l => (l.GroupListId, l.Key)), groupListKey, () => new[]
+                {
+                    Value(EntityPropertyNames.Name, TagUtil.GetDisplayName(tags)),
+                    Value(EntityPropertyNames.GroupIds, groupIds),
+                    Value(EntityPropertyNames.Color, groupColors.TryGetValue(activity.TagCombination, out var color) ? color.Color : null)
+                });
+
+                if (tagMode == TagMode.Intelligent)
+                {
+                    CutOverlappedActivities(writer, report, activity);
+                }
+
+                writer.Add(EntityTypes.Activity, activity.ActivityId ?? writer.NextEntityId(), new[]
+                {
+                    Value(EntityPropertyNames.Name, activity.TagCombination),
+                    Value(EntityPropertyNames.Notes, activity.Notes),
+                    Value(EntityPropertyNames.GroupListId, groupListId),
+                    Value(EntityPropertyNames.Id, groupIds.FirstOrDefault()),
+                    activity.Interval.CreateFieldValue()
+                });
+            }
+
+            var saved = await _timelineService.AddChangesAsync(timeline, writer.Changes.ToArray(), null, null, true, cancellationToken).ConfigureAwait(false);
+            await WaitForReportAsync(saved, cancellationToken).ConfigureAwait(false);
+            return new SaveTagActivityResult
+            {
+                Timeline = saved,
+                ActivitiesAfterUpdate = await _activityReader.GetActivitiesAsync(saved, fromDate, toDate, false, cancellationToken).ConfigureAwait(false)
+            };
+        }
+
+        public async Task<DeleteTagActivityResult> DeleteTagActivityAsync(Timeline timeline, Report report, int activityId, CancellationToken cancellationToken)
+        {
+            if (report == null || !report.Activities.TryGetValue(activityId, out var activity))
+            {
+                return null;
+            }
+
+            var writer = new ChangeWriter(timeline);
+            writer.Add(EntityTypes.Activity, activityId, activity.Values.AddOrReplaceWith(Value(EntityPropertyNames.Deleted, true)).Values.ToArray());
+            var saved = await _timelineService.AddChangesAsync(timeline, writer.Changes.ToArray(), null, null, true, cancellationToken).ConfigureAwait(false);
+            return new DeleteTagActivityResult { Timeline = saved, DeletedActivityId = activityId };
+        }
+
+        private static void CutOverlappedActivities(ChangeWriter writer, Report report, TagActivityToSave activity)
+        {
+            var start = activity.Interval.Start;
+            var end = activity.Interval.End;
+            foreach (var overlapped in report.Activities.Values.Where(a => a.ActivityId != activity.ActivityId && a.StartTime < end && a.EndTime > start && a.GroupListId.HasValue))
+            {
+                var before = ActivityTimeInterval.CreateValidOrNull(overlapped.StartTime, start);
+                var after = ActivityTimeInterval.CreateValidOrNull(end, overlapped.EndTime);
+                writer.Add(EntityTypes.Activity, overlapped.ActivityId, overlapped.Values.AddOrReplaceWith(before != null ? before.CreateFieldValue() : Value(EntityPropertyNames.Deleted, true)).Values.ToArray());
+                if (after != null)
+                {
+                    writer.Add(EntityTypes.Activity, writer.NextEntityId(), overlapped.Values.AddOrReplaceWith(after.CreateFieldValue()).Values.ToArray());
+                }
+            }
+        }
+
+        private static string ColorOf(Dictionary<string, GroupColor> groupColors, string tag)
+        {
+            return groupColors.TryGetValue(tag, out var color) && color.Color != null ? color.Color : RandomColorGenerator.GetRandomColor(tag.ToLowerInvariant()).ToRgbString();
+        }
+
+        private static KeyValuePair<string, object> Value(string name, object value) => new KeyValuePair<string, object>(name, value);
+
+        private async Task<Report> WaitForReportAsync(Timeline timeline, CancellationToken cancellationToken)
+        {
+            return await _reportService.WaitForReportAsync(ReportNames.Get<ActivityReportGenerator>(), timeline.PublishKey, timeline.GetLastChangeId()?.Sequence ?? 0, TimeSpan.FromSeconds(5), cancellationToken).ConfigureAwait(false)
+                   ?? new Report();
+        }
+
+        /// <summary>
+        /// Collects the changes of one save, with the change and entity ids that follow the timeline's last ones.
+        /// </summary>
+        private class ChangeWriter
+        {
+            private readonly Dictionary<(EntityTypes, string), int> _createdByKey = new Dictionary<(EntityTypes, string), int>();
+            private RandomSequence _lastChangeId;
+            private int _lastEntityId;
+
+            public ChangeWriter(Timeline timeline)
+            {
+                _lastChangeId = timeline.GetLastChangeId();
+                _lastEntityId = timeline.EntityId;
+            }
+
+            public List<Change> Changes { get; } = new List<Change>();
+
+            public int NextEntityId() => ++_lastEntityId;
+
+            public void Add(EntityTypes entityType, int entityId, KeyValuePair<string, object>[] values)
+            {
+                _lastChangeId = _lastChangeId?.Next() ?? RandomSequence.CreateNew();
+                Changes.Add(Change.CreateNew(_lastChangeId, entityType, entityId, EntityValues.CreateNonNullValues(values)));
+            }
+
+            /// <summary>The id of the entity with the key: an existing one, else one created with the values.</summary>
+            public int EnsureEntity(EntityTypes entityType, IEnumerable<(int Id, string Key)> existing, string key, Func<KeyValuePair<string, object>[]> values)
+            {
+                var found = existing.Where(e => e.Key == key).Select(e => (int?)e.Id).FirstOrDefault();
+                if (found.HasValue)
+                {
+                    return found.Value;
+                }
+
+                if (!_createdByKey.TryGetValue((entityType, key), out var id))
+                {
+                    id = NextEntityId();
+                    _createdByKey[(entityType, key)] = id;
+                    Add(entityType, id, values().Append(Value(EntityPropertyNames.Key, key)).ToArray());
+                }
+
+                return id;
+            }
+        }
+    }
+}

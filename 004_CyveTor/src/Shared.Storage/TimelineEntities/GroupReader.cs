@@ -1,0 +1,54 @@
+namespace Shared.Storage.TimelineEntities
+{
+    using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    using Shared.Storage.Reporting;
+    using Shared.Storage.Reporting.ActivityReport;
+    using Shared.Storage.Timelines;
+
+    public class GroupReaderResult
+    {
+        public GroupReaderResult(IDictionary<int, ReportGroup> groups)
+        {
+            Groups = groups;
+        }
+
+        public IDictionary<int, ReportGroup> Groups { get; }
+    }
+
+    /// <summary>
+    /// Reads the groups of a timeline from its report.
+    /// </summary>
+    public class GroupReader
+    {
+        private readonly ReportService _reportService;
+
+        public GroupReader(ReportService reportService)
+        {
+            _reportService = reportService;
+        }
+
+        /// <summary>The groups; when waitForReport, once the report has caught up with the timeline's last change.</summary>
+        public async Task<GroupReaderResult> GetGroupsAsync(Timeline timeline, bool waitForReport, CancellationToken cancellationToken)
+        {
+            var report = await _reportService.WaitForReportAsync(ReportNames.Get<ActivityReportGenerator>(), timeline.PublishKey,
+                waitForReport ? timeline.GetLastChangeId()?.Sequence ?? 0 : 0, System.TimeSpan.FromSeconds(5), cancellationToken).ConfigureAwait(false);
+            return new GroupReaderResult(report?.Groups ?? new Dictionary<int, ReportGroup>());
+        }
+    }
+
+    public class TimelineEntityUpdateFeedbackResult
+    {
+        public TimelineEntityUpdateFeedbackResult(Timeline timeline, int[] updatedEntityIds)
+        {
+            Timeline = timeline;
+            UpdatedEntityIds = updatedEntityIds;
+        }
+
+        public Timeline Timeline { get; }
+
+        public int[] UpdatedEntityIds { get; }
+    }
+}
