@@ -46,7 +46,7 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.LegacyUpgrade
             }
 
             var knownTimelines = new { Timelines = m_appSettings.GetSnapshot().GetLocalStoreTimelines().Select(t => t.SchemaName) };
-            var availableChangeLogSchema = timelines.ToArray();
+            var availableChangeLogSchema = timelines.GetOwnedSchemas();
 
             if (availableChangeLogSchema.All(schema => knownTimelines.Timelines.Contains(schema.Type.Name, StringComparer.OrdinalIgnoreCase)))
             {

@@ -1,4 +1,4 @@
-// Stand-in for Android.App.Application and the manifest attributes of Mono.Android.
+// Stand-in for Android.App.Application, Service and the manifest attributes of Mono.Android.
 using System;
 using Android.Content;
 
@@ -11,7 +11,10 @@ namespace Android.App
         public Application()
         {
             Context = this;
+            Current = this;
         }
+
+        internal static Application Current { get; private set; }
 
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this()
         {
@@ -22,6 +25,19 @@ namespace Android.App
         }
 
         public virtual void OnTerminate()
+        {
+        }
+    }
+
+    public abstract class Service : Context
+    {
+        public global::Android.App.Application Application => global::Android.App.Application.Current;
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual void OnTaskRemoved(Intent rootIntent)
         {
         }
     }

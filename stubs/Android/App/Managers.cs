@@ -95,15 +95,16 @@ namespace Android.App
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent("activity", requestCode, intent);
 
-        /// <summary>What Android does when the pending intent fires: the intent, with the extras given, goes to its target.</summary>
+        /// <summary>What Android does when the pending intent fires: a copy of the intent, filled in with the extras given, goes to its target.</summary>
         public void Send(Android.OS.Bundle extras = null)
         {
+            var intent = new Intent(Intent);
             if (extras != null)
-                Intent.PutExtras(extras);
+                intent.PutExtras(extras);
             if (Kind == "broadcast")
-                Device.SendBroadcast(Intent);
+                Device.SendBroadcast(intent);
             else
-                Application.Context.StartActivity(Intent);
+                Application.Context.StartActivity(intent);
         }
     }
 

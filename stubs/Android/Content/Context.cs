@@ -81,7 +81,7 @@ namespace Android.Content
 
         public virtual void StartActivity(Intent intent)
         {
-            Device.Log("activity started: " + intent);
+            Device.StartActivity(intent);
         }
     }
 }

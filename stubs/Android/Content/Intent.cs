@@ -10,6 +10,7 @@ namespace Android.Content
     public enum ActivityFlags
     {
         NewTask = 0x10000000,
+        ClearTask = 0x00008000,
         ClearTop = 0x04000000
     }
 
@@ -20,6 +21,7 @@ namespace Android.Content
         public const string ActionUserPresent = "android.intent.action.USER_PRESENT";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionMain = "android.intent.action.MAIN";
         public const string CategoryHome = "android.intent.category.HOME";
 
         public Intent()
@@ -40,6 +42,17 @@ namespace Android.Content
         public Intent(Context context, Type type)
         {
             ComponentType = type;
+        }
+
+        public Intent(Intent original)
+        {
+            Action = original.Action;
+            Data = original.Data;
+            Package = original.Package;
+            Component = original.Component;
+            ComponentType = original.ComponentType;
+            Flags = original.Flags;
+            Extras.PutAll(original.Extras);
         }
 
         public string Action { get; set; }

@@ -37,6 +37,10 @@ namespace Android.OS
     public static class Process
     {
         public static int MyUid() => 10001;
+
+        public static int MyPid() => System.Environment.ProcessId;
+
+        public static void KillProcess(int pid) => Android.StandIn.Device.KillProcess();
     }
 
     public static class SystemClock

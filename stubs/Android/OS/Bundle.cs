@@ -1,4 +1,4 @@
-// Stand-in for Android.OS.Bundle and IParcelable: a string-keyed bag of values.
+// Stand-in for Android.OS.Bundle, IParcelable, Handler and ResultReceiver: a string-keyed bag of values, and a reply channel.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -41,5 +41,26 @@ namespace Android.OS
         public Java.Lang.Object GetParcelable(string key) => Get(key) as Java.Lang.Object;
 
         public override string ToString() => "{" + string.Join(", ", values.Select(p => p.Key + "=" + p.Value)) + "}";
+    }
+}
+
+namespace Android.OS
+{
+    public class Handler : Java.Lang.Object
+    {
+    }
+
+    /// <summary>Stand-in for Android.OS.ResultReceiver: the other side's Send reaches OnReceiveResult.</summary>
+    public class ResultReceiver : Java.Lang.Object, IParcelable
+    {
+        public ResultReceiver(Handler handler)
+        {
+        }
+
+        public void Send(int resultCode, Bundle resultData) => OnReceiveResult(resultCode, resultData);
+
+        protected virtual void OnReceiveResult(int resultCode, Bundle resultData)
+        {
+        }
     }
 }

@@ -57,6 +57,20 @@ namespace Android.StandIn
             return intent.Component;
         }
 
+        /// <summary>The app asked Android to end its process; the host stops the app.</summary>
+        public static event Action ProcessKilled;
+
+        internal static void KillProcess() => ProcessKilled?.Invoke();
+
+        /// <summary>An activity was started; the host starts the app for its launcher intent when the app is not running.</summary>
+        public static event Action<Intent> ActivityStarted;
+
+        internal static void StartActivity(Intent intent)
+        {
+            Log("activity started: " + intent);
+            ActivityStarted?.Invoke(intent);
+        }
+
         /// <summary>What Android.Util.Log was given, and what the host prints.</summary>
         public static event Action<string> Logged;
 

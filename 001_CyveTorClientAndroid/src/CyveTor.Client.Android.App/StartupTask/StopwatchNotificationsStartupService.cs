@@ -24,7 +24,7 @@ internal class StopwatchStartupService : IStartupService
     public Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
     {
         InitializeStopwatchAsync(cancellationToken).Forget();
-        return Task.FromResult(StartupServiceStartResult.SucceededStartup);
+        return Task.FromResult(StartupServiceStartResult.Success);
     }
 
     public Task StopAsync(CancellationToken cancellationToken)

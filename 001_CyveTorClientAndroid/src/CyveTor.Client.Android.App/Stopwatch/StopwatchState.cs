@@ -2,11 +2,11 @@ namespace CyveTor.Client.Android.Stopwatch
 {
     public class StopwatchState
     {
-        public StopwatchInstance RunningStopwatch { get; private set; }
+        public StopwatchInstance CurrentStopwatchInstance { get; private set; }
 
         public void UpdateRunningStopwatch(StopwatchInstance stopwatchInstance)
         {
-            this.RunningStopwatch = stopwatchInstance;
+            this.CurrentStopwatchInstance = stopwatchInstance;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Android;
 using Android.Content;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AsyncHelpers;
@@ -37,17 +38,17 @@ internal class ServerTagTimelineSync
 
     public Task CanSyncAsync(CancellationToken cancellationToken)
     {
-        _timelineDeletedSubscription = SharedInstanceHolder127
-            .ForTimelineTypes(_timelineDeleted, new[] { ChangeLogSchemas.Locations.Type.Name })
+        _timelineDeletedSubscription = _timelineDeleted
+            .Filter(ChangeLogSchemas.Locations.Type.Name)
             .SafeSubscribe(OnTimelineDeleted);
-        _timelineCreatedSubscription = SharedInstanceHolder128
-            .ForTimelineTypes(_timelineCreated, new[] { ChangeLogSchemas.Locations.Type.Name })
+        _timelineCreatedSubscription = _timelineCreated
+            .Filter(ChangeLogSchemas.Locations.Type.Name)
             .SafeSubscribe(HandleDataChange);
         _permissionGrantedSubscription = _onPermissionGranted
-            .Where(e => e.RequestType == PermissionRequestType.Location)
+            .Where(e => e.Permission == Manifest.Permission.AccessFineLocation || e.Permission == Manifest.Permission.AccessCoarseLocation)
             .SafeSubscribe(HandleDataChange);
 
-        if (_provider.MainTimeline == null)
+        if (_provider.LocationsTimeline == null)
             return Task.FromResult(true);
         return StartSyncAsync(cancellationToken);
     }

@@ -15,7 +15,7 @@ namespace CyveTor.Client.Android.Crashes
 
         private void OnManualCrash(ManualCrashLogException exception)
         {
-            SharedInstanceHolder17.a(SharedInstanceHolder134.a(exception));
+            CrashLogger.SaveException(exception.Exception);
         }
 
         public void Dispose()

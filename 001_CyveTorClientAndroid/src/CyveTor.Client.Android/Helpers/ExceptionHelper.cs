@@ -10,6 +10,7 @@ using CyveTor.Client.Common.Providers.TimelinePreview;
 using CyveTor.Client.Common.Providers.TimelineSource;
 using CyveTor.Client.HttpRequestSending;
 using CyveTor.Client.Storage.ServerCommunication;
+using CyveTor.Plugins.Common;
 using CyveTor.Shared.Android.ServiceLocator;
 
 namespace CyveTor.Client.Android.Helpers

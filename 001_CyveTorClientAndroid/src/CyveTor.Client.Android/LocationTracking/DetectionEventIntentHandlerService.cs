@@ -4,6 +4,7 @@ using System.Linq;
 using Android.Content;
 using Android.Gms.Location;
 using CyveTor.Places.Models;
+using CyveTor.Client.Android.Notifications.SystemNotifications;
 using CyveTor.Shared.Android.ServiceLocator;
 
 namespace CyveTor.Client.Android.LocationTracking
@@ -13,6 +14,10 @@ namespace CyveTor.Client.Android.LocationTracking
     {
         public const string PositionDetectionIntent = "com.oblatix.cyvetor.positionDetection";
         public const string ActivityDetectionIntent = "com.oblatix.cyvetor.activityDetection";
+        public const string System_LocationTracking_DetectionEventSource_GoogleServices_LocationUpdate_Action = PositionDetectionIntent;
+        public const int System_LocationTracking_DetectionEventSource_GoogleServices_LocationUpdate_RequestCode = SystemNotificationBuilder.PendingIntentIds.PositionDetection;
+        public const string System_LocationTracking_DetectionEventSource_GoogleServices_DetectedActivityUpdate_Action = ActivityDetectionIntent;
+        public const int System_LocationTracking_DetectionEventSource_GoogleServices_DetectedActivityUpdate_RequestCode = SystemNotificationBuilder.PendingIntentIds.ActivityDetection;
 
         private IObserver<PositionDetectionEvent> positionDetectionEventObserver;
         private IObserver<PositionDetectionUnavailableEvent> positionDetectionUnvailableEventObserver;
@@ -32,7 +37,22 @@ namespace CyveTor.Client.Android.LocationTracking
 
         private Tuple<string, int> GetConfidence(DetectedActivity detectedActivity)
         {
-            return new Tuple<string, int>(detectedActivity.Type.ToString(), detectedActivity.Confidence);
+            return new Tuple<string, int>(GetActivityType(detectedActivity.Type).ToString(), detectedActivity.Confidence);
+        }
+
+        private static ActivityType GetActivityType(int googleActivityType)
+        {
+            switch (googleActivityType)
+            {
+                case DetectedActivity.InVehicle: return ActivityType.InVehicle;
+                case DetectedActivity.OnBicycle: return ActivityType.OnBicycle;
+                case DetectedActivity.OnFoot:
+                case DetectedActivity.Walking: return ActivityType.Walking;
+                case DetectedActivity.Running: return ActivityType.Running;
+                case DetectedActivity.Still: return ActivityType.Still;
+                case DetectedActivity.Tilting: return ActivityType.Tilting;
+                default: return ActivityType.Unknown;
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -17,7 +17,7 @@ namespace CyveTor.Client.Android.Monitors
         {
             _applicationEventMonitor.StartListening();
 
-            return Task.FromResult(StartupServiceStartResult.Processed);
+            return Task.FromResult(StartupServiceStartResult.Success);
         }
 
         public Task StopAsync(CancellationToken cancellationToken)

@@ -77,11 +77,11 @@ namespace CyveTor.Client.Android.Permissions
 
         public IEnumerable<CyveTorFeature> GetEnabledFeatures()
         {
-            if (timelineProvider.Primary != null)
+            if (timelineProvider.LocationsTimeline != null)
                 yield return CyveTorFeature.Datalogger;
-            if (timelineProvider.Auxiliary != null)
+            if (timelineProvider.LocationsTimeline != null)
                 yield return CyveTorFeature.Places;
-            if (timelineProvider.Clients.Any())
+            if (timelineProvider.LocalStoreTimelines.Any())
                 yield return CyveTorFeature.ActivityTracker;
         }
 

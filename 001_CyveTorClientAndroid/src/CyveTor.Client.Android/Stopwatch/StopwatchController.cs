@@ -3,18 +3,12 @@ using System.Linq;
 using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
-using Oblatix.CyveTor.Client.Tracker;
 using Oblatix.CyveTor.Shared.Logging;
 using Oblatix.CyveTor.Shared.Tags;
-using CyveTor.Client.Android.Settings;
 using CyveTor.Client.Android.Stopwatch.Events;
 using CyveTor.Client.Android.Synchronization;
 using CyveTor.Client.Android.Timelines;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
-using CyveTor.Core;
-using CyveTor.Plugins.Common;
-using CyveTor.Shared.Tracking.Stopwatch;
-using Plugins.Timer.Client.Tracking.Stopwatch.Messages;
 using Shared.Storage.Reporting;
 using Shared.Storage.Reporting.ActivityReport;
 using Shared.Storage.Tagging;
@@ -81,8 +75,8 @@ namespace CyveTor.Client.Android.Stopwatch
                 {
                     this.stopwatchState.UpdateRunningStopwatch(currentContext);
 
-                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(currentContext.StopwatchContext.GetTagCombination(), CancellationToken.None).ConfigureAwait(false);
-                    var started = new StopwatchStarted(this.stopwatchState.CurrentStopwatchInstance, color);
+                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(currentContext.Context.GetTagCombination(), CancellationToken.None).ConfigureAwait(false);
+                    var started = currentContext.Start(color);
                     this.broadcaster.OnNext(started);
                 }
             }
@@ -127,7 +121,7 @@ namespace CyveTor.Client.Android.Stopwatch
 
             if (currentStopwatchInstance != null)
             {
-                if (currentStopwatchInstance.StopwatchContext.Equals(stopwatchContext))
+                if (currentStopwatchInstance.Context.Equals(stopwatchContext))
                 {
                     ApplicationLog.WriteDebug($"Uncomitted stopwatch in storage has different start. Moving on as if nothing has been started", new object[0]);
                     return;
@@ -138,7 +132,7 @@ namespace CyveTor.Client.Android.Stopwatch
             var stopwatchInstance = new StopwatchInstance(stopwatchContext, color);
             this.stopwatchState.UpdateRunningStopwatch(stopwatchInstance);
 
-            var stopwatchStarted = new StopwatchStarted(stopwatchInstance, color);
+            var stopwatchStarted = stopwatchInstance.Start(color);
             this.broadcaster.OnNext(stopwatchStarted);
             await this.stopwatchDatabase.SaveContextAsync(stopwatchInstance, CancellationToken.None).ConfigureAwait(false);
         }
@@ -175,17 +169,17 @@ namespace CyveTor.Client.Android.Stopwatch
                 return;
             }
 
-            var stopwatchEnded = new StopwatchEnded(currentStopwatchInstance, endTime, currentStopwatchInstance.Color);
+            var stopwatchEnded = currentStopwatchInstance.Stop(endTime, currentStopwatchInstance.Color);
 
             this.stopwatchState.UpdateRunningStopwatch(null);
             this.broadcaster.OnNext(stopwatchEnded);
-            await DoCyveTorImportAsync(StopwatchStartedExtensions.GetStopwatchContext(stopwatchEnded), StopwatchEndedExtensions.GetEndTime(stopwatchEnded), CancellationToken.None).ConfigureAwait(false);
+            await DoCyveTorImportAsync(stopwatchEnded.Context, stopwatchEnded.EndTime, CancellationToken.None).ConfigureAwait(false);
         }
 
         public async Task EditStopwatchAsync(string tagCombination, string notes)
         {
             var currentStopwatch = this.stopwatchState.CurrentStopwatchInstance;
-            var stopwatchContext = currentStopwatch?.StopwatchContext;
+            var stopwatchContext = currentStopwatch?.Context;
 
             if (stopwatchContext != null)
             {
@@ -195,7 +189,7 @@ namespace CyveTor.Client.Android.Stopwatch
                     stopwatchContext = StopwatchContextExtensions.WithTagCombination(stopwatchContext, tagCombination)
                         .WithNotes(notes);
 
-                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(StopwatchContextExtensions.GetTagCombination(currentStopwatch.StopwatchContext), CancellationToken.None).ConfigureAwait(false);
+                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(StopwatchContextExtensions.GetTagCombination(stopwatchContext), CancellationToken.None).ConfigureAwait(false);
                     if ((this.stopwatchState.CurrentStopwatchInstance != null)
                         && (!string.IsNullOrEmpty(Oblatix.CyveTor.Shared.Tags.TagUtil.GetDisplayName(StopwatchContextExtensions.GetTagCombination(stopwatchContext)))))
                     {
@@ -204,7 +198,7 @@ namespace CyveTor.Client.Android.Stopwatch
                         await this.stopwatchDatabase.SaveContextAsync(updatedStopwatch, CancellationToken.None).ConfigureAwait(false);
                         this.stopwatchState.UpdateRunningStopwatch(updatedStopwatch);
 
-                        var stopwatchStarted = new StopwatchStarted(updatedStopwatch, color);
+                        var stopwatchStarted = updatedStopwatch.Start(color);
                         this.broadcaster.OnNext(stopwatchStarted);
                     }
                 }
@@ -217,8 +211,8 @@ namespace CyveTor.Client.Android.Stopwatch
 
             try
             {
-                var timelineInfo = this.timelineProvider.GetTimelineInfo();
-                var timeline = await this.timelineService.GetTimelineAsync(timelineInfo.Identifier, CancellationToken.None).ConfigureAwait(false);
+                var timelineInfo = this.timelineProvider.ServerTagTimeline;
+                var timeline = await this.timelineService.GetTimelineAsync(timelineInfo.TimelineKey, CancellationToken.None).ConfigureAwait(false);
 
                 if (timeline == null)
                 {
@@ -251,15 +245,15 @@ namespace CyveTor.Client.Android.Stopwatch
                     endTime,
                     cancellationToken).ConfigureAwait(false);
 
-                if (saveTagResult.ActivitiesAfterUpdate.Activities.Any())
+                if (saveTagResult?.ActivitiesAfterUpdate.Activities.Any() == true)
                 {
-                    var updatedInterval = saveTagResult.ToInterval(
+                    var updatedInterval = saveTagResult.GetTagResultInterval(
                         stopwatchContext.GetStartTime().Date,
                         stopwatchContext.GetStartTime().Date.AddDays(1));
 
                     this.dayActivitiesChangedObserver.OnNext(new DayActivitiesChanged<ServerTagActivity>(updatedInterval));
-                    this.scrollToPositionRequestObserver.OnNext(new ScrollToPositionRequest());
-                    this.synchronizationScheduler?.Run();
+                    this.scrollToPositionRequestObserver.OnNext(ScrollToPositionRequest.ScrollToTop);
+                    this.synchronizationScheduler?.Schedule();
                 }
             }
             catch (Exception e)

@@ -31,7 +31,7 @@ namespace CyveTor.Client.Android.Stopwatch
 				return null;
 
 			var context = stopwatchInstance.Context;
-			return new StopwatchDocument(context.Tags, context.Notes, context.StartTime, stopwatchInstance.Color);
+			return new StopwatchDocument(context.TagCombination, context.Notes, context.StartTime, stopwatchInstance.Color);
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace CyveTor.Client.Android.Stopwatch
         {
             _context = context;
             _color = color;
-            _isActive = false;
+            _isActive = true;
         }
     }
 }

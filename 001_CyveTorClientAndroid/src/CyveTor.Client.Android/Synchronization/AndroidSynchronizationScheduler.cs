@@ -11,6 +11,7 @@ using Android.Support.V7.App;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AppSettings;
 using Oblatix.CyveTor.Shared.AsyncHelpers;
+using AsyncLock = Oblatix.CyveTor.Shared.AsyncHelpers.AsyncLock;
 using Oblatix.CyveTor.Shared.Logging;
 using Oblatix.CyveTor.Shared.SystemInformation;
 using CyveTor.Client.Android.Helpers;
@@ -118,7 +119,7 @@ namespace CyveTor.Client.Android.Synchronization {
                 .Observe(new[] { ChangeLogSchemas.Tag.Type.Name })
                 .SafeSubscribe(OnTimelineInitialized);
 
-            conditionChangedSubscription = conditionManager.Observe().ObserveOn(Scheduler.Default).SafeSubscribe(OnConditionChanged);
+            conditionChangedSubscription = conditionManager.ObserveConditionChanges().ObserveOn(Scheduler.Default).SafeSubscribe(OnConditionChanged);
 
             reloadTagsCompletedSubscription = reloadTagsCompletedEventObservable.SafeSubscribe(OnTagsReloadCompleted);
             reloadLocationsCompletedSubscription = reloadLocationsCompletedEventObservable.SafeSubscribe(OnLocationsReloadCompleted);
@@ -216,7 +217,7 @@ namespace CyveTor.Client.Android.Synchronization {
                         var hasSynchronizationConditions = CanSynchronize(request);
                         if (hasSynchronizationConditions) {
                             ApplicationLog.WriteNamedDebug("AndroidSynchronizationScheduler", "Pull local changes");
-                            updateResult = await queryableTimelineService.Update().ConfigureAwait(false);
+                            updateResult = await queryableTimelineService.UpdateAsync().ConfigureAwait(false);
                             if (updateResult.HasAnyChanges) {
                                 Schedule(SynchronizationRequestOperation.RunSynchronization);
                                 synchronizationRescheduled = true;
@@ -258,7 +259,7 @@ namespace CyveTor.Client.Android.Synchronization {
                                     }
                                 }
 
-                                if (timelineProvider.TimelineId != null && request.Operations.HasFlag(SynchronizationRequestOperation.ReloadTags)) {
+                                if (timelineProvider.ServerTagTimeline != null && request.Operations.HasFlag(SynchronizationRequestOperation.ReloadTags)) {
                                     ApplicationLog.WriteNamedDebug("AndroidSynchronizationScheduler", "Force tag update");
                                     Exception tagException = null;
                                     try {
@@ -342,7 +343,7 @@ namespace CyveTor.Client.Android.Synchronization {
         }
 
         private async Task SynchronizeIfDueAsync(ConditionChanged conditionChanged) {
-            if (conditionChanged.Condition != SynchronizationCondition.IsOnline) return;
+            if (conditionChanged.Type != ConditionType.SynchronizeOnceAfterScreenOn) return;
             if (!conditionChanged.IsSatisfied) return;
 
             if (lastSynchronizationTime.HasValue) {
@@ -350,7 +351,7 @@ namespace CyveTor.Client.Android.Synchronization {
                 if (now.Subtract(lastSynchronizationTime.Value) < TimeSpan.FromMinutes(ResourceArrays.GetDouble(0))) return;
             }
 
-            var request = new SynchronizationRequest(SynchronizationRequestOperation.ConditionSatisfiedSynchronization, new PendingOperationArguments(timelineInfo?.TimelineId, null));
+            var request = new SynchronizationRequest(SynchronizationRequestOperation.ConditionSatisfiedSynchronization, new PendingOperationArguments(timelineInfo?.TimelineKey, null));
             await ExecuteRequestAsync(request, CancellationToken.None).ConfigureAwait(false);
         }
 
@@ -427,7 +428,7 @@ namespace CyveTor.Client.Android.Synchronization {
                 }
 
                 if (errorCodeResource == null) return false;
-                notificationHub.PublishNotification(new NotificationMessage(synchronizationNotificationTags, errorCodeResource.Message, NotificationPriority.Normal, NotificationDuration.Long, NotificationType.Warning, NotificationMessage.DismissOnAny, errorCodeResource.HelpUrl != null ? new NotificationMessageAction("Get help", activity => {
+                notificationHub.PublishNotification(NotificationMessage.CreateSnack(synchronizationNotificationTags, errorCodeResource.Message, NotificationPriority.Medium, NotificationDuration.Long, NotificationType.Warning, NotificationMessage.DismissOnAny, errorCodeResource.HelpUrl != null ? new NotificationMessageAction("Get help", activity => {
                     var intent = new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(errorCodeResource.HelpUrl));
                     activity.StartActivityForResult(intent, 0);
                 }) : null));
@@ -437,7 +438,7 @@ namespace CyveTor.Client.Android.Synchronization {
 
             bool SynchronizationException() {
                 var text = exception is UserFriendlyException ? exception.Message : "An error occurred during synchronization.";
-                notificationHub.PublishNotification(new NotificationMessage(synchronizationNotificationTags, text, NotificationPriority.Normal, NotificationDuration.Long, NotificationType.Warning, NotificationMessage.DismissOnAny, null));
+                notificationHub.PublishNotification(NotificationMessage.CreateSnack(synchronizationNotificationTags, text, NotificationPriority.Medium, NotificationDuration.Long, NotificationType.Warning, NotificationMessage.DismissOnAny, null));
                 return true;
             }
         }

@@ -20,12 +20,12 @@ namespace CyveTor.Client.Android.Synchronization
 			return Task.FromResult(StartupServiceStartResult.Success);
 		}
 
-		public Task StopAsync(CancellationToken cancellationToken)
+		public async Task StopAsync(CancellationToken cancellationToken)
 		{
 			try
 			{
-				return _synchronizationScheduler.ScheduleAndExecuteAsync(SynchronizationRequestOperation.ApplicationStop,
-	cancellationToken);
+				await _synchronizationScheduler.ScheduleAndExecuteAsync(SynchronizationRequestOperation.ApplicationStop,
+	cancellationToken).ConfigureAwait(false);
 			}
 			finally
 			{

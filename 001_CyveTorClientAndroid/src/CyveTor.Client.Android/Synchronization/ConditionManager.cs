@@ -11,6 +11,7 @@ using Oblatix.CyveTor.Shared.Monitors;
 using CyveTor.Client.Android.Synchronization.Events;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Shared.Android.Monitors;
+using Android.Views;
 
 namespace CyveTor.Client.Android.Synchronization
 {
@@ -32,6 +33,8 @@ namespace CyveTor.Client.Android.Synchronization
             return _conditionChangedSubject;
         }
 
+        public SynchronizationCondition RequiredConditions => GetConditions(ConditionType.SynchronizeOnceAfterScreenOn);
+
         public SynchronizationCondition CurrentConditions
         {
             get => _currentConditions;
@@ -52,22 +55,24 @@ namespace CyveTor.Client.Android.Synchronization
             _conditions.Add(ConditionType.AfterApplicationStart, SynchronizationCondition.None);
             _conditions.Add(ConditionType.SynchronizeInLoop, SynchronizationCondition.ScreenIsUnlocked);
             var synchronizeFlags =
-                (_appSettings.GetSnapshot().Get<bool>(SettingName.SynchronizeTimelineOnlyWhenOnPower)
+                (_appSettings.GetSnapshot().Get<bool>(AppSettingsNames.SynchronizeTimelineOnlyWhenOnPower)
                     ? SynchronizationCondition.HasPower
                     : SynchronizationCondition.NetworkIsAvailable);
             _conditions.Add(ConditionType.SynchronizeOnceAfterScreenOn, synchronizeFlags);
             _conditions.Add(ConditionType.SynchronizeImmediately, SynchronizationCondition.NetworkIsAvailable);
             _conditions.Add(ConditionType.SynchronizeTimelineInLoop,
                 SynchronizationCondition.ClientSwitchHasFinished | synchronizeFlags);
+            _conditions.Add(ConditionType.IsOnline, SynchronizationCondition.NetworkIsAvailable);
+            _conditions.Add(ConditionType.IsConnected, synchronizeFlags);
 
             CurrentConditions = SynchronizationCondition.None;
 
             Update(SynchronizationCondition.ApplicationSynchronizationHasFinished,
-                systemMonitor.ScreenUsageMonitor.Status == ScreenStatus.Unlocked);
+                systemMonitor.ScreenUsageMonitor.Status == ScreenState.On);
             Update(SynchronizationCondition.ScreenIsUnlocked,
                 systemMonitor.ScreenUsageMonitor.UserPresent);
-            Update(SynchronizationCondition.HasPower, systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.Connected);
-            Update(SynchronizationCondition.NetworkIsAvailable, systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.Connected || systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.NoPower);
+            Update(SynchronizationCondition.HasPower, systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.Wifi);
+            Update(SynchronizationCondition.NetworkIsAvailable, systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.Wifi || systemMonitor.ConnectionStatusMonitor.Status == ConnectionStatus.Data);
             Update(SynchronizationCondition.ReloadCompleted, false);
 
             _appSettingsConditionSubscription = _appSettings.SafeSubscribe(UpdateConditions);
@@ -127,13 +132,12 @@ namespace CyveTor.Client.Android.Synchronization
 
         private void UpdateConditions(ContextStateChangedEvent args)
         {
-            var positionStarted = args.StartEvent?.ContextArea;
-            Update(SynchronizationCondition.ClientSwitchHasFinished, positionStarted != null);
+            Update(SynchronizationCondition.ClientSwitchHasFinished, args.IsContextAvailable);
         }
 
         private void UpdateConditions(ScreenUsageChanged args)
         {
-            var isOn = args.NewStatus == ScreenStatus.Unlocked;
+            var isOn = args.NewStatus == ScreenState.On;
             Update(SynchronizationCondition.ApplicationSynchronizationHasFinished, isOn);
         }
 
@@ -145,16 +149,16 @@ namespace CyveTor.Client.Android.Synchronization
 
         private void UpdateConditions(ConnectionStatusChanged args)
         {
-            var connectionIsAvailable = args.NewStatus == ConnectionStatus.Connected ||
-                                        args.NewStatus == ConnectionStatus.NoPower;
+            var connectionIsAvailable = args.NewStatus == ConnectionStatus.Wifi ||
+                                        args.NewStatus == ConnectionStatus.Data;
 
-            Update(SynchronizationCondition.HasPower, args.NewStatus == ConnectionStatus.Connected);
+            Update(SynchronizationCondition.HasPower, args.NewStatus == ConnectionStatus.Wifi);
             Update(SynchronizationCondition.NetworkIsAvailable, connectionIsAvailable);
         }
 
         private void UpdateConditions(IGlobalAppSettingsSnapshot snapshot)
         {
-            var onlyWhenOnPower = snapshot.Get<bool>(SettingName.SynchronizeTimelineOnlyWhenOnPower);
+            var onlyWhenOnPower = snapshot.Get<bool>(AppSettingsNames.SynchronizeTimelineOnlyWhenOnPower);
             if (onlyWhenOnPower)
             {
                 UpdateScreenOnConditions(SynchronizationCondition.HasPower, true);

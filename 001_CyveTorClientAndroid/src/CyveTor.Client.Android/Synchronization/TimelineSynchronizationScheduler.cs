@@ -14,7 +14,7 @@ namespace CyveTor.Client.Android.Synchronization
 
         public void Schedule()
         {
-            _synchronizationScheduler.ScheduleAndExecute(SynchronizationRequestOperation.TimelineRepair, PendingOperationArguments.Empty(), CancellationToken.None);
+            _synchronizationScheduler.ScheduleAndExecute(SynchronizationRequestOperation.TimelineRepair, PendingOperationArguments.Empty, CancellationToken.None);
         }
     }
 }

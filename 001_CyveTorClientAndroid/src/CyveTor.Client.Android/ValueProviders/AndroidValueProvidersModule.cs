@@ -10,7 +10,6 @@ using Oblatix.CyveTor.Shared.Screenshots;
 using Oblatix.CyveTor.Shared.Screenshots.Image;
 using Oblatix.CyveTor.Shared.Screenshots.SkiaSharp;
 using CyveTor.Client.Tracker.EventTracking.ValueProviders;
-using CyveTor.Client.Tracker.TimelineCommandGenerators.TimelineFactories;
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -24,7 +23,7 @@ namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
             builder.RegisterType<AndroidIconProvider>().SingleInstance();
             builder.RegisterType<DocumentGroupValueProvider>().SingleInstance();
             builder.RegisterType<ApplicationGroupValueProviderImpl>().As<ApplicationGroupValueProvider>().SingleInstance();
-            builder.RegisterType<Android.CyveTor.Client.Tracker.EventTracking.ValueProviders.AndroidApplicationInfoProvider>().SingleInstance();
+            builder.RegisterType<AndroidApplicationInfoProvider>().SingleInstance();
         }
     }
 

@@ -10,10 +10,10 @@ namespace CyveTor.Client.Android.Timelines
     {
         public static IEnumerable<ServerTagActivity> SplitActivityByDay(this ServerTagActivity activity)
         {
-            for (var day = activity.Start.Date; day <= activity.End.Date; day = day.AddDays(1))
+            for (var day = activity.DisplayStartTime.Date; day <= activity.DisplayEndTime.Date; day = day.AddDays(1))
             {
-                var start = activity.Start < day ? day : activity.Start;
-                var end = activity.End > day.AddDays(1) ? day.AddDays(1) : activity.End;
+                var start = activity.DisplayStartTime < day ? day : activity.DisplayStartTime;
+                var end = activity.DisplayEndTime > day.AddDays(1) ? day.AddDays(1) : activity.DisplayEndTime;
 
                 if (end.Equals(start))
                 {
@@ -27,10 +27,10 @@ namespace CyveTor.Client.Android.Timelines
 
         public static IEnumerable<LocationHistoryActivity> SplitActivityByDay(this LocationHistoryActivity activity)
         {
-            for (var day = activity.Start.Date; day <= activity.End.Date; day = day.AddDays(1))
+            for (var day = activity.DisplayStartTime.Date; day <= activity.DisplayEndTime.Date; day = day.AddDays(1))
             {
-                var start = activity.Start < day ? day : activity.Start;
-                var end = activity.End > day.AddDays(1) ? day.AddDays(1) : activity.End;
+                var start = activity.DisplayStartTime < day ? day : activity.DisplayStartTime;
+                var end = activity.DisplayEndTime > day.AddDays(1) ? day.AddDays(1) : activity.DisplayEndTime;
 
                 if (end.Equals(start))
                 {
@@ -43,10 +43,10 @@ namespace CyveTor.Client.Android.Timelines
 
         public static IEnumerable<CallHistoryActivity> SplitActivityByDay(this CallHistoryActivity activity)
         {
-            for (var day = activity.Start.Date; day <= activity.End.Date; day = day.AddDays(1))
+            for (var day = activity.DisplayStartTime.Date; day <= activity.DisplayEndTime.Date; day = day.AddDays(1))
             {
-                var start = activity.Start < day ? day : activity.Start;
-                var end = activity.End > day.AddDays(1) ? day.AddDays(1) : activity.End;
+                var start = activity.DisplayStartTime < day ? day : activity.DisplayStartTime;
+                var end = activity.DisplayEndTime > day.AddDays(1) ? day.AddDays(1) : activity.DisplayEndTime;
 
                 if (end.Equals(start))
                 {

@@ -16,9 +16,9 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
         {
             return new EntityResultInterval<ServerTagActivity>
             (
-                entities: activityResult.AsServerTagActivities(fromTime, toTime).ToArray(),
-                fromTime: fromTime,
-                toTime: toTime
+                activityResult.AsServerTagActivities(fromTime, toTime).ToArray(),
+                fromTime,
+                toTime
             );
         }
 
@@ -37,14 +37,14 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
                     VisibleEndTime = (act.EndTime > toTime ? (DateTimeOffset) toTime : act.EndTime).ToOffset(offset),
                 }).Select(activity => new ServerTagActivity
                 (
-                    entryId: activity.Activity.ActivityId,
-                    startTime: activity.StartTime,
-                    endTime: activity.EndTime,
-                    visibleStartTime: activity.VisibleStartTime,
-                    visibleEndTime: activity.VisibleEndTime,
-                    visibleDuration: activity.EndTime.GetDuration(offset),
-                    description: activity.Activity.Notes,
-                    label: $"{TagUtil.GetColor(activity.GroupList.Color, activity.GroupList.GroupIds.Select(x => activityResult.ActivitiesAfterUpdate.Groups[x]).ToArray(), reportGroup => reportGroup.Color, reportGroup => reportGroup.SkipColor)}, {activity.GroupList.Name}"
+                    activity.Activity.ActivityId,
+                    activity.StartTime,
+                    activity.EndTime,
+                    activity.VisibleStartTime,
+                    activity.VisibleEndTime,
+                    activity.GroupList.Name,
+                    activity.Activity.Notes,
+                    $"#{TagUtil.GetColor(activity.GroupList.Color, activity.GroupList.GroupIds.Select(x => activityResult.ActivitiesAfterUpdate.Groups[x]).ToArray(), reportGroup => reportGroup.Color, reportGroup => reportGroup.SkipColor)}"
                 ))
                 .SelectMany(x => x.SplitActivityByDay())
                 .ToArray();

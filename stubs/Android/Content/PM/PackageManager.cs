@@ -68,6 +68,9 @@ namespace Android.Content.PM
                 return Installed.TryGetValue(packageName, out var info) ? info : throw new NameNotFoundException(packageName);
         }
 
+        /// <summary>The app's launcher activity.</summary>
+        public Intent GetLaunchIntentForPackage(string packageName) => new Intent(Intent.ActionMain).SetPackage(packageName);
+
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, flags).ApplicationInfo;
 
         public Res.Resources GetResourcesForApplication(ApplicationInfo applicationInfo) => Res.Resources.Instance;

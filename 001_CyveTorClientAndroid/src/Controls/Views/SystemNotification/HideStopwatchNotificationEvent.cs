@@ -1,6 +1,7 @@
 using System;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.Tags.Labels;
+using CyveTor.Client.Android.Helpers;
 using CyveTor.Client.Android.Stopwatch;
 
 namespace CyveTor.Client.Android.Notifications.SystemNotifications
@@ -18,11 +19,11 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
             EventTime = Clock.Now();
             StopwatchDuration = stopwatchContext == null
                 ? TimeSpan.Zero
-                : EventTime - stopwatchContext.StopwatchTime;
+                : EventTime - stopwatchContext.StartTime;
             StopwatchContext = stopwatchContext;
             Color = color;
             
-            DisplayName = TimeSpanFormatter.Format(StopwatchDuration, true);
+            DisplayName = StopwatchDuration.ToShortLocalizedString(true);
         }
     }
 }

@@ -25,12 +25,12 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
             _stopwatchController = stopwatchController;
             _timer = new Timer(1000);
             _timer.Elapsed += TimerUpdated;
-            _disposables = _stopwatchController.StopwatchStateChanged.SafeSubscribe(StopwatchStateChanged);
+            _disposables = _stopwatchController.Observe().SafeSubscribe(StopwatchStateChanged);
         }
 
         private void TimerUpdated(object sender, ElapsedEventArgs e)
         {
-            var stopwatchInstance = _stopwatchState.Instance;
+            var stopwatchInstance = _stopwatchState.CurrentStopwatchInstance;
            
             if (stopwatchInstance is null)
             {
@@ -38,8 +38,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
             }
             else
             {
-                var elapsedTime = stopwatchInstance.ElapsedTime();
-                _eventSubject.OnNext(new UpdateStopwatchNotificationEvent(elapsedTime, stopwatchInstance.Color()));
+                _eventSubject.OnNext(new UpdateStopwatchNotificationEvent(stopwatchInstance.Context, stopwatchInstance.Color));
             }
         }
 

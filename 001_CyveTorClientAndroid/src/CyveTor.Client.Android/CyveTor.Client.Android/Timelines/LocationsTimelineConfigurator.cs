@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AppSettings;
+using CyveTor.Client.Android.Helpers;
 using CyveTor.Client.Android.Providers.TimelineSource;
 using CyveTor.Client.Android.Synchronization;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
@@ -21,6 +22,15 @@ namespace CyveTor.Client.Android.Timelines
         private readonly TimelineSynchronizationScheduler synchronizationScheduler;
         private readonly ChangeLogSchema schema;
         private readonly string serverTimelineName;
+
+        public LocationsTimelineConfigurator(GlobalAppSettings globalAppSettings, QueryableTimelineService queryableTimelineService, TimelineSynchronizationScheduler synchronizationScheduler)
+        {
+            this.globalAppSettings = globalAppSettings;
+            this.queryableTimelineService = queryableTimelineService;
+            this.synchronizationScheduler = synchronizationScheduler;
+            this.schema = ChangeLogSchemas.Locations;
+            this.serverTimelineName = TimelineHome.Device;
+        }
 
         public ChangeLogSchema[] ConfigureSettings(IGlobalAppSettingsUpdater updater)
         {
@@ -68,18 +78,13 @@ namespace CyveTor.Client.Android.Timelines
           using (updater)
           {
             updater.SetLocalStoreTimelines(
-              updater
-                .GetLocalStoreTimelines()
-                .Concat(new[]
-                {
-                  LocalStoreTimeline.Create(schema.Type.Name)
-                })
-                .ToArray());
+              LocalStoreTimelineHelper.RemoveLocalStoreTimeline(updater
+                .GetLocalStoreTimelines(),
+                  LocalStoreTimeline.Create(schema.Type.Name)));
 
             var server = updater.GetServer();
-            var timelines = server.Timelines.Concat(
-              new[] { new SettingsServerTimeline(schema.Type.Name, serverTimelineName) }
-            ).ToArray();
+            var timelines = server.Timelines.RemoveServerTimeline(
+              new SettingsServerTimeline(schema.Type.Name, serverTimelineName));
 
             server = server.SetTimelines(timelines);
             updater.SetServer(server);
@@ -96,7 +101,7 @@ namespace CyveTor.Client.Android.Timelines
         {
             if (!task.IsFaulted)
             {
-                this.synchronizationScheduler.Start();
+                this.synchronizationScheduler.Schedule();
             }
         }
     }

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared;
-using Oblatix.CyveTor.Shared.Clock;
+using static Oblatix.CyveTor.Shared.Clock;
 using Oblatix.CyveTor.Shared.Helpers;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline.Events;

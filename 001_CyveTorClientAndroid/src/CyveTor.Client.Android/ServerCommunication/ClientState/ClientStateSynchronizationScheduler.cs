@@ -25,7 +25,7 @@ namespace CyveTor.Client.Android.ServerCommunication.ClientState
         
         public void Start()
         {
-            _stopwatchSubscription = _stopwatchController.SafeSubscribe(OnStopwatchEvent);
+            _stopwatchSubscription = _stopwatchController.Observe().SafeSubscribe(OnStopwatchEvent);
         }
 
         public void Stop()

@@ -82,7 +82,7 @@ namespace CyveTor.Client.Android.ServerCommunication.ClientState
 
                 using (Profiler.NewTask(ProfilerId.ServerSync))
                 {
-                    var stopwatch = _stopwatchState.Stopwatch;
+                    var stopwatch = _stopwatchState.CurrentStopwatchInstance?.Context;
 
                     var clientState = await ReadClientStateAsync(stopwatch, cancellationToken).ConfigureAwait(false);
 

@@ -42,7 +42,7 @@ namespace CyveTor.Client.Android.ServerCommunication.ClientState
 
         public static ClientStateSynchronizationStatusChanged ErrorOccured(Exception exception)
         {
-            return new ClientStateSynchronizationStatusChanged(ClientStateSynchronizationStatusChangeType.Error,
+            return new ClientStateSynchronizationStatusChanged(ClientStateSynchronizationStatusChangeType.ErrorOccured,
                 exception, null);
         }
 

@@ -71,7 +71,7 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
 
             var fromDate = fromTime.Date;
             var toDate = toTime.Date.AddDays(1);//it's used in sql between so + day angd for it to be included because it starts from day start
-            var timeline = _timelineProvider?.TimelineInfo != null ? await _timelineService.GetTimelineAsync(_timelineProvider.GetUserName(), CancellationToken.None).ConfigureAwait(false) : null;
+            var timeline = _timelineProvider?.ServerTagTimeline != null ? await _timelineService.GetTimelineAsync(_timelineProvider.ServerTagTimeline.TimelineKey, CancellationToken.None).ConfigureAwait(false) : null;
             if (timeline == null)
             {
                 // ReSharper disable once LocalizableElement
@@ -99,8 +99,8 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
             try
             {
                 var timeline =
-                    _timelineProvider?.TimelineInfo != null
-                        ? await _timelineService.GetTimelineAsync(_timelineProvider.GetUserName(), CancellationToken.None).ConfigureAwait(false)
+                    _timelineProvider?.ServerTagTimeline != null
+                        ? await _timelineService.GetTimelineAsync(_timelineProvider.ServerTagTimeline.TimelineKey, CancellationToken.None).ConfigureAwait(false)
                         : null;
                 if (timeline == null)
                 {
@@ -127,7 +127,7 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
         public async Task<ServerTagActivity[]> GetActivitiesAsync(DateTime fromDate, DateTime toDate,
             CancellationToken cancellationToken)
         {
-            var timeline = await _timelineService.GetTimelineAsync(_timelineProvider.GetUserName(), CancellationToken.None).ConfigureAwait(false);
+            var timeline = await _timelineService.GetTimelineAsync(_timelineProvider.ServerTagTimeline?.TimelineKey, CancellationToken.None).ConfigureAwait(false);
             if (timeline == null)
             {
                 // ReSharper disable once LocalizableElement
@@ -151,13 +151,13 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
                     it.Name, it.Notes,
                     gapActivities.FirstOrDefault(group => group.GroupId == it.GroupListId)?.Color))
                 .SelectMany(ActivityEntityHelper.SplitActivityByDay)
-                .OrderBy(it => it.StartTimeWithOffset)
+                .OrderBy(it => it.DisplayStartTime)
                 .ToArray();
         }
 
         public async Task<string> GetGroupCombinationColorAsync(string groupCombination, CancellationToken cancellationToken)
         {
-            var timeline = await _timelineService.GetTimelineAsync(_timelineProvider.GetUserName(), CancellationToken.None).ConfigureAwait(false);
+            var timeline = await _timelineService.GetTimelineAsync(_timelineProvider.ServerTagTimeline?.TimelineKey, CancellationToken.None).ConfigureAwait(false);
             if (timeline == null)
             {
                 // ReSharper disable once LocalizableElement

@@ -33,7 +33,7 @@ class LocationUpdatesTracker
 
     public async Task StartTrackingAsync(CancellationToken cancellationToken)
     {
-        if (!_permissionManager.GetPermissions(CyveTorFeature.LocationTracking))
+        if (!_permissionManager.GetPermissions(CyveTorFeature.Places))
             throw new Java.Lang.SecurityException("No permission to track user location.");
 
         LocationRequest locationRequest = LocationRequest;

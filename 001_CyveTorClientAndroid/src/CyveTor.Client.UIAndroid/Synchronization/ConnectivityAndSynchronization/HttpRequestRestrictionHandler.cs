@@ -13,7 +13,7 @@ namespace CyveTor.Client.Android.HttpRequestSending
 
         public void AssertRestrictions()
         {
-            if (_conditionManager.HasFlag(Synchronization.SynchronizationCondition.CanConnectToCloud))
+            if (_conditionManager.ConditionsSatisfied(Synchronization.SynchronizationCondition.CanConnectToCloud))
                 return;
 
             throw new HttpRequestRestrictionException($"Missing condition {Synchronization.SynchronizationCondition.CanConnectToCloud}");

@@ -1,5 +1,6 @@
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.AppSettings;
+using CyveTor.Client.Android.Helpers;
 using CyveTor.Client.Android.Providers.TimelineSource;
 using CyveTor.Client.Android.Synchronization;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
@@ -20,6 +21,15 @@ namespace CyveTor.Client.Android.Timelines
 		private readonly TimelineSynchronizationScheduler synchronizationScheduler;
 		private readonly ChangeLogSchema schema;
 		private readonly string serverTimelineKey;
+
+		public PhoneCallsTimelineConfigurator(GlobalAppSettings globalAppSettings, QueryableTimelineService queryableTimelineService, TimelineSynchronizationScheduler synchronizationScheduler)
+		{
+			this.globalAppSettings = globalAppSettings;
+			this.queryableTimelineService = queryableTimelineService;
+			this.synchronizationScheduler = synchronizationScheduler;
+			this.schema = ChangeLogSchemas.PhoneCalls;
+			this.serverTimelineKey = TimelineHome.Device;
+		}
 
 		public ChangeLogSchema[] ConfigureSettings(IGlobalAppSettingsUpdater updater)
 		{
@@ -56,13 +66,11 @@ namespace CyveTor.Client.Android.Timelines
 			using (var updater = await globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
 			{
 				var source = updater.GetLocalStoreTimelines();
-				var value = source.Concat(new LocalStoreTimeline[]
-				{
-					LocalStoreTimeline.Create(this.schema.Type.Name)
-				}).ToArray();
+				var value = LocalStoreTimelineHelper.RemoveLocalStoreTimeline(source,
+					LocalStoreTimeline.Create(this.schema.Type.Name));
 				updater.SetLocalStoreTimelines(value);
 				var server = updater.GetServer();
-				var configuration = server.Timelines.Append(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey)).ToArray();
+				var configuration = server.Timelines.RemoveServerTimeline(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey));
 				var server2 = server.SetTimelines(configuration);
 				updater.SetServer(server2);
 				await updater.CommitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
@@ -77,7 +85,7 @@ namespace CyveTor.Client.Android.Timelines
 		{
 			if (!task.IsFaulted)
 			{
-				synchronizationScheduler.ScheduleSynchronization();
+				synchronizationScheduler.Schedule();
 			}
 		}
 	}

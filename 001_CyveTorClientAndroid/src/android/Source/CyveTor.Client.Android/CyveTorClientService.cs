@@ -74,12 +74,12 @@ namespace CyveTor.Client.Android
 
             var stopwatchController = ServiceLocator.Current.GetInstance<StopwatchController>();
             EnsureCorrectServiceState(stopwatchController.IsRunning);
-            stopwatchStateChangedSubscription = stopwatchController.Subject.SafeSubscribe<IStopwatchSubjectEvent>(EnsureCorrectServiceState);
+            stopwatchStateChangedSubscription = stopwatchController.Observe().SafeSubscribe<IStopwatchSubjectEvent>(EnsureCorrectServiceState);
         }
 
         private void EnsureCorrectServiceState(IStopwatchSubjectEvent stopwatchSubjectEvent)
         {
-            EnsureCorrectServiceState(!stopwatchSubjectEvent.StopwatchState.IsEqualToEither(StopwatchState.Idle, StopwatchState.Paused));
+            EnsureCorrectServiceState(stopwatchSubjectEvent.IsActive);
         }
 
         public override void OnTaskRemoved(Intent rootIntent)

@@ -10,7 +10,7 @@ internal class SynchronizationRequest
 		}
 	}
 
-	public SynchronizationRequestOperation Operation
+	public SynchronizationRequestOperation Operations
 	{
 		get;
 		private set;
@@ -24,14 +24,14 @@ internal class SynchronizationRequest
 
 	public SynchronizationRequest(SynchronizationRequestOperation operation, IPendingOperationArguments arguments)
 	{
-		Operation = operation;
+		Operations = operation;
 		Arguments = arguments;
 	}
 
-	public void Merge(SynchronizationRequest other)
+	public void QueueNewRequest(SynchronizationRequest other)
 	{
 		// merge operation
-		Operation = Operation | other.Operation;
+		Operations = Operations | other.Operations;
 
 		// take the other arguments when there is no publish key or the publish keys differ
 		if (Arguments.TimelinePublishKey == null

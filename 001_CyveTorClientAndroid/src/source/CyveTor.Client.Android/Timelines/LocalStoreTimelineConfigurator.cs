@@ -3,12 +3,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared.AppSettings;
-using Oblatix.CyveTor.Shared.Rx;
+using CyveTor.Client.Android.Helpers;
 using CyveTor.Client.Android.Providers.TimelineSource;
 using CyveTor.Client.Android.Providers.TimelineSource.LocalStoreTimelines;
 using CyveTor.Client.Android.Synchronization;
+using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline.Events;
-using CyveTor.Client.Shared.Timelines;
 using CyveTor.Client.Synchronization;
 using CyveTor.Client.Timelines;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
@@ -28,7 +28,7 @@ namespace CyveTor.Client.Android.Timelines
         {
             this.appSettings = appSettings;
             this.queryableTimelineService = queryableTimelineService;
-            this.localStoreTimelineSchemas = new[] { queryableLocalStoreTimeline };
+            this.localStoreTimelineSchemas = queryableLocalStoreTimeline.GetOwnedSchemas();
             this.synchronizationScheduler = synchronizationScheduler;
         }
 
@@ -38,7 +38,7 @@ namespace CyveTor.Client.Android.Timelines
             var localStoreTimelineTypes = localStoreTimelineSchemas
                 .Select(it => LocalStoreTimeline.Create(it.Type.Name))
                 .ToArray();
-            var localStoreTimelines2 = localStoreTimelines.Concats(localStoreTimelineTypes);
+            var localStoreTimelines2 = LocalStoreTimelineHelper.AddLocalStoreTimeline(localStoreTimelines, localStoreTimelineTypes);
 
             var localStoreChangeLogsStore = new ChangeLogSchema[]
             {
@@ -51,7 +51,7 @@ namespace CyveTor.Client.Android.Timelines
             var localStoreHome = timelineHome;
             foreach (var schema in localStoreChangeLogsStore)
             {
-                localStoreServerTimelines = localStoreServerTimelines.Concat(new SettingsServerTimeline(schema.Type.Name, localStoreHome));
+                localStoreServerTimelines = localStoreServerTimelines.AddServerTimeline(new SettingsServerTimeline(schema.Type.Name, localStoreHome));
             }
 
             var localServerTimelines2 = settingsServer.SetTimelines(localStoreServerTimelines);
@@ -64,7 +64,7 @@ namespace CyveTor.Client.Android.Timelines
 
         public async Task StartTrackingAsync(CancellationToken cancellationToken)
         {
-            using (await queryableTimelineService.PauseReplicationsAsync().ConfigureAwait(false))
+            using (await queryableTimelineService.LockForUpgradeAsync().ConfigureAwait(false))
             using (var updater = await appSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
             {
                 ConfigureSettings(updater);
@@ -77,14 +77,14 @@ namespace CyveTor.Client.Android.Timelines
                 {
                     if (!it.IsFaulted)
                     {
-                        synchronizationScheduler.ScheduleSynchronization();
+                        synchronizationScheduler.Schedule();
                     }
                 }, cancellationToken));
         }
 
         public async Task StopTrackingAsync(CancellationToken cancellationToken)
         {
-            using (await queryableTimelineService.PauseReplicationsAsync().ConfigureAwait(false))
+            using (await queryableTimelineService.LockForUpgradeAsync().ConfigureAwait(false))
             using (var updater = await appSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
             {
                 var localStoreTimelines = updater.GetLocalStoreTimelines();
@@ -96,7 +96,7 @@ namespace CyveTor.Client.Android.Timelines
                 updater.SetLocalStoreTimelines(localStoreTimelines2);
 
                 var settingsServer = updater.GetServer();
-                var localStoreServerTimelines = settingsServer.Timelines.Remove(new SettingsServerTimeline(ChangeLogSchemas.Application.Type.Name, timelineHome)).Remove(new SettingsServerTimeline(ChangeLogSchemas.ComputerUsage.Type.Name, timelineHome));
+                var localStoreServerTimelines = settingsServer.Timelines.RemoveServerTimeline(new SettingsServerTimeline(ChangeLogSchemas.Application.Type.Name, timelineHome)).RemoveServerTimeline(new SettingsServerTimeline(ChangeLogSchemas.ComputerUsage.Type.Name, timelineHome));
 
                 var localServerTimelines2 = settingsServer.SetTimelines(localStoreServerTimelines);
 

@@ -14,6 +14,8 @@ namespace Oblatix.CyveTor.Shared.AppSettings
         public const string GooglePlayPlacesDetectionEventSource_LocationTracking_FastestIntervalInSec = "places.googlePlay.locationTracking.fastestIntervalInSec";
         public const string GooglePlayPlacesDetectionEventSource_LocationTracking_MaxWaitTimeInSec = "places.googlePlay.locationTracking.maxWaitTimeInSec";
         public const string GooglePlayPlacesDetectionEventSource_ActivityTracking_ScanIntervalInSec = "places.googlePlay.activityTracking.scanIntervalInSec";
+        public const string GoogleApiUrl = "places.googleApi.url";
+        public const string GoogleApiKey = "places.googleApi.key";
 
         public static readonly IReadOnlyDictionary<string, object> Defaults = new Dictionary<string, object>
         {
@@ -22,6 +24,8 @@ namespace Oblatix.CyveTor.Shared.AppSettings
             { GooglePlayPlacesDetectionEventSource_LocationTracking_FastestIntervalInSec, 60 },
             { GooglePlayPlacesDetectionEventSource_LocationTracking_MaxWaitTimeInSec, 600 },
             { GooglePlayPlacesDetectionEventSource_ActivityTracking_ScanIntervalInSec, 120 },
+            { GoogleApiUrl, "https://maps.googleapis.com/" },
+            { GoogleApiKey, "" },
         };
     }
 

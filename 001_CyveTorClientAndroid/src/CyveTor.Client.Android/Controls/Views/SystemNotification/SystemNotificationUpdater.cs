@@ -10,7 +10,6 @@ using Oblatix.CyveTor.Client.Resources;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.Tags;
 using Oblatix.CyveTor.Shared.Tags.Labels;
-using Oblatix.CyveTor.Web.Client.Resources;
 
 namespace CyveTor.Client.Android.Notifications.SystemNotifications
 {
@@ -28,7 +27,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
             _stopStopwatchIconResource = stopStopwatchIconResource;
             launchActivityIntent.PutExtra("isFromNotification", 0);
             LaunchAppPendingIntent = PendingIntent.GetActivity(Application.Context.ApplicationContext, 0, launchActivityIntent, PendingIntentFlags.UpdateCurrent);
-            _stopStopwatchPendingIntent = PendingIntent.GetBroadcast(Application.Context.ApplicationContext, 1, new Intent(Constants.STOP_STOPWATCH_NOTIFICATION_INTENT_ACTION), PendingIntentFlags.UpdateCurrent);
+            _stopStopwatchPendingIntent = PendingIntent.GetBroadcast(Application.Context.ApplicationContext, 1, new Intent(Monitors.StopwatchIntentMonitor.StopStopwatchIntent), PendingIntentFlags.UpdateCurrent);
         }
         private readonly IDisposable _disposables;
         
@@ -42,7 +41,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
         {
             string notificationChannel = null;
 
-            var displayName = @event.StopwatchContext.Tag;
+            var displayName = @event.StopwatchContext.TagCombination;
             var isBillable = TagLabels.IsBillable(displayName);
             var notificationTitle = TagUtil.GetDisplayName(TagUtil.GetDisplayKeyWithoutLabels(
                 TagUtil.GetAllSingleTagsInSingleCasingFromTagCombination(displayName))) + (isBillable ? ClientResourceStrings.NotificationSystemSuffixBillable : string.Empty);
@@ -56,7 +55,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
                 _notificationManager.CreateNotificationChannel(channel);
             }
             
-            _notificationManager.Notify(1, NotificationCreator.SetTimerNotification(Application.Context, ClientResourceStrings.NotificationSystemTitle, notificationTitle,
+            _notificationManager.Notify(1, SystemNotificationBuilder.CreateTimerNotification(Application.Context, ClientResourceStrings.NotificationSystemTitle, notificationTitle,
                 @event.DisplayName ?? "", ClientResourceStrings.NotificationSystemStopAction, _stopwatchIconResource, _stopStopwatchIconResource, LaunchAppPendingIntent, _stopStopwatchPendingIntent,
                 NotificationPriority.Low, notificationChannel));
         }

@@ -3,7 +3,7 @@ using Android.Content.PM;
 using Oblatix.CyveTor.Shared;
 using Oblatix.CyveTor.Shared.Logging;
 
-namespace CyveTor.Client.Android.CyveTor.Client.Tracker.EventTracking.ValueProviders
+namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
 {
     public class AndroidApplicationInfoProvider
     {

@@ -1,4 +1,5 @@
 using System;
+using CyveTor.Client.Android.Helpers;
 using CyveTor.Client.Android.Stopwatch;
 using Oblatix.CyveTor.Shared;
 using CyveTor.Client.Common;
@@ -27,5 +28,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
         public StopwatchContext StopwatchContext => stopwatchContext;
 
         public string Color => color;
+
+        public string DisplayName => duration.ToShortLocalizedString(true);
     }
 }

@@ -40,7 +40,7 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.ApplicationSetti
       await EnsurePhoneCallsTimeline(globalAppSettingsSnapshot, cancellationToken).ConfigureAwait(false);
       await UpdateSetting(globalAppSettingsSnapshot, cancellationToken).ConfigureAwait(false);
 
-      if (!SharedInstanceHolder39.IsActive())
+      if (!FeatureConfiguration.PhoneCallsEnabled)
         await RemovePhoneCallsTimeline(globalAppSettingsSnapshot, cancellationToken).ConfigureAwait(false);
     }
 

@@ -39,9 +39,9 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Calls
             CancellationToken cancellationToken)
         {
             var utcOffset = Clock.Now().Offset;
-            var timeline = _timelineProvider.CallHistory() == null
+            var timeline = _timelineProvider.PhoneCallsTimeline?.TimelineKey == null
                 ? null
-                : await _timelineService.GetTimelineAsync(_timelineProvider.CallHistory(), CancellationToken.None).ConfigureAwait(false);
+                : await _timelineService.GetTimelineAsync(_timelineProvider.PhoneCallsTimeline?.TimelineKey, CancellationToken.None).ConfigureAwait(false);
             if (timeline == null)
             {
                 throw new ArgumentException("Call history not found");

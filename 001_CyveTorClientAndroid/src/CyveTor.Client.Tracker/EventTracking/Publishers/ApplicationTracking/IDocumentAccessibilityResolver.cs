@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using Oblatix.CyveTor.Shared;
 using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;

@@ -34,7 +34,7 @@ class StartupService : IStartupService
         await _locationEventRecorder.StartAsync(cancellationToken);
         await _serverTagTimelineSync.CanSyncAsync(cancellationToken);
         await _locationSuggestionsService.StartAsync(cancellationToken);
-        return StartupServiceStartResult.Successful;
+        return StartupServiceStartResult.Success;
     }
 
     public async Task StopAsync(CancellationToken cancellationToken)

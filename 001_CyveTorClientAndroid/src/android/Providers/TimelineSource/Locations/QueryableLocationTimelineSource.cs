@@ -7,6 +7,7 @@ using CyveTor.Client.Android.Providers.TimelineSource.Locations.Query;
 using CyveTor.Client.Common.EventDatabase.Locations;
 using CyveTor.Client.Common.Providers.TimelineSource;
 using CyveTor.Client.Common.Providers.TimelineSource.Locations;
+using CyveTor.Client.Common.Providers.TimelineSource.Locations.ActivityCreation;
 using CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities;
 using CyveTor.Client.Common.Providers.TimelineSource.Locations.Query;
 using CyveTor.Places;
@@ -85,7 +86,7 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Locations
 
             var bbox = point.CreateBoundaryFromGeometry(point);
 
-            return new PlaceQueriedActivity(place.Start, place.End, place.KnownPlace.Key, bbox);
+            return new PlaceQueriedActivity(place.Start, place.End, place.KnownPlace?.Key ?? Guid.NewGuid().ToString(), bbox);
 
 
         }
@@ -104,16 +105,19 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Locations
         {
             switch (timelineActivityType)
             {
-                case ActivityType.None:
-                    return "none";
-                case ActivityType.Staying:
-                    return "still";
+                case ActivityType.Unknown:
+                case ActivityType.Tilting:
+                    return LocationMovementKeys.Unknown;
+                case ActivityType.Still:
+                    return LocationMovementKeys.Unknown;
                 case ActivityType.Walking:
-                    return "walking";
+                    return LocationMovementKeys.Walking;
                 case ActivityType.Running:
-                    return "running";
+                    return LocationMovementKeys.Running;
                 case ActivityType.InVehicle:
-                    return "in_vehicle";
+                    return LocationMovementKeys.InVehicle;
+                case ActivityType.OnBicycle:
+                    return LocationMovementKeys.OnBicycle;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(timelineActivityType), timelineActivityType, null);
             }

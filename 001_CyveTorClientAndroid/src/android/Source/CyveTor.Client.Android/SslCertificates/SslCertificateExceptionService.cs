@@ -41,7 +41,7 @@ namespace CyveTor.Client.Android.SslCertificates
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback += RemoteCertificateValidationCallback;
 
-            return AsyncTask.FromResult(StartupServiceStartResult.Completed);
+            return AsyncTask.FromResult(StartupServiceStartResult.Success);
         }
 
         public AsyncTask StopAsync(CancellationToken cancellationToken)

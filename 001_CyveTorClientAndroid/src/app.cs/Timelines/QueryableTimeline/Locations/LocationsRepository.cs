@@ -53,9 +53,9 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations
             DateTime toDate,
             CancellationToken cancellationToken)
         {
-            var timelineInfo = timelineProvider.TimelineInfo ?? throw new ArgumentException("Timeline is not selected for user.");
+            var timelineInfo = timelineProvider.LocationsTimeline ?? throw new ArgumentException("Timeline is not selected for user.");
 
-            var timeline = await timelineService.GetTimelineAsync(timelineInfo.PublishKey, CancellationToken.None).ConfigureAwait(false);
+            var timeline = await timelineService.GetTimelineAsync(timelineInfo.TimelineKey, CancellationToken.None).ConfigureAwait(false);
             if (timeline == null) throw new ArgumentException("Timeline is not selected for user.");
 
             var token = await reportService.WaitForReportAsync(ReportNames.Get<ActivityReportGenerator>(), timeline.PublishKey, timeline.GetLastChangeId()?.Sequence ?? 0, TimeSpan.FromSeconds(4), cancellationToken).ConfigureAwait(false);
@@ -73,7 +73,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations
                })
                .Select(x =>
                {
-                   if (x.Instance.GroupType == "MergedSignificantLocation")
+                   if (x.Instance.GroupType == "g:speed")
                    {
                        return new LocationHistoryActivity(
                            x.Instance.GroupType,
@@ -105,10 +105,10 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations
                            );
                })
                .SelectMany(a => a.SplitActivityByDay())
-               .Where(a => a.StartTimeLocal.Date >= fromDate && a.EndTimeLocal.Date <= toDate)
-               .OrderBy(x => x.StartTimeLocal)
+               .Where(a => a.DisplayStartTime.Date >= fromDate && a.DisplayEndTime.Date <= toDate)
+               .OrderBy(x => x.DisplayStartTime)
                .ToArray()
-               .SetLocationName(x => locationSuggestionsService.GetLocationSuggestionAsync(x.GetLocation().DisplayPoint, cancellationToken).Result);
+               .AppendLocationSuggestion(x => locationSuggestionsService.GetLocationSuggestionAsync(x.Location.DisplayPoint, cancellationToken).Result);
         }
 
         public async Task<TimelineEntityUpdateFeedbackResult> UpdatePlaceAsync(int groupId,
@@ -119,7 +119,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations
             CancellationToken cancellationToken)
         {
             SingleTimelineLock singleTimelineLock
-                = await timelineLockService.LockAndGetTimelineForUpdateAsync(GetTimelineInfo().PublishKey, TimeSpan.FromSeconds(30), cancellationToken).ConfigureAwait(false);
+                = await timelineLockService.LockAndGetTimelineForUpdateAsync(GetTimelineInfo().TimelineKey, TimeSpan.FromSeconds(30), cancellationToken).ConfigureAwait(false);
             try
             {
                 DateTimeOffset minimum = archiveUntil ?? DateTimeOffset.MinValue;
@@ -141,7 +141,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations
 
         private TimelineInfo GetTimelineInfo()
         {
-            var timelineInfo = timelineProvider.TimelineInfo;
+            var timelineInfo = timelineProvider.LocationsTimeline;
             if (timelineInfo == null) throw new ArgumentException("Timeline is not selected for user.");
             return timelineInfo;
         }

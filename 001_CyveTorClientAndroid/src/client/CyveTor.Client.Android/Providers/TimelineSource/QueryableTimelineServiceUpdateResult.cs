@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CyveTor.Client.Common.Providers.TimelineSource;
 
 namespace CyveTor.Client.Android.Providers.TimelineSource
 {
@@ -7,5 +8,17 @@ namespace CyveTor.Client.Android.Providers.TimelineSource
     {
         public bool RequiresSynchronization { get; private set; }
         public Dictionary<string, Exception> ErrorsByTimelineKey = new Dictionary<string, Exception>();
+
+        public bool HasAnyChanges => RequiresSynchronization;
+
+        /// <summary>
+        /// Takes in how the update of the given timelines went.
+        /// </summary>
+        public void Update(string[] timelineKeys, IQueryableTimelineUpdateState updateState, Exception exception)
+        {
+            foreach (var timelineKey in exception != null ? timelineKeys : new string[0])
+                ErrorsByTimelineKey[timelineKey] = exception;
+            RequiresSynchronization |= updateState?.RequiresSynchronization == true;
+        }
     }
 }

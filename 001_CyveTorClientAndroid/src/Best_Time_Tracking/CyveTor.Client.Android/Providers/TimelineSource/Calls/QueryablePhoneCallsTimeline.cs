@@ -33,17 +33,14 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Calls
 
     private ChangeLogSchema[] GetTrackedSchemasInternal()
     {
-      return new ChangeLogSchema[4]
+      return new ChangeLogSchema[1]
       {
-        this.GetTrackedSchemaInternal(),
-        null,
-        null,
-        null
+        this.GetTrackedSchemaInternal()
       };
     }
 
     public Task<string[]> InvalidateAsync(
-      Shared.Storage.Timelines.Timeline[] localTimelines,
+      global::Shared.Storage.Timelines.Timeline[] localTimelines,
       ChangeLogSchema[] trackedSchemas,
       CancellationToken cancellationToken)
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Android.Provider;
 using Oblatix.CyveTor.Shared.Logging;
 using CyveTor.Client.Common.Providers.TimelineSource;
 
@@ -26,24 +27,24 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Calls
         DateTime valueOrDefault = lastUpdateTime.GetValueOrDefault();
         nullable = new DateTime?(valueOrDefault.AddSeconds(1.0));
       }
-      return (IEnumerable<object>) new GetPhoneCallsLog(nullable, new DateTime?(utcNow), true).Select<CallLogEntry, QueriedActivity>((Func<CallLogEntry, QueriedActivity>) (t =>
+      return (IEnumerable<object>) CallLogQuery.GetCallLogs(nullable, new DateTime?(utcNow), true).Select<CallLogEntry, QueriedActivity>((Func<CallLogEntry, QueriedActivity>) (t =>
       {
-        string str = t.Phone?.NumberNormalizedE164 ?? t.Phone?.Number;
+        string str = t.NormalizedNumber ?? t.Number;
         string description;
-        if (t.Cached_name == null)
+        if (t.ContactName == null)
         {
           description = str ?? string.Empty;
         }
         else
         {
-          description = t.Cached_name + "\r\nOn the phone: " + str + ".";
+          description = t.ContactName + "\r\nOn the phone: " + str + ".";
         }
         return new QueriedActivity(
-          string.Format("{0} {1}", (object) (t.is_read == 0 ? "Missed" : (t.type != CallType.Incoming ? "Dialed" : "Called")), (object) description),
+          string.Format("{0} {1}", (object) (t.Type == CallType.Missed ? "Missed" : (t.Type != CallType.Incoming ? "Dialed" : "Called")), (object) description),
           new QueriedActivityIdentifier(str, description),
           true,
-          t.date,
-          t.date.AddSeconds((double) t.duration));
+          t.StartUtcTime,
+          t.StartUtcTime.AddSeconds((double) t.Duration));
       }));
     }
   }

@@ -12,6 +12,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
     using Oblatix.CyveTor.Shared.Logging;
 
     using CyveTor.Client.Android.Providers.Poi.Google;
+    using CyveTor.Client.Android.Providers.TimelineSource.Locations.Query;
     using CyveTor.Client.Android.Timelines.ServerTagTimeline.Events;
     using CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities;
 
@@ -56,14 +57,14 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
                 if (document != null)
                 {
                     var minNearbySearchResultCacheTime = this.GetMinNearbySearchResultCacheTime();
-                    foreach (var item in document.CachedSuggestions.Where(i => i.Time > minNearbySearchResultCacheTime))
+                    foreach (var item in document.ResolvedSuggestions.Where(i => i.TimestampUtc > minNearbySearchResultCacheTime))
                     {
-                        this.cache.Add(new LatLngPoint(item.Lat, item.Lng), (new LocationSuggestion(item.Poi, item.Place), item.Time));
+                        this.cache.Add(new LatLngPoint(item.Lat, item.Lng), (new LocationSuggestion(item.Name, item.Vicinity), item.TimestampUtc));
                     }
 
-                    foreach (var item in document.PointsToRetry.Where(i => i.Time > minNearbySearchResultCacheTime))
+                    foreach (var item in document.UnresolvedSuggestions.Where(i => i.TimestampUtc > minNearbySearchResultCacheTime))
                     {
-                        this.pointsToRetry.Add(new LatLngPoint(item.Lat, item.Lng), item.Time);
+                        this.pointsToRetry.Add(new LatLngPoint(item.Lat, item.Lng), item.TimestampUtc);
                     }
                 }
             }
@@ -87,7 +88,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
         {
             using (await this.databaseSaveLock.LockAsync(cancellationToken).ConfigureAwait(false))
             {
-                var existingPoint = this.cache.Keys.FirstOrDefault(i => i.GetDistance(point) < 100);
+                var existingPoint = this.cache.Keys.FirstOrDefault(i => i.DistanceTo(point) < 100);
                 if (existingPoint != null)
                 {
                     return this.cache[existingPoint].locationSuggestion;
@@ -152,13 +153,13 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
 
                     using (await this.databaseSaveLock.LockAsync(cancellationToken).ConfigureAwait(false))
                     {
-                        var existingPoint = this.cache.Keys.FirstOrDefault(i => i.GetDistance(pointToUpdateCache) < 100);
+                        var existingPoint = this.cache.Keys.FirstOrDefault(i => i.DistanceTo(pointToUpdateCache) < 100);
                         if (existingPoint != null)
                         {
                             continue;
                         }
 
-                        if (this.pointsToRetry.Keys.FirstOrDefault(i => i.GetDistance(pointToUpdateCache) < 100) ==
+                        if (this.pointsToRetry.Keys.FirstOrDefault(i => i.DistanceTo(pointToUpdateCache) < 100) ==
                             null)
                         {
                             this.pointsToRetry.Add(pointToUpdateCache, DateTime.UtcNow);
@@ -220,7 +221,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
                 .OrderByDescending(r => r.IsRelevantResult())
                 .ThenBy(
                     r => Math.Round(
-                        point.GetDistance(new LatLngPoint(r.Geometry.Location.Lat, r.Geometry.Location.Lng)),
+                        point.DistanceTo(new LatLngPoint(r.Geometry.Location.Lat, r.Geometry.Location.Lng)),
                         0,
                         MidpointRounding.AwayFromZero))
                 .FirstOrDefault();
@@ -235,14 +236,14 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
         private async Task PruneAsync(CancellationToken cancellationToken)
         {
             var document = new LocationSuggestionDocument(
-                cachedSuggestions: this.cache.Select(
+                resolvedSuggestions: this.cache.Select(
                     i => new LocationSuggestionDto(
                         i.Key.Lat,
                         i.Key.Lng,
-                        i.Value.locationSuggestion?.PoiName,
-                        i.Value.locationSuggestion?.PlaceName,
+                        i.Value.locationSuggestion?.Name,
+                        i.Value.locationSuggestion?.Vicinity,
                         i.Value.notFoundTime)).ToArray(),
-                pointsToRetry: this.pointsToRetry.Select(
+                unresolvedSuggestions: this.pointsToRetry.Select(
                     i => new LocationSuggestionDto(i.Key.Lat, i.Key.Lng, null, null, i.Value)).ToArray());
 
             await this.locationSuggestionsDatabase.SaveAsync(document, cancellationToken).ConfigureAwait(false);

@@ -22,17 +22,19 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.LocalStoreTimelines
             _timelineInvalidator = timelineInvalidator;
         }
 
-        public Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] GetOwnedSchemas()
+        public global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] Schemas => GetOwnedSchemas();
+
+        public global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] GetOwnedSchemas()
         {
             return new [] 
             {
-                Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.Application,
-                Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.Document,
-                Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.ComputerUsage,
+                global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.Application,
+                global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.Document,
+                global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchemas.ComputerUsage,
             };
         }
 
-        public Task<string[]> InvalidateAsync(Timeline[] localTimelines, Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] trackedSchemas, CancellationToken cancellationToken)
+        public Task<string[]> InvalidateAsync(Timeline[] localTimelines, global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] trackedSchemas, CancellationToken cancellationToken)
         {
             return _timelineInvalidator.InvalidateAsync(localTimelines, trackedSchemas, GetOwnedSchemas(), true, cancellationToken);
         }

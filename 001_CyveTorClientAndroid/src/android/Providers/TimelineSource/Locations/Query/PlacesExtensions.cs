@@ -28,7 +28,7 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Locations.Query
 
         public static double DistanceTo(this LatLngPoint point1, LatLngPoint point2)
         {
-            return MathFunctions.GetDistanceInMeters(point1.ToGeoPoint(), point2.ToGeoPoint());
+            return point1.ToGeoPoint().DistanceTo(point2.ToGeoPoint());
         }
     }
 }

@@ -4,8 +4,6 @@ using Android.Locations;
 using Oblatix.CyveTor.Shared.AppSettings;
 using CyveTor.Client.Common.Providers.TimelineSource;
 using CyveTor.Client.Common.Providers.TimelineSource.Locations;
-using Shared.Extensions;
-using Shared.Logging;
 using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 using System.Threading.Tasks;

@@ -3,8 +3,6 @@ using Android.Gms.Common;
 using Android.Locations;
 using Oblatix.CyveTor.Shared.AppSettings;
 using CyveTor.Client.Common.Providers.TimelineSource.Generic;
-using Shared.Extensions;
-using Shared.Logging;
 using Shared.Storage.Timelines;
 using System.Threading.Tasks;
 using System.Threading;

@@ -99,7 +99,7 @@ namespace CyveTor.Client.Android.Providers.Plugins
                 Application.Context.StartService(intent);
             }
 
-            var stopwatch = Stopwatch.StartNew();
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
             if (await pluginServiceResultWatcher.ResetEvent.WaitOneAsync(TimeSpan.FromSeconds(10), cancellationToken).ConfigureAwait(false) == false)
             {

@@ -57,23 +57,23 @@ namespace CyveTor.Client.Android.Providers.Plugins.Calls
             
             return result.Resource.Select(entry =>
             {
-                var parentIdentifier = entry.Identifier ?? entry.ParentExternalObject;
+                var parentIdentifier = entry.NormalizedNumber ?? entry.Number;
 
                 string identifier;
 
-                if (entry.ParentTitle != null)
+                if (entry.ContactName != null)
                 {
-                    identifier = $"{entry.ParentTitle} ({parentIdentifier})";
+                    identifier = $"{entry.ContactName} ({parentIdentifier})";
                 }
                 else
                 {
                     identifier = parentIdentifier ?? "";
                 }
                 
-                return new QueriedActivity($"{entry.Title}{identifier}", 
+                return new QueriedActivity($"{entry.Type} {identifier}", 
                     new QueriedActivityIdentifier(parentIdentifier, identifier), true, 
-                    entry.Timestamp.UnixMillisecondsToLocalTime(),
-                    entry.Timestamp.UnixMillisecondsToLocalTime().AddSeconds(entry.Duration));
+                    entry.StartTimestamp.UnixMillisecondsToLocalTime(),
+                    entry.StartTimestamp.UnixMillisecondsToLocalTime().AddSeconds(entry.Duration));
             });
         }
     }

@@ -5,5 +5,9 @@ namespace CyveTor.Client.Android.Permissions
         PhoneCalls,
         Locations,
         PhoneUsage,
+        None,
+        Datalogger,
+        Places,
+        ActivityTracker,
     }
 }

@@ -6,6 +6,13 @@ namespace CyveTor.Client.Android.Synchronization
         DeviceActive,
         PrioritizedServerSynchronization,
         BackgroundServerSynchronization,
-        OnMainScreenLoadSynchronization
+        OnMainScreenLoadSynchronization,
+        AfterApplicationStart,
+        SynchronizeInLoop,
+        SynchronizeOnceAfterScreenOn,
+        SynchronizeImmediately,
+        SynchronizeTimelineInLoop,
+        IsOnline,
+        IsConnected
     }
 }

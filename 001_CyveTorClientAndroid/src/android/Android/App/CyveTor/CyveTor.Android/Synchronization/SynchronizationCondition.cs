@@ -11,6 +11,17 @@ namespace CyveTor.Client.Android.Synchronization
         ContextAvailable = 1 << 2,
         ScreenOn = 1 << 3,
         ScreenUnlocked = 1 << 4,
-        FirstReloadCompleted = 1 << 5
+        FirstReloadCompleted = 1 << 5,
+
+        None = NoConditions,
+        HasPower = WifiAvailable,
+        Wifi = WifiAvailable,
+        NetworkIsAvailable = AtleastDataTransferAvailable,
+        IsOnline = AtleastDataTransferAvailable,
+        CanConnectToCloud = AtleastDataTransferAvailable,
+        ClientSwitchHasFinished = ContextAvailable,
+        ApplicationSynchronizationHasFinished = ScreenOn,
+        ScreenIsUnlocked = ScreenUnlocked,
+        ReloadCompleted = FirstReloadCompleted
     }
 }

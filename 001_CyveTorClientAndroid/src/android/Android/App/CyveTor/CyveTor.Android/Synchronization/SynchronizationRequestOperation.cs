@@ -13,6 +13,20 @@ namespace CyveTor.Client.Android.Synchronization
 		NotifyUi = 1 << 6,
 		UpdateTagCombination = 1 << 7,
         UpdateClientState = 1 << 8,
-        Suspend = 1 << 9
+        Suspend = 1 << 9,
+
+        Empty = NoRequest,
+        ReloadLocations = 1 << 1,
+        ExecutePendingOperations = 1 << 2,
+        ReloadTimelines = Reload,
+        RunSynchronization = SendServer,
+        ReloadTags = UpdateTagCombination,
+        ReloadClientState = UpdateClientState,
+        InitialSynchronization = RunSynchronization | ReloadTimelines | ReloadTags | ReloadClientState,
+        InitialSynchronizationWithConditions = InitialSynchronization,
+        ConditionSatisfiedSynchronization = InitialSynchronization,
+        TimelineRepair = RunSynchronization | ReloadTimelines,
+        ClientStateSynchronization = RunSynchronization | ReloadClientState,
+        ApplicationStop = RunSynchronization
     }
 }

@@ -4,6 +4,7 @@ namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
     {
         Default,
         ExpiresAfterPeriod,
-        ExpireOnCancel
+        ExpireOnCancel,
+        Fixed = Default
     }
 }

@@ -6,6 +6,13 @@ namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
         Action,
         Timeout,
         Manual,
-        Consecutive
+        Consecutive,
+        On3Seconds,
+        OnActivityPause,
+        OnClear,
+        OnDestroy,
+        OnStop,
+        OnTap,
+        OnUserClick
     }
 }

@@ -4,6 +4,7 @@ namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
     {
         Short,
         Long,
-        Indefinite
+        Indefinite,
+        OnPublishedShort = Short
     }
 }

@@ -3,6 +3,7 @@ namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
     public enum NotificationTarget
     {
         Toast,
-        Snackbar
+        Snackbar,
+        Snack = Snackbar
     }
 }

@@ -4,6 +4,7 @@ namespace CyveTor.Client.Android.Notifications.ApplicationNotifications
     {
         Hint,
         Warning,
-        Error
+        Error,
+        Informational = Hint
     }
 }

@@ -9,5 +9,6 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
         TimeSpan StopwatchDuration { get; }
         StopwatchContext StopwatchContext { get; }
         string Color { get; }
+        string DisplayName { get; }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Oblatix.CyveTor.Shared.Helpers;
-using CyveTor.Client.Android.Timelines.QueryableTimeline.Utils;
+using CyveTor.Client.Common.Providers.TimelineSource.Locations.ActivityCreation;
 using Shared.Storage.DocumentDb;
 
 namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationSuggestions
@@ -16,8 +16,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
 			for (var i = 0; i < activities.Length; i++)
 			{
 				var activity = activities[i];
-				if (activity.Title != "" || !activity.Source.EqualsIgnoringCase("USB_STORAGE_ATTACHED") ||
-				    idList.Contains(activity.Id))
+				if (activity.DisplayName != LocationTimelineActivityFactory.UnknownPlace || activity.Location == null || idList.Contains(activity.ActivityId))
 				{
 					continue;
 				}
@@ -28,7 +27,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
 					continue;
 				}
 
-				idList.Add(activity.Id);
+				idList.Add(activity.ActivityId);
 
 				if (suggestion.Name != null)
 				{
