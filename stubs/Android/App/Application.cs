@@ -16,6 +16,9 @@ namespace Android.App
 
         internal static Application Current { get; private set; }
 
+        /// <summary>The main thread's synchronization context.</summary>
+        public static System.Threading.SynchronizationContext SynchronizationContext => Android.StandIn.Device.MainLooper;
+
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this()
         {
         }

@@ -27,6 +27,8 @@ namespace Android.Content
 
         public virtual Java.IO.File FilesDir => new Java.IO.File(Device.DataDir);
 
+        public virtual PM.ApplicationInfo ApplicationInfo => new PM.ApplicationInfo { PackageName = Device.PackageName, DataDir = Device.DataDir, Label = "CyveTor" };
+
         public virtual object GetSystemService(string name)
         {
             lock (Services)

@@ -127,6 +127,8 @@ namespace Android.Runtime
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 
+        internal static void RemoveHandlers() => UnhandledExceptionRaiser = null;
+
         /// <summary>What Android does with an exception that reaches the Java side: it offers it to the handlers.</summary>
         public static bool Raise(Exception exception)
         {

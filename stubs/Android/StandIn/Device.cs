@@ -28,6 +28,9 @@ namespace Android.StandIn
 
         public static bool ScreenInteractive { get; set; } = true;
 
+        /// <summary>The app's main thread.</summary>
+        public static MainLooper MainLooper { get; } = new MainLooper();
+
         public static Net.NetworkInfo ActiveNetwork { get; set; } = new Net.NetworkInfo(Net.ConnectivityType.Wifi, true);
 
         public static HashSet<string> GrantedPermissions { get; } = new HashSet<string>();
@@ -61,6 +64,13 @@ namespace Android.StandIn
         public static event Action ProcessKilled;
 
         internal static void KillProcess() => ProcessKilled?.Invoke();
+
+        /// <summary>What ends with the app's process: the receivers it registered and its exception handlers.</summary>
+        public static void EndProcess()
+        {
+            lock (SyncRoot) Receivers.Clear();
+            Android.Runtime.AndroidEnvironment.RemoveHandlers();
+        }
 
         /// <summary>An activity was started; the host starts the app for its launcher intent when the app is not running.</summary>
         public static event Action<Intent> ActivityStarted;

@@ -15,6 +15,12 @@ namespace CyveTor.Client.Android.Permissions
         private readonly TimelineProvider timelineProvider;
         private readonly AppOpsManager appOpsManager;
 
+        public PermissionManager(TimelineProvider timelineProvider)
+        {
+            this.timelineProvider = timelineProvider;
+            appOpsManager = (AppOpsManager)Application.Context.GetSystemService(Context.AppOpsService);
+        }
+
         private readonly Dictionary<CyveTorFeature, string[]> featurePermissionMap = new Dictionary<CyveTorFeature, string[]>
         {
             {

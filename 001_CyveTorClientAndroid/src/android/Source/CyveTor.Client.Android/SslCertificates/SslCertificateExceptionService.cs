@@ -89,7 +89,7 @@ namespace CyveTor.Client.Android.SslCertificates
         private void OnCertificateTrustFailure(X509Certificate2 certificate, SslPolicyErrors sslPolicyErrors)
         {
             var thumbprint = certificate.Thumbprint;
-            var failure = new SslCertificateTrustFailure(ignoredSslCertificateTrustFailuresCache.ContainsKey(thumbprint), thumbprint, sslPolicyErrors);
+            var failure = new SslCertificateTrustFailure(!ignoredSslCertificateTrustFailuresCache.ContainsKey(thumbprint), thumbprint, sslPolicyErrors);
             if (!ignoredSslCertificateTrustFailuresCache.ContainsKey(thumbprint))
             {
                 ignoredSslCertificateTrustFailuresCache.Add(thumbprint, failure);

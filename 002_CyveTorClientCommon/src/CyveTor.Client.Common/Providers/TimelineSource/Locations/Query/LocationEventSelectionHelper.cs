@@ -35,14 +35,11 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Query
 					if (!minEventTime.HasValue)
 						return false;
 
-					if (e.StartUtcTime - minEventTime >= TimeSpan.FromDays(3))
-						return false;
-
-					return true;
+					return e.EndUtcTime <= minEventTime;
 				})
-				.TakeWhile(e => maxEventTime - e.StartUtcTime >= TimeSpan.FromDays(3))
-				.Select((e, i) => e.WithUtcTimes(e.StartUtcTime, 
-					e.EndUtcTime));	
+				.TakeWhile(e => e.StartUtcTime < maxEventTime)
+				.Select((e, i) => e.WithUtcTimes(MaxNonNullTime(e.StartUtcTime, minEventTime), 
+					MinNonNullTime(e.EndUtcTime, maxEventTime)));	
 		}
 		
 		public static IEnumerable<ILocationQueriedActivity> EnsureEndsWith<T>(this IEnumerable<ILocationQueriedActivity> events, Func<T, bool> additionalFilter = null) where T : ILocationQueriedActivity
