@@ -47,6 +47,7 @@ namespace CyveTor.StandIn.Host
             this.serverUrl = serverUrl;
             Device.DataDir = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Device.DataDir);
+            LoadDeviceState();
             Device.ManifestAssemblies.Add(typeof(CyveTorApplication).Assembly);
             Device.ProcessKilled += () => Task.Run(Stop);
             Device.ActivityStarted += intent =>
@@ -57,6 +58,24 @@ namespace CyveTor.StandIn.Host
         }
 
         public bool IsRunning => app != null;
+
+        /// <summary>What the device keeps across the app's restarts: granted permissions, call-log and contact rows.</summary>
+        static string DeviceStateFile => Path.Combine(Device.DataDir, "device-state.json");
+
+        static void LoadDeviceState()
+        {
+            if (!File.Exists(DeviceStateFile))
+                return;
+            var state = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(DeviceStateFile));
+            Device.GrantedPermissions.UnionWith(state["Permissions"].ToObject<string[]>());
+            ContentResolver.CallLogRows.AddRange(state["CallLog"].ToObject<List<Dictionary<string, object>>>());
+            ContentResolver.ContactRows.AddRange(state["Contacts"].ToObject<List<Dictionary<string, object>>>());
+        }
+
+        static void SaveDeviceState()
+        {
+            File.WriteAllText(DeviceStateFile, Newtonsoft.Json.JsonConvert.SerializeObject(new { Permissions = Device.GrantedPermissions, CallLog = ContentResolver.CallLogRows, Contacts = ContentResolver.ContactRows }));
+        }
 
         /// <summary>What Android does when the app's process starts: the app's Application class is created and told OnCreate.</summary>
         public void Start()
@@ -135,10 +154,23 @@ namespace CyveTor.StandIn.Host
                 case "permissions": return Permissions();
                 case "icon": return $"{Get<PoiIconCacheService>().LoadIconAsync(args[0], CancellationToken.None).GetAwaiter().GetResult()?.Length ?? 0} bytes";
                 case "appinfo": return AppInfo(args[0]);
+                case "idle": return Idle();
                 case "start": Start(); return "started";
                 case "stop": Stop(); return "stopped";
                 default: return "unknown command " + words[0];
             }
+        }
+
+        /// <summary>Waits while the app synchronizes, as a user waits for the spinner to stop.</summary>
+        static string Idle()
+        {
+            var scheduler = Get<CyveTor.Client.Android.Synchronization.AndroidSynchronizationScheduler>();
+            for (int i = 0, quiet = 0; i < 600 && quiet < 10; i++)
+            {
+                Thread.Sleep(100);
+                quiet = scheduler.SynchronizationState == CyveTor.Client.Android.Synchronization.SynchronizationState.ProcessingRequest ? 0 : quiet + 1;
+            }
+            return "synchronization " + scheduler.SynchronizationState;
         }
 
         static string[] Split(string line)
@@ -221,6 +253,7 @@ namespace CyveTor.StandIn.Host
                 { CallLog.Calls.CachedName, args.Length > 4 ? args[4] : null }
             };
             lock (ContentResolver.CallLogRows) ContentResolver.CallLogRows.Add(row);
+            SaveDeviceState();
             return "call added";
         }
 
@@ -228,6 +261,7 @@ namespace CyveTor.StandIn.Host
         {
             lock (ContentResolver.ContactRows)
                 ContentResolver.ContactRows.Add(new Dictionary<string, object> { { ContactsContract.PhoneLookup.InterfaceConsts.Id, ContentResolver.ContactRows.Count + 1 }, { ContactsContract.PhoneLookup.Number, args[0] }, { ContactsContract.PhoneLookup.DisplayName, args[1] } });
+            SaveDeviceState();
             return "contact added";
         }
 
@@ -235,6 +269,7 @@ namespace CyveTor.StandIn.Host
         static string Grant(string permission)
         {
             Device.GrantedPermissions.Add(permission);
+            SaveDeviceState();
             Get<IObserver<PermissionGrantedEvent>>().OnNext(new PermissionGrantedEvent(permission));
             return "granted " + permission;
         }
@@ -314,7 +349,7 @@ namespace CyveTor.StandIn.Host
                     return string.Join(Environment.NewLine, Get<ServerTagRepository>().GetActivitiesAsync(day, day.AddDays(1), CancellationToken.None).GetAwaiter().GetResult()
                         .Select(a => Line(a, $"{a.DisplayName} {a.Color} {a.Notes}")));
                 case "locations":
-                    return string.Join(Environment.NewLine, Get<LocationsRepository>().GetActivitiesAsync(day, day, CancellationToken.None).GetAwaiter().GetResult()
+                    return string.Join(Environment.NewLine, Get<LocationsRepository>().GetActivitiesAsync(day, day.AddDays(1), CancellationToken.None).GetAwaiter().GetResult()
                         .Select(a => Line(a, $"{a.ActivityType} group {a.GroupId} {a.DisplayName}{(a.LocationSuggestion == null ? string.Empty : $" (suggestion: {a.LocationSuggestion.Name}, {a.LocationSuggestion.Vicinity})")}")));
                 case "calls":
                     return string.Join(Environment.NewLine, Get<CallsRepository>().GetActivitiesAsync(day, day.AddDays(1), CancellationToken.None).GetAwaiter().GetResult()
@@ -327,7 +362,7 @@ namespace CyveTor.StandIn.Host
         static string Rename(int groupId, string name)
         {
             var result = Get<LocationsRepository>().UpdatePlaceAsync(groupId, name, null, false, null, CancellationToken.None).GetAwaiter().GetResult();
-            return "renamed: " + result;
+            return "renamed groups " + string.Join(",", result.UpdatedEntityIds);
         }
 
         /// <summary>license show | save key token | delete</summary>

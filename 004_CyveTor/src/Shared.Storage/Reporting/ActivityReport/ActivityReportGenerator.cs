@@ -118,6 +118,7 @@ namespace Shared.Storage.Reporting.ActivityReport
                 report.Groups.TryGetValue(activity.GroupId, out var group);
                 var groupList = activity.GroupListId.HasValue && report.GroupLists.TryGetValue(activity.GroupListId.Value, out var list) ? list : null;
                 activity.Key = group?.Key ?? groupList?.Key;
+                activity.Name = string.IsNullOrEmpty(activity.Name) ? groupList?.Name ?? group?.Name : activity.Name;
                 activity.GroupType = group?.GroupType;
                 activity.Color = groupList != null
                     ? Oblatix.CyveTor.Shared.Tags.TagUtil.GetColor(groupList.Color, groupList.GroupIds.Where(report.Groups.ContainsKey).Select(id => report.Groups[id]).ToArray(), g => g.Color, g => g.SkipColor)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Oblatix.CyveTor.Shared.Helpers;
-using CyveTor.Client.Common.Providers.TimelineSource.Locations.ActivityCreation;
 using Shared.Storage.DocumentDb;
 
 namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationSuggestions
@@ -16,7 +15,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationS
 			for (var i = 0; i < activities.Length; i++)
 			{
 				var activity = activities[i];
-				if (activity.DisplayName != LocationTimelineActivityFactory.UnknownPlace || activity.Location == null || idList.Contains(activity.ActivityId))
+				if (activity.DisplayName != "" || idList.Contains(activity.ActivityId))
 				{
 					continue;
 				}
