@@ -40,7 +40,9 @@ namespace CyveTor.StandIn.Host
     public sealed class AppHost
     {
         readonly string serverUrl;
+        readonly List<string> messages = new List<string>();
         CyveTorApplication app;
+        Task stopping = Task.CompletedTask;
 
         public AppHost(string dataFolder, string serverUrl)
         {
@@ -49,11 +51,11 @@ namespace CyveTor.StandIn.Host
             Directory.CreateDirectory(Device.DataDir);
             LoadDeviceState();
             Device.ManifestAssemblies.Add(typeof(CyveTorApplication).Assembly);
-            Device.ProcessKilled += () => Task.Run(Stop);
+            Device.ProcessKilled += () => stopping = Task.Run(Stop);
             Device.ActivityStarted += intent =>
             {
                 if (intent.Action == Intent.ActionMain && intent.Package == Device.PackageName && app == null)
-                    Task.Run(Start);
+                    stopping = stopping.ContinueWith(_ => Start());
             };
         }
 
@@ -90,6 +92,8 @@ namespace CyveTor.StandIn.Host
             });
             app = created;
             app.Started.GetAwaiter().GetResult();
+            Get<IObservable<CyveTor.Client.Android.Notifications.ApplicationNotifications.Events.NotificationMessagePublishedEvent>>()
+                .Subscribe(e => { lock (messages) messages.Add(e.Notification.Text); });
         }
 
         /// <summary>What Android does when the app's process ends; the app gets OnTerminate.</summary>
@@ -125,6 +129,7 @@ namespace CyveTor.StandIn.Host
 
         public string Execute(string line)
         {
+            stopping.GetAwaiter().GetResult();
             var words = Split(line);
             if (words.Length == 0)
                 return string.Empty;
@@ -155,6 +160,9 @@ namespace CyveTor.StandIn.Host
                 case "icon": return $"{Get<PoiIconCacheService>().LoadIconAsync(args[0], CancellationToken.None).GetAwaiter().GetResult()?.Length ?? 0} bytes";
                 case "appinfo": return AppInfo(args[0]);
                 case "idle": return Idle();
+                case "messages": lock (messages) return messages.Count == 0 ? "no messages" : string.Join(Environment.NewLine, messages);
+                case "edit": Get<CyveTor.Client.Android.Stopwatch.StopwatchController>().EditStopwatchAsync(args[0], args.Length > 1 ? args[1] : null).GetAwaiter().GetResult(); return "stopwatch edited";
+                case "mapbox": Get<CyveTor.Client.Android.Providers.Maps.MapboxMap.MapboxApi>().Configure(Application.Context); return $"Mapbox token '{Com.Mapbox.Mapboxsdk.Mapbox.AccessToken}', connected {Com.Mapbox.Mapboxsdk.Mapbox.Connected}";
                 case "start": Start(); return "started";
                 case "stop": Stop(); return "stopped";
                 default: return "unknown command " + words[0];
@@ -203,6 +211,8 @@ namespace CyveTor.StandIn.Host
             var intent = new Intent(args[0]);
             foreach (var extra in args.Skip(1).Select(a => a.Split('=', 2)))
                 intent.PutExtra(extra[0], extra[1]);
+            if (app == null)
+                Start();
             var count = 0;
             Device.MainLooper.Run(() => count = Device.SendBroadcast(intent));
             return $"delivered to {count} receivers";
@@ -299,7 +309,7 @@ namespace CyveTor.StandIn.Host
         }
 
         /// <summary>Time passes until every alarm is due: each fires once.</summary>
-        static string Alarms()
+        string Alarms()
         {
             List<(AlarmType Type, long TriggerAt, long Interval, PendingIntent Operation)> alarms;
             lock (AlarmManager.Alarms)
@@ -308,7 +318,12 @@ namespace CyveTor.StandIn.Host
                 AlarmManager.Alarms.RemoveAll(a => a.Interval == 0);
             }
             foreach (var alarm in alarms)
+            {
+                if (app == null && alarm.Operation.Kind == "broadcast")
+                    Start();
                 Device.MainLooper.Run(() => alarm.Operation.Send());
+                stopping.GetAwaiter().GetResult();
+            }
             return string.Join(Environment.NewLine, alarms.Select(a => $"fired {a.Operation.Kind} {a.Operation.Intent.Action}{(a.Interval > 0 ? $" (repeats every {a.Interval / 1000}s)" : string.Empty)}"));
         }
 

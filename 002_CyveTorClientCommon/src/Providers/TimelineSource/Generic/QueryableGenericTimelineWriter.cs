@@ -40,7 +40,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
             var sequence = GetLastChangeId(changesToInsert, timeline);
             var groupsMap = await PlaceQueriedActivity(timeline, queryableActivities.Select(x => x.Identifier).GroupBy(x => x.Key).Select(x => x.First()).ToArray(), 
                 changesToInsert, sequence, GetGroupEntityId(changesToInsert, timeline), cancellationToken).ConfigureAwait(false);
-            foreach (var queryableActivity in queryableActivities.OrderBy(x => x.StartUtcTime))
+            foreach (var queryableActivity in queryableActivities.Where(x => x.EndUtcTime > x.StartUtcTime).OrderBy(x => x.StartUtcTime))
             {
                 var from = new DateTimeOffset(queryableActivity.StartUtcTime.ToLocalTime()).RemoveMilliseconds();
                 var to = new DateTimeOffset(queryableActivity.EndUtcTime.ToLocalTime()).RemoveMilliseconds();

@@ -144,7 +144,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
 
             foreach (var schema in timelineSchemas)
             {
-                var remoteTimeline = await remoteTimelineConfigurator.FindServerTimelineAsync(schema, settings, TimelineUpdateProtocol.ChangeLog, cancellationToken).ConfigureAwait(false);
+                var remoteTimeline = await remoteTimelineConfigurator.FindServerTimelineAsync(schema, settings, null, cancellationToken).ConfigureAwait(false);
                 if (remoteTimeline == null)
                 {
                     missingSchemas.Add(schema);
@@ -152,7 +152,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
                 }
 
                 if (remoteTimeline.UpdateProtocol != TimelineUpdateProtocol.ChangeLog.ToString())
-                    await PullRemoteLegacyTimelineAsync(remoteTimeline, cancellationToken).ConfigureAwait(false);
+                {
+                    timelineKeys.Add(await PullRemoteLegacyTimelineAsync(remoteTimeline, cancellationToken).ConfigureAwait(false));
+                    continue;
+                }
 
                 timelineKeys.Add(await remoteTimelineConfigurator.PullRemoteTimelineAsync(remoteTimeline, TimelineHome.Device, homeEnvironment, cancellationToken).ConfigureAwait(false));
             }
