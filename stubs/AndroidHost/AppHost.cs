@@ -47,10 +47,12 @@ namespace CyveTor.StandIn.Host
         public AppHost(string dataFolder, string serverUrl)
         {
             this.serverUrl = serverUrl;
+            Device.Reset();
             Device.DataDir = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Device.DataDir);
             LoadDeviceState();
-            Device.ManifestAssemblies.Add(typeof(CyveTorApplication).Assembly);
+            if (!Device.ManifestAssemblies.Contains(typeof(CyveTorApplication).Assembly))
+                Device.ManifestAssemblies.Add(typeof(CyveTorApplication).Assembly);
             Device.ProcessKilled += () => stopping = Task.Run(Stop);
             Device.ActivityStarted += intent =>
             {

@@ -107,7 +107,7 @@ namespace CyveTor.StandIn.Server
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
 
-                if (segments.Length > 0 && segments[0] == "api" && token != null && request.Headers["Authorization"] != "Bearer " + token)
+                if (segments.Length > 2 && segments[0] == "api" && segments[2] != "errorcodes" && token != null && request.Headers["Authorization"] != "Bearer " + token)
                     response = Error(HttpStatusCode.Unauthorized, "AuthenticationRequired", "The server needs you to sign in.");
                 else
                     response = Route(request.HttpMethod, segments, query, body) ?? Error(HttpStatusCode.MethodNotAllowed, "MethodNotAllowed", request.HttpMethod + " " + path);

@@ -65,6 +65,30 @@ namespace Android.StandIn
 
         internal static void KillProcess() => ProcessKilled?.Invoke();
 
+        /// <summary>Another device: nothing of the one before stays.</summary>
+        public static void Reset()
+        {
+            EndProcess();
+            Android.Support.V4.App.JobIntentService.DestroyAll();
+            lock (SyncRoot) StickyIntents.Clear();
+            lock (log) log.Clear();
+            ProcessKilled = null;
+            ActivityStarted = null;
+            ScreenInteractive = true;
+            ActiveNetwork = new Net.NetworkInfo(Net.ConnectivityType.Wifi, true);
+            GrantedPermissions.Clear();
+            ExternalServices.Clear();
+            StartedServices.Clear();
+            NotificationManager.Shown.Clear();
+            AlarmManager.Alarms.Clear();
+            AndroidX.Work.WorkManager.Instance.Enqueued.Clear();
+            Android.Gms.Location.FusedLocationProviderClient.Requests.Clear();
+            Android.Gms.Location.ActivityRecognitionClient.Requests.Clear();
+            ContentResolver.CallLogRows.Clear();
+            ContentResolver.ContactRows.Clear();
+            Content.PM.PackageManager.Installed.Clear();
+        }
+
         /// <summary>What ends with the app's process: the receivers it registered and its exception handlers.</summary>
         public static void EndProcess()
         {
