@@ -118,10 +118,17 @@ namespace CyveTor.StandIn.Server
             }
 
             Log?.Invoke($"{request.HttpMethod} {request.Url.PathAndQuery} -> {(int)response.Status}");
-            context.Response.StatusCode = (int)response.Status;
-            context.Response.ContentType = response.ContentType;
-            context.Response.OutputStream.Write(response.Body, 0, response.Body.Length);
-            context.Response.Close();
+            try
+            {
+                context.Response.StatusCode = (int)response.Status;
+                context.Response.ContentType = response.ContentType;
+                context.Response.OutputStream.Write(response.Body, 0, response.Body.Length);
+                context.Response.Close();
+            }
+            catch (Exception) when (!listener.IsListening)
+            {
+                // the server was stopped while it answered
+            }
         }
 
         Response Route(string method, string[] s, System.Collections.Specialized.NameValueCollection query, string body)

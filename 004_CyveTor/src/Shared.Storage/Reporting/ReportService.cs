@@ -22,8 +22,8 @@ namespace Shared.Storage.Reporting
         }
 
         /// <summary>
-        /// Waits until the report of the timeline has caught up with the change at position; after the timeout the
-        /// report is returned as it is. Null when the timeline has no report.
+        /// Waits until the report of the timeline has caught up with the change at position; null when it has not
+        /// within the timeout.
         /// </summary>
         public async Task<Report> WaitForReportAsync(string reportName, string publishKey, long position, TimeSpan timeout, CancellationToken cancellationToken)
         {
@@ -36,9 +36,14 @@ namespace Shared.Storage.Reporting
             while (true)
             {
                 var report = await _activityReportGenerator.GetReportAsync(publishKey, cancellationToken).ConfigureAwait(false);
-                if (report == null || report.SubscriptionPosition >= position || waited.Elapsed >= timeout)
+                if (report != null && report.SubscriptionPosition >= position)
                 {
                     return report;
+                }
+
+                if (waited.Elapsed >= timeout)
+                {
+                    return null;
                 }
 
                 await Task.Delay(TimeSpan.FromMilliseconds(20), cancellationToken).ConfigureAwait(false);

@@ -27,20 +27,23 @@ namespace Shared.Storage.Reporting.ActivityReport.ActivityReader
     }
 
     /// <summary>
-    /// Reads the activities of a timeline's report that overlap a period (times without a kind are local).
+    /// Reads the activities of a timeline's report that overlap a period (times without a kind are local), once the
+    /// report has caught up with the timeline as it was given.
     /// </summary>
     public class ActivityReader : IActivityReader
     {
-        private readonly IActivityReportDatabase _reportDatabase;
+        private static readonly TimeSpan ReportTimeout = TimeSpan.FromSeconds(5);
 
-        public ActivityReader(IActivityReportDatabase reportDatabase)
+        private readonly ReportService _reportService;
+
+        public ActivityReader(ReportService reportService)
         {
-            _reportDatabase = reportDatabase;
+            _reportService = reportService;
         }
 
         public async Task<ActivityReaderResult> GetActivitiesAsync(Timeline timeline, DateTime from, DateTime to, bool includeAllGroups, CancellationToken cancellationToken)
         {
-            var report = await _reportDatabase.GetReportAsync(timeline.PublishKey, cancellationToken).ConfigureAwait(false);
+            var report = await _reportService.WaitForReportAsync(ReportNames.Get<ActivityReportGenerator>(), timeline.PublishKey, timeline.GetLastChangeId()?.Sequence ?? 0, ReportTimeout, cancellationToken).ConfigureAwait(false);
             if (report == null)
             {
                 return new ActivityReaderResult();
