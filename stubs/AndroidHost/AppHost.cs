@@ -50,6 +50,7 @@ namespace CyveTor.StandIn.Host
             Device.Reset();
             Device.DataDir = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Device.DataDir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Device.DataDir, ".config"));
             LoadDeviceState();
             if (!Device.ManifestAssemblies.Contains(typeof(CyveTorApplication).Assembly))
                 Device.ManifestAssemblies.Add(typeof(CyveTorApplication).Assembly);
@@ -129,9 +130,17 @@ namespace CyveTor.StandIn.Host
 
         static T Get<T>() => ServiceLocator.Current.GetInstance<T>();
 
+        /// <summary>Runs one command; a stop or start the command set off has happened when it returns.</summary>
         public string Execute(string line)
         {
             stopping.GetAwaiter().GetResult();
+            var result = Dispatch(line);
+            stopping.GetAwaiter().GetResult();
+            return result;
+        }
+
+        string Dispatch(string line)
+        {
             var words = Split(line);
             if (words.Length == 0)
                 return string.Empty;

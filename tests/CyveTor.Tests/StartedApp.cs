@@ -16,7 +16,7 @@ namespace CyveTor.Tests
     {
         private readonly bool _ownsServer;
 
-        public StartedApp(StandInServer server = null, string serverDataFolder = null, string token = null)
+        public StartedApp(StandInServer server = null, string serverDataFolder = null, string token = null, Action<string> prepareDataFolder = null)
         {
             _ownsServer = server == null;
             Server = server ?? new StandInServer(0, serverDataFolder, token);
@@ -24,6 +24,7 @@ namespace CyveTor.Tests
                 Server.Start();
             DataFolder = Path.Combine(Path.GetTempPath(), "cyvetor-test-" + Guid.NewGuid().ToString("N"));
             Host = new AppHost(DataFolder, Server.Url);
+            prepareDataFolder?.Invoke(DataFolder);
             Host.Start();
         }
 

@@ -130,6 +130,7 @@ namespace CyveTor.Client.Android
             {
                 await _startupServices.StartAsync(_container, CancellationToken.None).ConfigureAwait(false);
                 _container.Resolve<ManualCrashLogEventHandler>();
+                _container.Resolve<ICloudLicenseService>();
                 _container.Resolve<SystemNotificationUpdater>().Initialize(ApplicationInfo.Icon, ApplicationInfo.Icon, PackageManager.GetLaunchIntentForPackage(PackageName));
                 CyveTorClientService.Invoke(this, CyveTorClientService.CreateScheduleSynchronizationIntent(false));
             }
