@@ -40,6 +40,7 @@ namespace CyveTor.StandIn.Host
     public sealed class AppHost
     {
         readonly string serverUrl;
+        readonly System.Xml.Linq.XElement manifest = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml"));
         readonly List<string> messages = new List<string>();
         CyveTorApplication app;
         Task stopping = Task.CompletedTask;
@@ -48,6 +49,7 @@ namespace CyveTor.StandIn.Host
         {
             this.serverUrl = serverUrl;
             Device.Reset();
+            Device.PackageName = (string)manifest.Attribute("package");
             Device.DataDir = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(Device.DataDir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Device.DataDir, ".config"));
@@ -286,9 +288,12 @@ namespace CyveTor.StandIn.Host
             return "contact added";
         }
 
-        /// <summary>The user grants a permission; the app's permission screen (missing) would publish the grant.</summary>
-        static string Grant(string permission)
+        /// <summary>The user grants a permission the manifest asks for (or an app op); the app's permission screen (missing) would publish the grant.</summary>
+        string Grant(string permission)
         {
+            System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+            if (permission.StartsWith("android.permission.") && manifest.Elements("uses-permission").All(p => (string)p.Attribute(android + "name") != permission))
+                return permission + " is not in the app's manifest";
             Device.GrantedPermissions.Add(permission);
             SaveDeviceState();
             Get<IObserver<PermissionGrantedEvent>>().OnNext(new PermissionGrantedEvent(permission));
