@@ -71,12 +71,7 @@ namespace Android.Gms.Location
 
         public static ActivityRecognitionResult ExtractResult(Intent intent) => intent.Extras.Get(ExtraKey) as ActivityRecognitionResult;
 
-        internal Bundle ToExtras()
-        {
-            var extras = new Bundle();
-            extras.PutParcelable(ExtraKey, this);
-            return extras;
-        }
+        internal Bundle ToExtras() => PendingResults.Extras(ExtraKey, this);
     }
 
     public class LocationResult : Java.Lang.Object, IParcelable
@@ -94,12 +89,7 @@ namespace Android.Gms.Location
 
         public static LocationResult ExtractResult(Intent intent) => intent.Extras.Get(ExtraKey) as LocationResult;
 
-        internal Bundle ToExtras()
-        {
-            var extras = new Bundle();
-            extras.PutParcelable(ExtraKey, this);
-            return extras;
-        }
+        internal Bundle ToExtras() => PendingResults.Extras(ExtraKey, this);
     }
 
     public class LocationAvailability : Java.Lang.Object, IParcelable
@@ -115,12 +105,7 @@ namespace Android.Gms.Location
 
         public static LocationAvailability ExtractLocationAvailability(Intent intent) => intent.Extras.Get(ExtraKey) as LocationAvailability;
 
-        internal Bundle ToExtras()
-        {
-            var extras = new Bundle();
-            extras.PutParcelable(ExtraKey, this);
-            return extras;
-        }
+        internal Bundle ToExtras() => PendingResults.Extras(ExtraKey, this);
     }
 
     public class LocationRequest : Java.Lang.Object
@@ -194,9 +179,7 @@ namespace Android.Gms.Location
         {
             PendingIntent[] intents;
             lock (Requests) intents = Requests.Select(r => r.Intent).ToArray();
-            foreach (var intent in intents)
-                intent.Send(extras);
-            return intents.Length;
+            return PendingResults.Send(intents, extras);
         }
     }
 
@@ -230,8 +213,24 @@ namespace Android.Gms.Location
         {
             PendingIntent[] intents;
             lock (Requests) intents = Requests.Select(r => r.Intent).ToArray();
+            return PendingResults.Send(intents, result.ToExtras());
+        }
+    }
+
+    /// <summary>How Play services hands a result to the pending intents registered for it.</summary>
+    static class PendingResults
+    {
+        public static Bundle Extras(string key, IParcelable result)
+        {
+            var extras = new Bundle();
+            extras.PutParcelable(key, result);
+            return extras;
+        }
+
+        public static int Send(PendingIntent[] intents, Bundle extras)
+        {
             foreach (var intent in intents)
-                intent.Send(result.ToExtras());
+                intent.Send(extras);
             return intents.Length;
         }
     }
