@@ -16,13 +16,13 @@ namespace CyveTor.Tests
     {
         private readonly bool _ownsServer;
 
-        public StartedApp(StandInServer server = null, string serverDataFolder = null, string token = null, Action<string> prepareDataFolder = null)
+        public StartedApp(StandInServer server = null, string serverDataFolder = null, string token = null, Action<string> prepareDataFolder = null, string dataFolder = null)
         {
             _ownsServer = server == null;
             Server = server ?? new StandInServer(0, serverDataFolder, token);
             if (_ownsServer)
                 Server.Start();
-            DataFolder = Path.Combine(Path.GetTempPath(), "cyvetor-test-" + Guid.NewGuid().ToString("N"));
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "cyvetor-test-" + Guid.NewGuid().ToString("N"));
             Host = new AppHost(DataFolder, Server.Url);
             prepareDataFolder?.Invoke(DataFolder);
             Host.Start();

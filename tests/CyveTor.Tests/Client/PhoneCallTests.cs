@@ -105,7 +105,7 @@ namespace CyveTor.Tests.Client
                 var local = app.Get<TimelineProvider>().PhoneCallsTimeline.TimelineKey;
                 Assert.Equal((CallType.Incoming, "+43777000", "Old Friend"), History(app).Select(c => (c.CallType, c.Number, c.ContactName)).Single());
                 Assert.DoesNotContain("legacy-calls", app.Server.TimelineKeys());
-                Assert.Contains(local, app.Server.TimelineKeys());
+                Assert.Equal(new[] { "Old Friend (+43777000)", "Incoming Old Friend (+43777000)" }, app.Server.GetChanges(local).Select(c => (string)c["Values"]["Name"]));
                 Assert.Null(app.Get<GlobalAppSettings>().GetSnapshot().Get<string>(nameof(GlobalAppSettingsModel.LegacyCallsTimelineKey)));
             }
         }

@@ -26,7 +26,7 @@ namespace CyveTor.Tests.Client
             {
                 server.Start();
                 var start = DateTimeOffset.Now.Date.AddHours(9);
-                string firstDevice;
+                string firstDevice, firstFolder, secondFolder;
                 using (var first = new StartedApp(server))
                 {
                     first.Synchronize();
@@ -35,6 +35,9 @@ namespace CyveTor.Tests.Client
                     StartedApp.WaitFor(() => first.Get<StopwatchState>().CurrentStopwatchInstance != null);
                     first.Synchronize();
                     firstDevice = first.Get<IDeviceInfoReader>().GetDeviceInfoAsync(CancellationToken.None).Result.EnvironmentId;
+                    first.Run("network none");
+                    Assert.NotNull(first.Get<ServerTagRepository>().SaveTagAsync("Travel,Train", null, start.AddHours(2), start.AddHours(3), CancellationToken.None).Result);
+                    firstFolder = first.DataFolder;
                 }
 
                 Assert.Equal(new[] { "Review" }, server.ClientStates[firstDevice]["StopwatchState"]["Tags"].ToObject<string[]>());
@@ -46,6 +49,20 @@ namespace CyveTor.Tests.Client
                     Assert.Contains(activities, a => a.DisplayName == "Design, Website" && a.Notes == "mockups" && a.ActualStartTime == start);
                     second.Synchronize();
                     StartedApp.WaitFor(() => second.Get<TagCombinationListCache>().TagCombinationLists.SelectMany(l => l.TagCombinations).Any(c => c.Tags.SequenceEqual(new[] { "Design", "Website" })));
+                    Assert.NotNull(second.Get<ServerTagRepository>().SaveTagAsync("Review,Code", null, start.AddHours(4), start.AddHours(5), CancellationToken.None).Result);
+                    second.Synchronize();
+                    secondFolder = second.DataFolder;
+                }
+
+                // Each device made a change before either synchronized it: both reach the server and both devices.
+                foreach (var folder in new[] { firstFolder, secondFolder })
+                {
+                    using (var device = new StartedApp(server, dataFolder: folder))
+                    {
+                        device.Synchronize();
+                        var names = device.Get<ServerTagRepository>().GetActivitiesAsync(start.Date, start.Date.AddDays(1), CancellationToken.None).Result.Select(a => a.DisplayName);
+                        Assert.Equal(new[] { "Design, Website", "Travel, Train", "Review, Code" }, names);
+                    }
                 }
             }
         }

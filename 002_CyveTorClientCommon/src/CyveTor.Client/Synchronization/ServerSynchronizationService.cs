@@ -8,6 +8,7 @@ using CyveTor.Client.Storage.Synchronization;
 using Oblatix.CyveTor.Shared.DeviceInformation;
 using Oblatix.CyveTor.Shared.Logging;
 using Oblatix.CyveTor.Shared.SystemInformation;
+using Shared.Storage;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 
 namespace CyveTor.Client.Synchronization
@@ -89,29 +90,47 @@ namespace CyveTor.Client.Synchronization
                     remote = await remoteDatabase.CreateTimelineMasterAsync(timeline.TimelineKey, null, timeline.Schema.Type, false, true, cancellationToken).ConfigureAwait(false);
                 }
 
-                if (direction.HasFlag(TimelineSynchronizationDirection.FromLocalToServer))
+                // The pull starts where the last one ended, before this run's push.
+                var lastPulledChangeId = (await localDatabase.GetTimelineStateAsync(timeline.TimelineKey, cancellationToken).ConfigureAwait(false)).LastPublicChangeId;
+                var pushedChangeIds = new HashSet<RandomSequence>();
+
+                // A master with no changes yet also gets those its timeline already had from elsewhere (e.g. a legacy master).
+                var isNewMaster = remote.LastPublicChangeId == null && lastPulledChangeId != null;
+                if (isNewMaster || direction.HasFlag(TimelineSynchronizationDirection.FromLocalToServer))
                 {
-                    var changes = await localDatabase.GetPrivateChangesAsync(timeline.TimelineKey, cancellationToken).ConfigureAwait(false);
+                    var changes = isNewMaster
+                        ? await localDatabase.GetChangesAsync(timeline.TimelineKey, cancellationToken).ConfigureAwait(false)
+                        : await localDatabase.GetPrivateChangesAsync(timeline.TimelineKey, cancellationToken).ConfigureAwait(false);
                     if (changes.Any())
                     {
                         var pushed = await remoteDatabase.PushChangesAsync(timeline.TimelineKey, changes, cancellationToken).ConfigureAwait(false);
                         await localDatabase.CommitPrivateChangesAsync(timeline.TimelineKey, pushed.Committed, null, cancellationToken).ConfigureAwait(false);
                         remote = pushed.State;
+                        pushedChangeIds.UnionWith(pushed.Committed.Select(c => c.Value));
                     }
                 }
 
                 if (direction.HasFlag(TimelineSynchronizationDirection.FromServerToLocal))
                 {
-                    var local = await localDatabase.GetTimelineStateAsync(timeline.TimelineKey, cancellationToken).ConfigureAwait(false);
-                    while (remote.LastPublicChangeId != null && (local.LastPublicChangeId == null || local.LastPublicChangeId.Sequence < remote.LastPublicChangeId.Sequence))
+                    while (remote.LastPublicChangeId != null && (lastPulledChangeId == null || lastPulledChangeId.Sequence < remote.LastPublicChangeId.Sequence))
                     {
-                        var newChanges = await remoteDatabase.GetNewPublicChangesAsync(timeline.TimelineKey, local.LastPublicChangeId, maximumChangesPerRequest, cancellationToken).ConfigureAwait(false);
-                        local = await localDatabase.AddPublicChangesAsync(timeline.TimelineKey, local.LastPublicChangeId, newChanges.Changes, newChanges.TimelineSynchronizationState.LastPublicChangeId?.Sequence, cancellationToken).ConfigureAwait(false);
+                        var newChanges = await remoteDatabase.GetNewPublicChangesAsync(timeline.TimelineKey, lastPulledChangeId, maximumChangesPerRequest, cancellationToken).ConfigureAwait(false);
+
+                        // The changes just pushed are here already, in the master's order unless another device's change came before them.
+                        var changesToAdd = newChanges.Changes.SkipWhile(c => pushedChangeIds.Contains(c.ChangeId)).ToArray();
+                        if (changesToAdd.Any())
+                        {
+                            pushedChangeIds.Clear();
+                        }
+
+                        await localDatabase.AddPublicChangesAsync(timeline.TimelineKey, lastPulledChangeId, changesToAdd, newChanges.TimelineSynchronizationState.LastPublicChangeId?.Sequence, cancellationToken).ConfigureAwait(false);
                         remote = newChanges.TimelineSynchronizationState;
                         if (!newChanges.Changes.Any())
                         {
                             break;
                         }
+
+                        lastPulledChangeId = newChanges.Changes.Last().ChangeId;
                     }
                 }
 

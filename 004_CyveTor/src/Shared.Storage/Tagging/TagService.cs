@@ -161,7 +161,8 @@ namespace Shared.Storage.Tagging
         }
 
         /// <summary>
-        /// Collects the changes of one save, with the change and entity ids that follow the timeline's last ones.
+        /// Collects the changes of one save, with the change and entity ids that follow the timeline's last ones;
+        /// the change ids have a random part of their own, so that the changes of two devices never share an id.
         /// </summary>
         private class ChangeWriter
         {
@@ -171,7 +172,8 @@ namespace Shared.Storage.Tagging
 
             public ChangeWriter(Timeline timeline)
             {
-                _lastChangeId = timeline.GetLastChangeId();
+                var lastChangeId = timeline.GetLastChangeId();
+                _lastChangeId = lastChangeId == null ? null : new RandomSequence(RandomSequence.CreateNew().Random, lastChangeId.Sequence);
                 _lastEntityId = timeline.EntityId;
             }
 

@@ -103,6 +103,9 @@ namespace CyveTor.Client.Storage.Synchronization
 
         Task<Change[]> GetPrivateChangesAsync(string timelineKey, CancellationToken cancellationToken);
 
+        /// <summary>Every change of the timeline, public and private, in the order they were added.</summary>
+        Task<Change[]> GetChangesAsync(string timelineKey, CancellationToken cancellationToken);
+
         Task<TimelineSynchronizationState> CommitPrivateChangesAsync(string timelineKey, IReadOnlyList<KeyValuePair<RandomSequence, RandomSequence>> privateToPublicIds, long? lastMasterChangeSequence, CancellationToken cancellationToken);
     }
 
@@ -202,6 +205,8 @@ namespace CyveTor.Client.Storage.Synchronization
         }
 
         public Task<Change[]> GetPrivateChangesAsync(string timelineKey, CancellationToken cancellationToken) => _timelineService.GetPrivateChangesAsync(timelineKey, cancellationToken);
+
+        public async Task<Change[]> GetChangesAsync(string timelineKey, CancellationToken cancellationToken) => (await _timelineService.GetChangesAsync(timelineKey, long.MinValue, long.MaxValue, int.MaxValue, cancellationToken).ConfigureAwait(false)).Changes;
 
         public async Task<TimelineSynchronizationState> CommitPrivateChangesAsync(string timelineKey, IReadOnlyList<KeyValuePair<RandomSequence, RandomSequence>> privateToPublicIds, long? lastMasterChangeSequence, CancellationToken cancellationToken)
         {
