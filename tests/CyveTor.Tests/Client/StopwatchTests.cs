@@ -61,6 +61,9 @@ namespace CyveTor.Tests.Client
                 var edited = app.Get<StopwatchState>().CurrentStopwatchInstance;
                 Assert.Equal(("Support,Client A", "escalation", second), (edited.Context.TagCombination, edited.Context.Notes, edited.Context.StartTime));
                 Assert.Equal(app.Get<ServerTagRepository>().GetGroupCombinationColorAsync("Support,Client A", CancellationToken.None).Result, edited.Color);
+
+                app.Run("edit \" \" escalation");
+                Assert.Same(edited, app.Get<StopwatchState>().CurrentStopwatchInstance);
             }
         }
     }

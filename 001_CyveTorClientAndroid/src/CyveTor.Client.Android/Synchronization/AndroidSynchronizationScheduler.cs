@@ -180,7 +180,7 @@ namespace CyveTor.Client.Android.Synchronization {
                 var currentRequest = pendingRequest;
                 pendingRequest = SynchronizationRequest.Empty;
                 currentRequest.QueueNewRequest(request);
-                if (request.Operations == SynchronizationRequestOperation.Empty || cancellationToken.IsCancellationRequested) {
+                if (currentRequest.Operations == SynchronizationRequestOperation.Empty || cancellationToken.IsCancellationRequested) {
                     ApplicationLog.WriteNamedDebug("AndroidSynchronizationScheduler", string.Format("Queueing request {0} Token: {1}", request.Operations.HasFlag(SynchronizationRequestOperation.Empty), cancellationToken.IsCancellationRequested));
                     stateChangedSubject.OnNext(new SynchronizationStateChanged(false, true, null));
                     pendingRequest.QueueNewRequest(currentRequest);

@@ -149,7 +149,7 @@ namespace Shared.Storage.Tagging
 
         private static string ColorOf(Dictionary<string, GroupColor> groupColors, string tag)
         {
-            return groupColors.TryGetValue(tag, out var color) && color.Color != null ? color.Color : RandomColorGenerator.GetRandomColor(tag.ToLowerInvariant()).ToRgbString();
+            return groupColors.TryGetValue(tag, out var color) && color.Color != null ? color.Color : RandomColorGenerator.GetRandomColor(tag).ToRgbString();
         }
 
         private static KeyValuePair<string, object> Value(string name, object value) => new KeyValuePair<string, object>(name, value);

@@ -1,6 +1,9 @@
 namespace Oblatix.CyveTor.Shared.SystemInformation
 {
     using System;
+    using System.Linq;
+    using System.Net.NetworkInformation;
+    using System.Net.Sockets;
     using System.Runtime.InteropServices;
 
     using Android.OS;
@@ -48,7 +51,13 @@ namespace Oblatix.CyveTor.Shared.SystemInformation
 
         public string DotNet => RuntimeInformation.FrameworkDescription;
 
-        public string DeviceAddress => null;
+        /// <summary>The device's address on its network: of an interface that is up, other than loopback, IPv4 first; null when it has none.</summary>
+        public string DeviceAddress => NetworkInterface.GetAllNetworkInterfaces()
+            .Where(i => i.OperationalStatus == OperationalStatus.Up && i.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+            .SelectMany(i => i.GetIPProperties().UnicastAddresses)
+            .Select(a => a.Address)
+            .OrderBy(a => a.AddressFamily != AddressFamily.InterNetwork)
+            .FirstOrDefault()?.ToString();
 
         [Obsolete("The environment of a timeline comes from the timeline; this is the environment of this installation.")]
         public static SystemEnvironment CreateCurrent(SystemInfo systemInfo, DeviceInfo deviceInfo)

@@ -30,7 +30,10 @@ namespace Oblatix.CyveTor.Shared.Tags
         /// </summary>
         public static string[] GetDisplayKeyWithoutLabels(string[] tags) => tags.Where(tag => !TagLabels.IsLabel(tag)).ToArray();
 
-        public static string GetDisplayName(params string[] tags) => string.Join(Separator + " ", tags);
+        /// <summary>
+        /// The single tags of the tags (or combinations) given, joined for display; empty when they hold no tag.
+        /// </summary>
+        public static string GetDisplayName(params string[] tags) => string.Join(Separator + " ", GetAllSingleTagsInSingleCasingFromTagCombination(string.Join(Separator.ToString(), tags)));
 
         public static string GetTagCombinationDisplayName(string tagCombination)
         {
