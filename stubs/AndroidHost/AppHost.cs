@@ -41,7 +41,7 @@ namespace CyveTor.StandIn.Host
     {
         readonly string serverUrl;
         readonly System.Xml.Linq.XElement manifest = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml"));
-        readonly List<string> messages = new List<string>();
+        readonly List<KeyValuePair<string, string>> messages = new List<KeyValuePair<string, string>>();
         CyveTorApplication app;
         Task stopping = Task.CompletedTask;
 
@@ -98,7 +98,12 @@ namespace CyveTor.StandIn.Host
             app = created;
             app.Started.GetAwaiter().GetResult();
             Get<IObservable<CyveTor.Client.Android.Notifications.ApplicationNotifications.Events.NotificationMessagePublishedEvent>>()
-                .Subscribe(e => { lock (messages) messages.Add(e.Notification.Text); });
+                .Subscribe(e => { lock (messages) messages.Add(new KeyValuePair<string, string>(e.Notification.Id, e.Notification.Text)); });
+            Get<IObservable<CyveTor.Client.Android.Notifications.ApplicationNotifications.Events.NotificationClearRequestEvent>>()
+                .Subscribe(e => { lock (messages) messages.RemoveAll(m => m.Key == e.NotificationId); });
+            // The app's trust screen (missing) shows a certificate that failed validation the first time it is reported.
+            Get<CyveTor.Client.Android.SslCertificates.SslCertificateExceptionService>().Observe()
+                .Subscribe(f => { if (f.IsNew) lock (messages) messages.Add(new KeyValuePair<string, string>("ssl:" + f.Thumbprint, $"certificate {f.Thumbprint} not trusted ({f.SslPolicyErrors}); trust it with: trust {f.Thumbprint}")); });
         }
 
         /// <summary>What Android does when the app's process ends; the app gets OnTerminate.</summary>
@@ -173,7 +178,8 @@ namespace CyveTor.StandIn.Host
                 case "icon": return $"{Get<PoiIconCacheService>().LoadIconAsync(args[0], CancellationToken.None).GetAwaiter().GetResult()?.Length ?? 0} bytes";
                 case "appinfo": return AppInfo(args[0]);
                 case "idle": return Idle();
-                case "messages": lock (messages) return messages.Count == 0 ? "no messages" : string.Join(Environment.NewLine, messages);
+                case "messages": lock (messages) return messages.Count == 0 ? "no messages" : string.Join(Environment.NewLine, messages.Select(m => m.Value));
+                case "trust": return Trust(args[0]);
                 case "edit": Get<CyveTor.Client.Android.Stopwatch.StopwatchController>().EditStopwatchAsync(args[0], args.Length > 1 ? args[1] : null).GetAwaiter().GetResult(); return "stopwatch edited";
                 case "mapbox": Get<CyveTor.Client.Android.Providers.Maps.MapboxMap.MapboxApi>().Configure(Application.Context); return $"Mapbox token '{Com.Mapbox.Mapboxsdk.Mapbox.AccessToken}', connected {Com.Mapbox.Mapboxsdk.Mapbox.Connected}";
                 case "start": Start(); return "started";
@@ -199,15 +205,20 @@ namespace CyveTor.StandIn.Host
             var words = new List<string>();
             var word = new StringBuilder();
             var quoted = false;
+            var hasQuotes = false;
             foreach (var c in line.Trim() + " ")
             {
                 if (c == '"')
+                {
                     quoted = !quoted;
+                    hasQuotes = true;
+                }
                 else if (c == ' ' && !quoted)
                 {
-                    if (word.Length > 0)
+                    if (word.Length > 0 || hasQuotes)
                         words.Add(word.ToString());
                     word.Clear();
+                    hasQuotes = false;
                 }
                 else
                     word.Append(c);
@@ -215,7 +226,7 @@ namespace CyveTor.StandIn.Host
             return words.ToArray();
         }
 
-        static DateTime Time(string[] args, int index) => args.Length > index ? DateTime.Parse(args[index], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeLocal) : DateTime.UtcNow;
+        static DateTime Time(string[] args, int index) => args.Length > index ? DateTime.Parse(args[index], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) : DateTime.UtcNow;
 
         static long Millis(DateTime utc) => new DateTimeOffset(utc, TimeSpan.Zero).ToUnixTimeMilliseconds();
 
@@ -388,6 +399,14 @@ namespace CyveTor.StandIn.Host
                 default:
                     return "unknown history " + what;
             }
+        }
+
+        /// <summary>The trust screen (missing): the user trusts a certificate that failed validation.</summary>
+        string Trust(string thumbprint)
+        {
+            Get<CyveTor.Client.Storage.SslCertificates.ISslCertificateExceptionDatabase>().SaveAsync(thumbprint, CancellationToken.None).GetAwaiter().GetResult();
+            lock (messages) messages.RemoveAll(m => m.Key == "ssl:" + thumbprint);
+            return "trusted " + thumbprint;
         }
 
         static string Rename(int groupId, string name)
