@@ -60,12 +60,8 @@ namespace CyveTor.Client.Licensing.Cloud
     /// </summary>
     public interface ICloudLicenseService
     {
-        License GetLicense();
-
         string SaveLicense(string licenseName, string licenseKey, string encryptedToken);
 
         void DeleteLicense();
-
-        DateTime GetReleaseDate();
     }
 }

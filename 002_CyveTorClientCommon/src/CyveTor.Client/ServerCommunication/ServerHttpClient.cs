@@ -292,7 +292,6 @@ namespace CyveTor.Client.ServerCommunication.V2.Resources
 
     public class ErrorCodeHelpResource
     {
-        public string ErrorCode { get; set; }
         public string Message { get; set; }
         public string HelpUrl { get; set; }
     }

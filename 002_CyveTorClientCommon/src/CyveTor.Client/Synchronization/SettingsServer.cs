@@ -17,14 +17,12 @@ namespace CyveTor.Client.Synchronization
 
     public enum SettingsServerType
     {
-        Classic,
-        Cloud
+        Classic
     }
 
     public enum ApproveServerTagsType
     {
-        Always,
-        Never
+        Always
     }
 
     /// <summary>

@@ -43,15 +43,11 @@ namespace Oblatix.CyveTor.Shared
     public static class ObjectExtensions
     {
         public static T ConvertTo<T>(this object value) => (T)value;
-
-        public static bool IsEqualToEither<T>(this T value, T first, T second) => Equals(value, first) || Equals(value, second);
     }
 
     public static class DateTimeExtensions
     {
         public static long ToUnixMilliseconds(this DateTime dateTime) => new DateTimeOffset(dateTime.ToUniversalTime()).ToUnixTimeMilliseconds();
-
-        public static long? ToUnixMilliseconds(this DateTime? dateTime) => dateTime?.ToUnixMilliseconds();
 
         public static DateTime UnixMillisecondsToLocalTime(this long milliseconds) => DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).LocalDateTime;
     }

@@ -169,14 +169,6 @@ namespace Shared.Storage.Timelines
         {
             return new CreateTimeline(timelineKey, publishKey ?? Guid.NewGuid().ToString(), schema, homeEnvironment, true, null);
         }
-
-        /// <summary>
-        /// A local replica of a master on the server, whose change log had reached lastMasterChangeSequence.
-        /// </summary>
-        public static CreateTimeline ReplicaOf(string masterKey, ChangeLogSchema schema, SystemEnvironment homeEnvironment, long? lastMasterChangeSequence)
-        {
-            return new CreateTimeline(Guid.NewGuid().ToString(), masterKey, schema, homeEnvironment, true, lastMasterChangeSequence);
-        }
     }
 
     /// <summary>

@@ -59,8 +59,5 @@ namespace Oblatix.CyveTor.Shared.AppSettings
     /// </summary>
     public interface IDynamicSettingsSource : IObservable<DynamicSettings>, IDisposable
     {
-        DynamicSettings Settings { get; set; }
-
-        void Refresh();
     }
 }

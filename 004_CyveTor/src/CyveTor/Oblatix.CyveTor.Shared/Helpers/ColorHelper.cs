@@ -48,24 +48,5 @@ namespace Oblatix.CyveTor.Shared.Helpers
     public static class SequenceHelpers
     {
         public static string Left(this string value, int length) => value == null || value.Length <= length ? value : value.Substring(0, length);
-
-        /// <summary>
-        /// Whether the sequence begins with the items of prefix.
-        /// </summary>
-        public static bool StartsWith<T>(this System.Collections.Generic.IEnumerable<T> items, System.Collections.Generic.IEnumerable<T> prefix, System.Collections.Generic.IEqualityComparer<T> comparer)
-        {
-            using (var itemEnumerator = items.GetEnumerator())
-            {
-                foreach (var prefixItem in prefix)
-                {
-                    if (!itemEnumerator.MoveNext() || !comparer.Equals(itemEnumerator.Current, prefixItem))
-                    {
-                        return false;
-                    }
-                }
-            }
-
-            return true;
-        }
     }
 }

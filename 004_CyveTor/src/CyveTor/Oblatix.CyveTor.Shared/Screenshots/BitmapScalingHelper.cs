@@ -5,8 +5,7 @@ namespace Oblatix.CyveTor.Shared.Screenshots.Image
 {
     public enum ImageFormat
     {
-        Png,
-        Jpeg
+        Png
     }
 
     public class ImageSize

@@ -6,8 +6,6 @@ namespace Shared.Storage.Timelines.Caching
 
     public interface ITimelineCache
     {
-        Timeline[] Timelines { get; }
-
         Task RefreshTimelineListIfStaleAsync(TimeSpan maximumAge, CancellationToken cancellationToken);
     }
 

@@ -120,10 +120,6 @@ namespace Shared.Storage.Timelines.ChangeLogs
         public static Change CreateNew(RandomSequence changeId, EntityTypes entityType, int entityId, EntityValues values) => new Change(changeId, entityType, entityId, values);
 
         public Change CreateUpdate(Func<RandomSequence> createChangeId, EntityValues newValues) => new Change(createChangeId(), EntityType, EntityId, newValues);
-
-        public Change CreateDeletion(Func<RandomSequence> createChangeId) => CreateUpdate(createChangeId, NewValues.AddOrReplaceWith(new KeyValuePair<string, object>(EntityPropertyNames.Deleted, true)));
-
-        public Change WithChangeId(RandomSequence changeId) => new Change(changeId, EntityType, EntityId, NewValues);
     }
 
     /// <summary>

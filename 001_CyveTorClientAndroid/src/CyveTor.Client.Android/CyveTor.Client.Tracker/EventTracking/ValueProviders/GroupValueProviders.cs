@@ -1,5 +1,3 @@
-using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
-
 namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
 {
     /// <summary>
@@ -7,19 +5,10 @@ namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
     /// </summary>
     public abstract class ApplicationGroupValueProvider
     {
-        public abstract string GetGroupName(string packageName);
     }
 
     public class ApplicationGroupValueProviderImpl : ApplicationGroupValueProvider
     {
-        private readonly AndroidApplicationInfoProvider applicationInfoProvider;
-
-        public ApplicationGroupValueProviderImpl(AndroidApplicationInfoProvider applicationInfoProvider)
-        {
-            this.applicationInfoProvider = applicationInfoProvider;
-        }
-
-        public override string GetGroupName(string packageName) => applicationInfoProvider.GetApplicationName(packageName);
     }
 
     /// <summary>
@@ -27,6 +16,5 @@ namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
     /// </summary>
     public class DocumentGroupValueProvider
     {
-        public string GetGroupName(string document) => UrlHelper.ExtractUrl(document)?.Host ?? document;
     }
 }
