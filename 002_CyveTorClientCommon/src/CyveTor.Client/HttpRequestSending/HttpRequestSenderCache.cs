@@ -8,26 +8,6 @@ using System.Threading.Tasks;
 
 namespace CyveTor.Client.HttpRequestSending
 {
-    public interface IHttpRequestSender : IDisposable
-    {
-        Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken);
-    }
-
-    /// <summary>
-    /// Decides whether the app may make requests now; throws HttpRequestRestrictionException when it may not.
-    /// </summary>
-    public interface IHttpRequestRestrictionHandler
-    {
-        void AssertRestrictions();
-    }
-
-    public class HttpRequestRestrictionException : Exception
-    {
-        public HttpRequestRestrictionException(string message) : base(message)
-        {
-        }
-    }
-
     /// <summary>
     /// One HTTP client per credentials, shared by the senders it gives out. Every request is first checked
     /// against the restrictions; server certificates are checked by the process-wide validation callback.

@@ -30,42 +30,4 @@ namespace Oblatix.CyveTor.Shared
             return other != null && items.SequenceEqual(other);
         }
     }
-
-    public static class StringExtensions
-    {
-        public static bool IsAnyOf(this string value, StringComparer comparer, params string[] values) => values.Contains(value, comparer);
-
-        public static bool IsAnyOfIgnoringCase(this string value, params string[] values) => value.IsAnyOf(StringComparer.OrdinalIgnoreCase, values);
-
-        public static bool EqualsIgnoringCase(this string value, string other) => string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
-    }
-
-    public static class ObjectExtensions
-    {
-        public static T ConvertTo<T>(this object value) => (T)value;
-    }
-
-    public static class DateTimeExtensions
-    {
-        public static long ToUnixMilliseconds(this DateTime dateTime) => new DateTimeOffset(dateTime.ToUniversalTime()).ToUnixTimeMilliseconds();
-
-        public static DateTime UnixMillisecondsToLocalTime(this long milliseconds) => DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).LocalDateTime;
-    }
-
-    public static class WaitHandleExtensions
-    {
-        /// <summary>
-        /// Sets the event unless it was disposed already.
-        /// </summary>
-        public static void SafeSet(this System.Threading.EventWaitHandle waitHandle)
-        {
-            try
-            {
-                waitHandle.Set();
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        }
-    }
 }

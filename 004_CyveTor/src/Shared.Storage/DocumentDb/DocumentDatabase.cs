@@ -16,46 +16,6 @@ namespace Shared.Storage.DocumentDb
     using Shared.Storage.Databases.Sql;
     using Shared.Storage.Sqlite;
 
-    public abstract class DocumentConfiguration
-    {
-        public string DocumentType { get; protected set; }
-
-        /// <summary>Without a sequence a type holds one document: creating one replaces the other.</summary>
-        public bool HasSequence { get; protected set; } = true;
-
-        public static DocumentConfiguration<T> Create<T>() => new DocumentConfiguration<T>();
-    }
-
-    public class DocumentConfiguration<T> : DocumentConfiguration
-    {
-        internal DocumentConfiguration()
-        {
-            DocumentType = typeof(T).Name;
-        }
-
-        public DocumentConfiguration<T> SetDocumentType(string documentType)
-        {
-            DocumentType = documentType;
-            return this;
-        }
-
-        public DocumentConfiguration<T> DisableSequence()
-        {
-            HasSequence = false;
-            return this;
-        }
-    }
-
-    public class DocumentQuery
-    {
-        private DocumentQuery()
-        {
-        }
-
-        /// <summary>All the documents of the type.</summary>
-        public static DocumentQuery All { get; } = new DocumentQuery();
-    }
-
     /// <summary>
     /// Documents kept as JSON in SQLite, by document type, in the order they were created.
     /// </summary>

@@ -15,48 +15,6 @@ namespace Shared.Storage.Tagging
     using Shared.Storage.Timelines;
     using Shared.Storage.Timelines.ChangeLogs;
 
-    public enum TagMode
-    {
-        /// <summary>The new activity takes its time from the activities it overlaps: they are cut around it.</summary>
-        Intelligent
-    }
-
-    public class GroupColor
-    {
-        public string Color { get; set; }
-    }
-
-    public class TagActivityToSave
-    {
-        public TagActivityToSave(int? activityId, string tagCombination, string notes, ActivityTimeInterval interval)
-        {
-            ActivityId = activityId;
-            TagCombination = tagCombination;
-            Notes = notes;
-            Interval = interval;
-        }
-
-        public int? ActivityId { get; }
-        public string TagCombination { get; }
-        public string Notes { get; }
-        public ActivityTimeInterval Interval { get; }
-    }
-
-    public class SaveTagActivityResult
-    {
-        public Timeline Timeline { get; set; }
-
-        /// <summary>The activities of the period after the save.</summary>
-        public ActivityReaderResult ActivitiesAfterUpdate { get; set; }
-    }
-
-    public class DeleteTagActivityResult
-    {
-        public Timeline Timeline { get; set; }
-
-        public int DeletedActivityId { get; set; }
-    }
-
     /// <summary>
     /// Saves tag activities on a tag timeline: a group for each tag, a group list for each combination of tags, an activity for each entry.
     /// </summary>

@@ -8,16 +8,6 @@ namespace Shared.Storage.TimelineEntities
     using Shared.Storage.Reporting.ActivityReport;
     using Shared.Storage.Timelines;
 
-    public class GroupReaderResult
-    {
-        public GroupReaderResult(IDictionary<int, ReportGroup> groups)
-        {
-            Groups = groups;
-        }
-
-        public IDictionary<int, ReportGroup> Groups { get; }
-    }
-
     /// <summary>
     /// Reads the groups of a timeline from its report.
     /// </summary>
@@ -37,18 +27,5 @@ namespace Shared.Storage.TimelineEntities
                 waitForReport ? timeline.GetLastChangeId()?.Sequence ?? 0 : 0, System.TimeSpan.FromSeconds(5), cancellationToken).ConfigureAwait(false);
             return new GroupReaderResult(report?.Groups ?? new Dictionary<int, ReportGroup>());
         }
-    }
-
-    public class TimelineEntityUpdateFeedbackResult
-    {
-        public TimelineEntityUpdateFeedbackResult(Timeline timeline, int[] updatedEntityIds)
-        {
-            Timeline = timeline;
-            UpdatedEntityIds = updatedEntityIds;
-        }
-
-        public Timeline Timeline { get; }
-
-        public int[] UpdatedEntityIds { get; }
     }
 }

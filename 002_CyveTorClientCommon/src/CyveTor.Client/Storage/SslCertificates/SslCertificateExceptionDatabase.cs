@@ -6,24 +6,6 @@ using Shared.Storage.DocumentDb;
 
 namespace CyveTor.Client.Storage.SslCertificates
 {
-    /// <summary>
-    /// A certificate the user trusted although it failed validation.
-    /// </summary>
-    public class SslCertificateException
-    {
-        public string Thumbprint { get; set; }
-
-        public DateTime TrustedUtc { get; set; }
-    }
-
-    public interface ISslCertificateExceptionDatabase
-    {
-        /// <summary>The exception for the certificate, or null when the user has not trusted it.</summary>
-        Task<SslCertificateException> GetAsync(string thumbprint, CancellationToken cancellationToken);
-
-        Task SaveAsync(string thumbprint, CancellationToken cancellationToken);
-    }
-
     public class SslCertificateExceptionDatabase : ISslCertificateExceptionDatabase
     {
         private readonly DocumentDatabase _documentDatabase;

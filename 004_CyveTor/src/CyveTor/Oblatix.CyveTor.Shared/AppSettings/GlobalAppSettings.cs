@@ -112,27 +112,4 @@ namespace Oblatix.CyveTor.Shared.AppSettings
             public void Dispose() => _releaseLock.Dispose();
         }
     }
-
-    /// <summary>
-    /// An immutable view of the settings.
-    /// </summary>
-    public interface IGlobalAppSettingsSnapshot
-    {
-        T Get<T>(string key);
-
-        /// <summary>The folder of the app's files and databases.</summary>
-        string DataDir();
-
-        string TempDir();
-    }
-
-    /// <summary>
-    /// The settings being changed; nothing is saved until CommitAsync.
-    /// </summary>
-    public interface IGlobalAppSettingsUpdater : IGlobalAppSettingsSnapshot, IDisposable
-    {
-        void Update(string key, object value);
-
-        Task CommitAsync(CancellationToken cancellationToken);
-    }
 }

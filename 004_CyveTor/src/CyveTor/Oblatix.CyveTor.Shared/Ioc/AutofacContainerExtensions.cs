@@ -14,19 +14,4 @@ namespace Oblatix.CyveTor.Shared.Ioc.Autofac
 #pragma warning restore 618
         }
     }
-
-    /// <summary>
-    /// The service locator over the application's Autofac container.
-    /// </summary>
-    public class AutofacServiceLocator : IServiceLocator
-    {
-        private readonly IContainer _container;
-
-        public AutofacServiceLocator(IContainer container)
-        {
-            _container = container;
-        }
-
-        public T GetInstance<T>() => _container.Resolve<T>();
-    }
 }

@@ -1,65 +1,6 @@
 using System;
 using SkiaSharp;
 
-namespace Oblatix.CyveTor.Shared.Screenshots.Image
-{
-    public enum ImageFormat
-    {
-        Png
-    }
-
-    public class ImageSize
-    {
-        private ImageSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public int Width { get; }
-
-        public int Height { get; }
-
-        public static ImageSize Create(int width, int height) => new ImageSize(width, height);
-    }
-}
-
-namespace Oblatix.CyveTor.Shared.Screenshots
-{
-    using Oblatix.CyveTor.Shared.Screenshots.Image;
-
-    public class ImageFormatAndQuality
-    {
-        private ImageFormatAndQuality(ImageFormat format, int quality)
-        {
-            Format = format;
-            Quality = quality;
-        }
-
-        public ImageFormat Format { get; }
-
-        public int Quality { get; }
-
-        public static ImageFormatAndQuality Create(ImageFormat format, int quality) => new ImageFormatAndQuality(format, quality);
-    }
-
-    /// <summary>
-    /// An encoded image.
-    /// </summary>
-    public class ImageData
-    {
-        public ImageData(byte[] data, ImageSize size)
-        {
-            Data = data;
-            Size = size;
-        }
-
-        public byte[] Data { get; }
-
-        public ImageSize Size { get; }
-    }
-}
-
 namespace Oblatix.CyveTor.Shared.Screenshots.SkiaSharp
 {
     using Oblatix.CyveTor.Shared.Screenshots.Image;

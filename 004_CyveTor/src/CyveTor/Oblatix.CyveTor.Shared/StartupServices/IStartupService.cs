@@ -12,17 +12,4 @@ namespace Oblatix.CyveTor.Shared.StartupServices
 
         Task StopAsync(CancellationToken cancellationToken);
     }
-
-    /// <summary>
-    /// Collects the startup services of the application, in the order they start.
-    /// </summary>
-    public interface IStartupServiceRegistry
-    {
-        IStartupServiceRegistry Add<T>() where T : IStartupService;
-    }
-
-    public enum StartupServiceStartResult
-    {
-        Success
-    }
 }

@@ -7,30 +7,8 @@ namespace Shared.Storage.DatabaseInitialization.Sql
 
     using Autofac;
 
-    using Oblatix.CyveTor.Shared;
-
     using Shared.Storage.Databases;
     using Shared.Storage.Databases.Sql;
-
-    public interface ISqlDatabaseVersionUpdater
-    {
-        Version Version { get; }
-
-        string SqlScript { get; }
-    }
-
-    public class SqlScriptDatabaseVersionUpdater : ISqlDatabaseVersionUpdater
-    {
-        public SqlScriptDatabaseVersionUpdater(Version version, string sqlScript)
-        {
-            Version = version;
-            SqlScript = sqlScript;
-        }
-
-        public Version Version { get; }
-
-        public string SqlScript { get; }
-    }
 
     /// <summary>
     /// Brings a database up to date: a new database gets its create script, then each versioned script that
@@ -86,22 +64,6 @@ namespace Shared.Storage.DatabaseInitialization.Sql
             {
                 _updateLock.Release();
             }
-        }
-    }
-
-    public static class DatabaseUpdaterRegistrationExtensions
-    {
-        /// <summary>
-        /// Registers the updater of a database: its create script (an embedded resource) and its versioned scripts.
-        /// </summary>
-        public static void RegisterDatabaseUpdater(this ContainerBuilder builder, Func<IComponentContext, SqlConnectionInfo> connectionInfo, string createScriptResourceName, ISqlDatabaseVersionUpdater[] updaters)
-        {
-            builder.Register(context =>
-                {
-                    var componentContext = context.Resolve<IComponentContext>();
-                    return new SqlDatabaseUpdater(() => connectionInfo(componentContext), ResourceHelper.GetStringResource(createScriptResourceName), updaters);
-                })
-                .SingleInstance();
         }
     }
 }

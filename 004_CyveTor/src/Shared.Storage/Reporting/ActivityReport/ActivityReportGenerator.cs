@@ -2,7 +2,6 @@ namespace Shared.Storage.Reporting.ActivityReport
 {
     using System;
     using System.Collections.Concurrent;
-    using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
@@ -10,22 +9,8 @@ namespace Shared.Storage.Reporting.ActivityReport
     using Oblatix.CyveTor.Shared;
     using Oblatix.CyveTor.Shared.Logging;
 
-    using Shared.Storage.Reporting;
     using Shared.Storage.Timelines;
     using Shared.Storage.Timelines.ChangeLogs;
-
-    /// <summary>
-    /// The activity report of a timeline: its groups, group lists and activities as its changes left them,
-    /// up to the change at SubscriptionPosition.
-    /// </summary>
-    public class Report
-    {
-        public string PublishKey { get; set; }
-        public long SubscriptionPosition { get; set; }
-        public Dictionary<int, ReportGroup> Groups { get; } = new Dictionary<int, ReportGroup>();
-        public Dictionary<int, ReportGroupList> GroupLists { get; } = new Dictionary<int, ReportGroupList>();
-        public Dictionary<int, ActivityReportActivity> Activities { get; } = new Dictionary<int, ActivityReportActivity>();
-    }
 
     /// <summary>
     /// Keeps the activity reports of the timelines, each brought up to date in the background after its timeline was saved.
@@ -133,60 +118,5 @@ namespace Shared.Storage.Reporting.ActivityReport
         }
 
         public void Dispose() => _subscription.Dispose();
-    }
-
-    public interface IActivityReportDatabase
-    {
-        EntityReportDatabase EntityReportDatabase { get; }
-
-        Task<Report> GetReportAsync(string publishKey, CancellationToken cancellationToken);
-    }
-
-    public class ActivityReportDatabase : IActivityReportDatabase
-    {
-        private readonly ActivityReportGenerator _generator;
-
-        public ActivityReportDatabase(ActivityReportGenerator generator, EntityReportDatabase entityReportDatabase)
-        {
-            _generator = generator;
-            EntityReportDatabase = entityReportDatabase;
-        }
-
-        public EntityReportDatabase EntityReportDatabase { get; }
-
-        public Task<Report> GetReportAsync(string publishKey, CancellationToken cancellationToken) => _generator.GetReportAsync(publishKey, cancellationToken);
-    }
-
-    /// <summary>
-    /// The groups and group lists of the reports, looked up by name or id.
-    /// </summary>
-    public class EntityReportDatabase
-    {
-        private readonly ActivityReportGenerator _generator;
-
-        public EntityReportDatabase(ActivityReportGenerator generator)
-        {
-            _generator = generator;
-        }
-
-        public Task<Report> GetReportAsync(string publishKey, CancellationToken cancellationToken) => _generator.GetReportAsync(publishKey, cancellationToken);
-
-        public async Task<ReportGroupList[]> GetGroupListsAsync(string publishKey, string[] names, CancellationToken cancellationToken)
-        {
-            var report = await GetReportAsync(publishKey, cancellationToken).ConfigureAwait(false);
-            return report?.GroupLists.Values.Where(l => names.Contains(l.Name, StringComparer.OrdinalIgnoreCase)).ToArray() ?? new ReportGroupList[0];
-        }
-
-        public async Task<ReportGroup[]> GetGroupsAsync(string publishKey, string[] names, CancellationToken cancellationToken)
-        {
-            var report = await GetReportAsync(publishKey, cancellationToken).ConfigureAwait(false);
-            return report?.Groups.Values.Where(g => names.Contains(g.Name, StringComparer.OrdinalIgnoreCase)).ToArray() ?? new ReportGroup[0];
-        }
-
-        public async Task<ReportGroup[]> GetGroupsAsync(string publishKey, int[] groupIds, CancellationToken cancellationToken)
-        {
-            var report = await GetReportAsync(publishKey, cancellationToken).ConfigureAwait(false);
-            return groupIds.Where(id => report != null && report.Groups.ContainsKey(id)).Select(id => report.Groups[id]).ToArray();
-        }
     }
 }

@@ -6,11 +6,4 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
     public class ActiveApplication
     {
     }
-
-    /// <summary>
-    /// What an accessibility handler made of an application's accessibility event.
-    /// </summary>
-    public class ApplicationHandlerResult
-    {
-    }
 }

@@ -12,21 +12,4 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
 
         public IObservable<ApplicationChangedEvent> Observe() => _applicationChanged;
     }
-
-    /// <summary>
-    /// Keeps the application that is in the foreground now.
-    /// </summary>
-    public class MonitorActiveApplication : IDisposable
-    {
-        private readonly IDisposable _subscription;
-
-        public MonitorActiveApplication(IAndroidApplicationMonitor applicationMonitor)
-        {
-            _subscription = applicationMonitor.Observe().Subscribe(e => ActiveApplication = e.ActiveApplication);
-        }
-
-        public ActiveApplication ActiveApplication { get; private set; }
-
-        public void Dispose() => _subscription.Dispose();
-    }
 }

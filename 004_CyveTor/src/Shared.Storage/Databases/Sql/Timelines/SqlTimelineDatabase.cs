@@ -6,7 +6,6 @@ namespace Shared.Storage.Databases.Sql.Timelines
     using System.Threading.Tasks;
 
     using Newtonsoft.Json;
-    using Newtonsoft.Json.Linq;
 
     using Oblatix.CyveTor.Shared.AppSettings;
 
@@ -14,60 +13,6 @@ namespace Shared.Storage.Databases.Sql.Timelines
     using Shared.Storage.Timelines;
     using Shared.Storage.Timelines.ChangeLogs;
     using Shared.Storage.Timelines.ChangeLogs.Schema;
-
-    /// <summary>
-    /// Where the timeline database is and how its tables are made.
-    /// </summary>
-    public interface ISqlTimelineDatabaseProvider
-    {
-        SqlConnectionInfo GetConnectionInfo(IGlobalAppSettingsSnapshot snapshot);
-
-        string CreateTablesSql { get; }
-    }
-
-    public class SqliteTimelineDatabaseProvider : ISqlTimelineDatabaseProvider
-    {
-        private readonly ISqliteConnectionStringFactory _connectionStringFactory;
-
-        public SqliteTimelineDatabaseProvider(ISqliteConnectionStringFactory connectionStringFactory)
-        {
-            _connectionStringFactory = connectionStringFactory;
-        }
-
-        public SqlConnectionInfo GetConnectionInfo(IGlobalAppSettingsSnapshot snapshot) => snapshot.GetSqliteConnectionString(_connectionStringFactory, "Store/Timelines.mtb", DatabaseTypes.Other);
-
-        public string CreateTablesSql => @"
-CREATE TABLE IF NOT EXISTS Timelines (TimelineKey TEXT NOT NULL PRIMARY KEY, PublishKey TEXT NOT NULL, SchemaName TEXT NOT NULL, EnvironmentId TEXT,
-    IsSynchronized INTEGER NOT NULL, EntityIdBase INTEGER NOT NULL, EntityId INTEGER NOT NULL, Version INTEGER NOT NULL, Properties TEXT NOT NULL, LastMasterChangeSequence INTEGER);
-CREATE TABLE IF NOT EXISTS Changes (Id INTEGER PRIMARY KEY AUTOINCREMENT, TimelineKey TEXT NOT NULL, ChangeId TEXT NOT NULL, EntityType INTEGER NOT NULL,
-    EntityId INTEGER NOT NULL, NewValues TEXT NOT NULL, IsPrivate INTEGER NOT NULL);
-CREATE INDEX IF NOT EXISTS IX_Changes_TimelineKey ON Changes (TimelineKey, Id);";
-    }
-
-    /// <summary>
-    /// The store of timelines and their change logs.
-    /// </summary>
-    public interface ITimelineDatabase
-    {
-        Task<Timeline[]> GetTimelinesAsync(CancellationToken cancellationToken);
-
-        Task<Timeline> GetTimelineAsync(string timelineKey, CancellationToken cancellationToken);
-
-        Task<Timeline> CreateTimelineAsync(CreateTimeline createTimeline, CancellationToken cancellationToken);
-
-        Task DeleteTimelineAsync(string timelineKey, CancellationToken cancellationToken);
-
-        /// <summary>Appends changes: private ones wait for the server's master, public ones are committed.</summary>
-        Task<Timeline> AddChangesAsync(string timelineKey, Change[] changes, bool isPrivate, IReadOnlyDictionary<string, string> propertyUpdates, CancellationToken cancellationToken);
-
-        Task<Timeline> SetPropertiesAsync(string timelineKey, IReadOnlyDictionary<string, string> propertyUpdates, CancellationToken cancellationToken);
-
-        /// <summary>The changes in the order they were added; only the private ones when privateOnly.</summary>
-        Task<Change[]> GetChangesAsync(string timelineKey, bool privateOnly, CancellationToken cancellationToken);
-
-        /// <summary>Private changes the master has taken: from now on they have the ids it gave them.</summary>
-        Task<Timeline> CommitChangesAsync(string timelineKey, IReadOnlyList<KeyValuePair<RandomSequence, RandomSequence>> privateToPublicIds, long? lastMasterChangeSequence, CancellationToken cancellationToken);
-    }
 
     public class SqlTimelineDatabase : ITimelineDatabase
     {

@@ -1,30 +1,12 @@
 namespace Shared.Storage.Reporting.ActivityReport.ActivityReader
 {
     using System;
-    using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
 
     using Shared.Storage.Reporting;
     using Shared.Storage.Timelines;
-
-    public interface IActivityReader
-    {
-        Task<ActivityReaderResult> GetActivitiesAsync(Timeline timeline, DateTime from, DateTime to, bool includeAllGroups, CancellationToken cancellationToken);
-    }
-
-    /// <summary>
-    /// Activities of a period, ordered by start, with the groups and group lists they refer to.
-    /// </summary>
-    public class ActivityReaderResult
-    {
-        public IDictionary<int, ActivityReportActivity> Activities { get; set; } = new Dictionary<int, ActivityReportActivity>();
-
-        public IDictionary<int, ReportGroup> Groups { get; set; } = new Dictionary<int, ReportGroup>();
-
-        public IDictionary<int, ReportGroupList> GroupLists { get; set; } = new Dictionary<int, ReportGroupList>();
-    }
 
     /// <summary>
     /// Reads the activities of a timeline's report that overlap a period (times without a kind are local), once the

@@ -6,18 +6,4 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking.Ac
     public class AccessibilityEventInfo
     {
     }
-
-    /// <summary>
-    /// A node of the foreground application's accessibility tree.
-    /// </summary>
-    public class AccessibilityTreeNode
-    {
-    }
-
-    /// <summary>
-    /// What identifies a node of the accessibility tree.
-    /// </summary>
-    public class AccessibilityNodeIdentificator
-    {
-    }
 }

@@ -6,11 +6,4 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking.Ac
     public class DocumentInfo
     {
     }
-
-    /// <summary>
-    /// The handlers an application's accessibility events were handled with, kept across events.
-    /// </summary>
-    public class AccessibilityHandlerInstanceCache
-    {
-    }
 }

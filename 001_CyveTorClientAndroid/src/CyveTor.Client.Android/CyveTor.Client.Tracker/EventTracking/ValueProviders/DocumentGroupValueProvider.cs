@@ -1,17 +1,6 @@
 namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
 {
     /// <summary>
-    /// The group an application's activities are tracked under.
-    /// </summary>
-    public abstract class ApplicationGroupValueProvider
-    {
-    }
-
-    public class ApplicationGroupValueProviderImpl : ApplicationGroupValueProvider
-    {
-    }
-
-    /// <summary>
     /// The group a document's activities are tracked under: the site of a web address, else the document itself.
     /// </summary>
     public class DocumentGroupValueProvider

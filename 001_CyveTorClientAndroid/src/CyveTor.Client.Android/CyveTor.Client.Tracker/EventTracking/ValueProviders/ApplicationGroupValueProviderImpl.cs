@@ -1,0 +1,6 @@
+namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
+{
+    public class ApplicationGroupValueProviderImpl : ApplicationGroupValueProvider
+    {
+    }
+}

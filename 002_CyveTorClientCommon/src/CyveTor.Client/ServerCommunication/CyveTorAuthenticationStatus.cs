@@ -1,0 +1,7 @@
+namespace CyveTor.Client.Storage.ServerCommunication
+{
+    public enum CyveTorAuthenticationStatus
+    {
+        UnsupportedAuth
+    }
+}

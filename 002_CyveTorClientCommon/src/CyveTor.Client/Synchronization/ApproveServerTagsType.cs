@@ -1,0 +1,7 @@
+namespace CyveTor.Client.Synchronization
+{
+    public enum ApproveServerTagsType
+    {
+        Always
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveTor.Client.Synchronization
+{
+    public enum SynchronizationStatusChangeType
+    {
+        Started,
+        Completed,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyveTor.Client.Synchronization
+{
+    public enum TimelineUpdateProtocol
+    {
+        ChangeLog,
+        Legacy
+    }
+}

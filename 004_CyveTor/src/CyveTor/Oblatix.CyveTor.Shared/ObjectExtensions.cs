@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Shared
+{
+    public static class ObjectExtensions
+    {
+        public static T ConvertTo<T>(this object value) => (T)value;
+    }
+}

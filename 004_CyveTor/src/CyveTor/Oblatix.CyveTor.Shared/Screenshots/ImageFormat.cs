@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Shared.Screenshots.Image
+{
+    public enum ImageFormat
+    {
+        Png
+    }
+}

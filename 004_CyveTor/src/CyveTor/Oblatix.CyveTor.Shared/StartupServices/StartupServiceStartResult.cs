@@ -1,0 +1,7 @@
+namespace Oblatix.CyveTor.Shared.StartupServices
+{
+    public enum StartupServiceStartResult
+    {
+        Success
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Storage.Databases
+{
+    public interface ISqlDatabaseProvider
+    {
+        Sql.ISqlDatabase GetDatabase(SqlConnectionInfo connectionInfo);
+    }
+}

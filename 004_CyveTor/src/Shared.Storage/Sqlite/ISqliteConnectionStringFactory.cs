@@ -1,0 +1,7 @@
+namespace Shared.Storage.Sqlite
+{
+    public interface ISqliteConnectionStringFactory
+    {
+        string CreateConnectionString(string filePath);
+    }
+}

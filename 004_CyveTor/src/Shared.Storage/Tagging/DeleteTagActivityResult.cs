@@ -1,0 +1,11 @@
+namespace Shared.Storage.Tagging
+{
+    using Shared.Storage.Timelines;
+
+    public class DeleteTagActivityResult
+    {
+        public Timeline Timeline { get; set; }
+
+        public int DeletedActivityId { get; set; }
+    }
+}

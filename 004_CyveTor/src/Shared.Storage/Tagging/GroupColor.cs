@@ -1,0 +1,7 @@
+namespace Shared.Storage.Tagging
+{
+    public class GroupColor
+    {
+        public string Color { get; set; }
+    }
+}
