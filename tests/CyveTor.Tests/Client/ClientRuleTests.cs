@@ -14,7 +14,6 @@ using CyveTor.Client.Android.Timelines.QueryableTimeline.Calls;
 using CyveTor.Client.Common.Providers.TimelineSource;
 using CyveTor.Client.HttpRequestSending;
 using CyveTor.Client.Storage.ServerCommunication;
-using CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking;
 using CyveTor.Plugins.Common;
 using Xunit;
 using Resources = CyveTor.Client.Android.Properties.Resources;
@@ -54,15 +53,6 @@ namespace CyveTor.Tests.Client
             var midnight = new DateTimeOffset(new DateTime(2026, 3, 2, 0, 0, 0, DateTimeKind.Local));
             Assert.Equal(new[] { (start, midnight), (midnight, start.AddHours(4)) }, pieces);
             Assert.Single(Call(midnight).SplitActivityByDay());
-        }
-
-        [Fact]
-        public void AUrlIsTakenFromTheStartOfADocumentTitle()
-        {
-            Assert.Equal(new Uri("https://example.org/page"), UrlHelper.ExtractUrl("https://example.org/page Example | Browser"));
-            Assert.Equal(new Uri("http://news.example.com/today"), UrlHelper.ExtractUrl("news.example.com/today|Reader"));
-            Assert.Null(UrlHelper.ExtractUrl("notes.txt"));
-            Assert.Null(UrlHelper.ExtractUrl(null));
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.Gms.Location;
-using CyveTor.Client.Android.Timelines;
 using CyveTor.Client.Android.Timelines.QueryableTimeline.Locations;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Client.Common.EventDatabase.Locations;
@@ -81,6 +80,9 @@ namespace CyveTor.Tests.Client
                 app.Synchronize();
                 var home = History(app).Last();
                 Assert.Equal((history[0].GroupId, "Home"), (home.GroupId, home.DisplayName));
+
+                Assert.Contains("delivered to 1", app.Run("unavailable"));
+                Assert.Single(app.Get<LocationEventDatabase>().GetEventsAsync(Morning, DateTime.UtcNow, CancellationToken.None).Result.OfType<PositionDetectionUnavailableEvent>());
             }
         }
 

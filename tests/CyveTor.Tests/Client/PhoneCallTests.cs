@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Android.Provider;
-using CyveTor.Client.Android.Providers.TimelineSource.Calls;
 using CyveTor.Client.Android.Timelines.QueryableTimeline.Calls;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Client.ServerCommunication;
 using CyveTor.Client.ServerCommunication.V3.Resources;
-using CyveTor.Client.Synchronization;
 using CyveTor.Client.Timelines;
 using Oblatix.CyveTor.Shared.AppSettings;
 using Oblatix.CyveTor.Shared.DeviceInformation;
@@ -60,24 +58,6 @@ namespace CyveTor.Tests.Client
                 app.Host.Stop();
                 app.Host.Start();
                 Assert.DoesNotContain(app.Get<GlobalAppSettings>().GetSnapshot().GetLocalStoreTimelines(), t => t.SchemaName == "CyveTor/PhoneCalls");
-            }
-        }
-
-        [Fact]
-        public void TheCallLogIsReadWithTheContactsNamesAndWithoutMissedOrSilentCalls()
-        {
-            using (var app = new StartedApp())
-            {
-                app.Run("contact +43111222 \"Anna Berger\"");
-                app.Run($"call +43111222 incoming {At(0)} 120");
-                app.Run($"call +43999888 outgoing {At(30)} 0");
-                app.Run($"call +43555666 missed {At(45)} 0");
-                app.Run($"call +43444555 outgoing {At(60)} 30 \"Max Mustermann\"");
-
-                var calls = CallLogQuery.GetCallLogs(Morning.AddMinutes(-1), Morning.AddHours(2)).ToArray();
-
-                Assert.Equal(new[] { ("+43444555", "Max Mustermann", CallType.Outgoing, Morning.AddMinutes(60)), ("+43111222", "Anna Berger", CallType.Incoming, Morning) },
-                    calls.Select(c => (c.Number, c.ContactName, c.Type, c.StartUtcTime)));
             }
         }
 

@@ -46,9 +46,12 @@ namespace CyveTor.Tests.Places
         }
 
         [Fact]
-        public void AStayAWalkAndAStayAtAKnownPlaceBecomePlacePathPlace()
+        public void AStayWithASpikeAWalkAndAStayNearAKnownPlaceBecomePlacePathPlace()
         {
-            var parts = Morning3Hours(new KnownPlace("office", new[] { GeoRect.GetBoundsFromPoint(Office) }));
+            events.Add(new PositionDetectionEvent(Morning.AddMinutes(21), new GeoPoint(Home.Lat + 0.005, Home.Lon), 15));
+            var besideTheOffice = new GeoPoint(Office.Lat, Office.Lon - 0.0005); // 39 m west: the stay is within its radius, east of its point
+
+            var parts = Morning3Hours(new KnownPlace("beside", new[] { GeoRect.GetBoundsFromPoint(besideTheOffice) }));
 
             Assert.Equal(3, parts.Length);
             var home = Assert.IsType<TimelinePlace>(parts[0]);
@@ -57,33 +60,14 @@ namespace CyveTor.Tests.Places
             Assert.InRange(home.Start, Morning, Morning.AddMinutes(1));
             Assert.InRange(home.End, Morning.AddMinutes(55), Morning.AddMinutes(62));
             Assert.Null(home.KnownPlace);
+            Assert.All(home.Points, point => Assert.True(point.Location.DistanceTo(Home) < 20));
             Assert.Equal(ActivityType.Walking, walk.ActivityType);
             Assert.Equal(home.End, walk.Start);
             Assert.Equal(walk.End, office.Start);
             Assert.InRange(office.Start, Morning.AddMinutes(78), Morning.AddMinutes(82));
             Assert.InRange(office.End, Morning.AddMinutes(175), Morning.AddMinutes(180));
-            Assert.Equal("office", office.KnownPlace.Key);
+            Assert.Equal("beside", office.KnownPlace.Key);
             Assert.True(office.CenterPoint.Location.DistanceTo(Office) < 10);
-        }
-
-        [Fact]
-        public void AKnownPlaceMatchesAStayWithinItsRadiusEastOfItsPoint()
-        {
-            var besideTheOffice = new GeoPoint(Office.Lat, Office.Lon - 0.0005); // 39 m west
-
-            var parts = Morning3Hours(new KnownPlace("beside", new[] { GeoRect.GetBoundsFromPoint(besideTheOffice) }));
-
-            Assert.Equal("beside", ((TimelinePlace)parts.Last()).KnownPlace?.Key);
-        }
-
-        [Fact]
-        public void AGpsSpikeDuringAStayIsRemoved()
-        {
-            events.Add(new PositionDetectionEvent(Morning.AddMinutes(21), new GeoPoint(Home.Lat + 0.005, Home.Lon), 15));
-
-            var home = (TimelinePlace)Morning3Hours()[0];
-
-            Assert.All(home.Points, point => Assert.True(point.Location.DistanceTo(Home) < 20));
         }
 
         [Fact]
