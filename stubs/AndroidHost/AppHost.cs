@@ -27,7 +27,6 @@ using CyveTor.Client.Android.Timelines.Common;
 using CyveTor.Client.Android.Timelines.QueryableTimeline.Calls;
 using CyveTor.Client.Android.Timelines.QueryableTimeline.Locations;
 using CyveTor.Client.Android.Timelines.ServerTagTimeline;
-using CyveTor.Client.Licensing;
 using CyveTor.Client.Licensing.Cloud;
 using CyveTor.Client.Synchronization;
 using CyveTor.Client.Tracker.EventTracking.ValueProviders;

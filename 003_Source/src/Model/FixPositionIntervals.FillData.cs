@@ -1,5 +1,4 @@
 using System.Linq;
-using CyveTor.Places.Models;
 
 namespace CyveTor.Places.Position
 {

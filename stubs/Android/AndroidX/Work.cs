@@ -38,8 +38,6 @@ namespace AndroidX.Work
             public string Name { get; }
 
             public static Result InvokeSuccess() => new Result("Success");
-            public static Result InvokeFailure() => new Result("Failure");
-            public static Result InvokeRetry() => new Result("Retry");
 
             public override string ToString() => Name;
         }

@@ -118,8 +118,6 @@ namespace Android.App
 
     public class AlarmManager : Java.Lang.Object
     {
-        public const long IntervalFifteenMinutes = 15 * 60 * 1000;
-
         /// <summary>The alarms set, with when they are next due (elapsed milliseconds) and how often they repeat.</summary>
         public static List<(AlarmType Type, long TriggerAt, long Interval, PendingIntent Operation)> Alarms { get; } = new List<(AlarmType, long, long, PendingIntent)>();
 

@@ -1,7 +1,6 @@
 // Stand-in for Android.Content.Intent, IntentFilter, BroadcastReceiver and ComponentName.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 
 namespace Android.Content
@@ -122,10 +121,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => Extras.GetString(name);
 
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
-
-        public int GetIntExtra(string name, int defaultValue) => Extras.GetInt(name, defaultValue);
-
-        public long GetLongExtra(string name, long defaultValue) => Extras.GetLong(name, defaultValue);
 
         public override string ToString() => $"Intent {{ act={Action} {Extras} }}";
     }

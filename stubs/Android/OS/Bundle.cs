@@ -12,8 +12,6 @@ namespace Android.OS
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public IEnumerable<string> KeySet() => values.Keys.ToArray();
-
         internal void Put(string key, object value) => values[key] = value;
 
         public void PutAll(Bundle other)
@@ -34,7 +32,6 @@ namespace Android.OS
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public string GetString(string key) => Get(key)?.ToString();
-        public int GetInt(string key, int defaultValue = 0) => Get(key) is int value ? value : defaultValue;
         public long GetLong(string key, long defaultValue = 0) => Get(key) is long value ? value : Get(key) is int small ? small : defaultValue;
         public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool value ? value : defaultValue;
         public double GetDouble(string key, double defaultValue = 0) => Get(key) is double value ? value : defaultValue;

@@ -99,14 +99,6 @@ namespace Android.Support.V4.App
                 service.OnHandleWork(work);
         }
 
-        /// <summary>What Android does when the user removes the app's task: the running services hear of it.</summary>
-        public static void RemoveTask(Intent rootIntent)
-        {
-            lock (Running)
-                foreach (var service in Running.Values)
-                    service.OnTaskRemoved(rootIntent);
-        }
-
         /// <summary>What Android does when the app's process ends: the running services are destroyed.</summary>
         public static void DestroyAll()
         {

@@ -5,7 +5,6 @@ namespace Android.Util
     {
         public static int Debug(string tag, string message) => Write("D", tag, message);
         public static int Info(string tag, string message) => Write("I", tag, message);
-        public static int Warn(string tag, string message) => Write("W", tag, message);
         public static int Error(string tag, string message) => Write("E", tag, message);
 
         static int Write(string level, string tag, string message)
