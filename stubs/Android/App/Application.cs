@@ -43,6 +43,10 @@ namespace Android.App
         public virtual void OnTaskRemoved(Intent rootIntent)
         {
         }
+
+        public virtual void OnDestroy()
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

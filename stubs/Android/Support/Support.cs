@@ -105,7 +105,10 @@ namespace Android.Support.V4.App
             lock (Running)
             {
                 foreach (var service in Running.Values)
+                {
+                    service.OnDestroy();
                     service.Dispose();
+                }
                 Running.Clear();
             }
         }

@@ -64,6 +64,18 @@ namespace CyveTor.Tests.Client
 
                 app.Run("edit \" \" escalation");
                 Assert.Same(edited, app.Get<StopwatchState>().CurrentStopwatchInstance);
+
+                // A stop whose activity can't be saved (no tags) keeps the stopwatch running and stored, to be stopped once it has tags.
+                app.Run("broadcast com.oblatix.cyvetor.startStopwatch \"TagCombination= \"");
+                StartedApp.WaitFor(() => app.Get<StopwatchState>().CurrentStopwatchInstance?.Context.TagCombination == " ");
+                var untagged = app.Get<StopwatchState>().CurrentStopwatchInstance.Context.StartTime;
+                app.Run("broadcast com.oblatix.cyvetor.stopStopwatch");
+                StartedApp.WaitFor(() => app.Log("without tag combination").Any());
+                Assert.Equal(untagged, app.Get<StopwatchState>().CurrentStopwatchInstance?.Context.StartTime);
+                Assert.Equal(untagged, app.Get<StopwatchDatabase>().GetCurrentContextAsync(CancellationToken.None).Result?.Context.StartTime);
+                app.Run("edit Retro");
+                app.Run("broadcast com.oblatix.cyvetor.stopStopwatch");
+                StartedApp.WaitFor(() => DayActivities(app, untagged).Any(a => a.DisplayName == "Retro" && a.ActualStartTime == untagged));
             }
         }
     }

@@ -11,6 +11,7 @@ using CyveTor.Client.Android.Timelines.ServerTagTimeline;
 using CyveTor.Client.HttpRequestSending;
 using CyveTor.Client.TagCombinations;
 using CyveTor.StandIn.Server;
+using Oblatix.CyveTor.Shared.AppSettings;
 using Oblatix.CyveTor.Shared.DeviceInformation;
 using Xunit;
 
@@ -107,6 +108,13 @@ namespace CyveTor.Tests.Client
                 StartedApp.WaitFor(() => conditions.ConditionsSatisfied(SynchronizationCondition.IsOnline));
                 Assert.False(conditions.ConditionsSatisfied(SynchronizationCondition.HasPower));
                 restrictions.AssertRestrictions();
+                Assert.True(conditions.ConditionsSatisfied(ConditionType.IsConnected));
+                using (var updater = app.Get<GlobalAppSettings>().GetUpdaterAsync(CancellationToken.None).Result)
+                {
+                    updater.Update(AppSettingsNames.SynchronizeTimelineOnlyWhenOnPower, true);
+                    updater.CommitAsync(CancellationToken.None).Wait();
+                }
+                Assert.False(conditions.ConditionsSatisfied(ConditionType.IsConnected));
 
                 app.Run("screen off");
                 StartedApp.WaitFor(() => !conditions.ConditionsSatisfied(ConditionType.SynchronizeInLoop));

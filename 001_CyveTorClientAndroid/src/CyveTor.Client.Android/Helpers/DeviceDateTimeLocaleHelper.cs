@@ -9,7 +9,7 @@ namespace CyveTor.Client.Android.Helpers
     {
         public static string ToDeviceShortDateFormat(this DateTimeOffset inputDateTimeOffset)
         {
-            return ToDeviceShortDateFormat(inputDateTimeOffset.Date, DateTimeKind.Local);
+            return ToDeviceShortDateFormat(inputDateTimeOffset.LocalDateTime.Date, DateTimeKind.Local);
         }
 
         public static string ToDeviceShortDateFormat(this DateTime inputDateTime, DateTimeKind dateTimeKind = DateTimeKind.Local)
@@ -23,7 +23,7 @@ namespace CyveTor.Client.Android.Helpers
 
         public static string ToDeviceTimeFormat(this DateTimeOffset inputDateTimeOffset)
         {
-            return ToDeviceTimeFormat(inputDateTimeOffset.DateTime, DateTimeKind.Local);
+            return ToDeviceTimeFormat(inputDateTimeOffset.LocalDateTime, DateTimeKind.Local);
         }
 
         public static string ToDeviceTimeFormat(this DateTime inputDateTime, DateTimeKind dateTimeKind = DateTimeKind.Local)

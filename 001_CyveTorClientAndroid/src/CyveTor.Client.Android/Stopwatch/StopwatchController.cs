@@ -171,9 +171,9 @@ namespace CyveTor.Client.Android.Stopwatch
 
             var stopwatchEnded = currentStopwatchInstance.Stop(endTime, currentStopwatchInstance.Color);
 
+            await DoCyveTorImportAsync(stopwatchEnded.Context, stopwatchEnded.EndTime, CancellationToken.None).ConfigureAwait(false);
             this.stopwatchState.UpdateRunningStopwatch(null);
             this.broadcaster.OnNext(stopwatchEnded);
-            await DoCyveTorImportAsync(stopwatchEnded.Context, stopwatchEnded.EndTime, CancellationToken.None).ConfigureAwait(false);
         }
 
         public async Task EditStopwatchAsync(string tagCombination, string notes)
@@ -207,8 +207,6 @@ namespace CyveTor.Client.Android.Stopwatch
 
         private async Task DoCyveTorImportAsync(StopwatchContext stopwatchContext, System.DateTimeOffset endTime, CancellationToken cancellationToken)
         {
-            await this.stopwatchDatabase.ClearContextAsync(cancellationToken).ConfigureAwait(false);
-
             try
             {
                 var timelineInfo = this.timelineProvider.ServerTagTimeline;
@@ -244,6 +242,7 @@ namespace CyveTor.Client.Android.Stopwatch
                     stopwatchContext.GetStartTime(),
                     endTime,
                     cancellationToken).ConfigureAwait(false);
+                await this.stopwatchDatabase.ClearContextAsync(cancellationToken).ConfigureAwait(false);
 
                 if (saveTagResult?.ActivitiesAfterUpdate.Activities.Any() == true)
                 {
@@ -259,6 +258,7 @@ namespace CyveTor.Client.Android.Stopwatch
             catch (Exception e)
             {
                 ApplicationLog.WriteError(e);
+                throw;
             }
         }
     }

@@ -169,6 +169,9 @@ namespace CyveTor.Client.Android.Synchronization
                 UpdateScreenOnConditions(SynchronizationCondition.HasPower, false);
                 UpdateScreenOnConditions(SynchronizationCondition.NetworkIsAvailable, true);
             }
+
+            Set(ConditionType.SynchronizeTimelineInLoop, SynchronizationCondition.ClientSwitchHasFinished | GetConditions(ConditionType.SynchronizeOnceAfterScreenOn));
+            Set(ConditionType.IsConnected, GetConditions(ConditionType.SynchronizeOnceAfterScreenOn));
         }
 
         private void UpdateConditions(ReloadCompletedEvent<ServerTagActivity> args)

@@ -37,6 +37,7 @@ internal class SyncOperationRunner
 
     public Task SendSync(CancellationToken cancellationToken)
     {
+        var stopped = new TaskCompletionSource<bool>();
         context.Send(
             async state =>
             {
@@ -49,7 +50,8 @@ internal class SyncOperationRunner
                 {
                     ApplicationLog.WriteError(exception);
                 }
+                stopped.SetResult(true);
             }, null);
-        return Task.FromResult(true);
+        return stopped.Task;
     }
 }

@@ -77,6 +77,13 @@ namespace CyveTor.Client.Android
             stopwatchStateChangedSubscription = stopwatchController.Observe().SafeSubscribe<IStopwatchSubjectEvent>(EnsureCorrectServiceState);
         }
 
+        public override void OnDestroy()
+        {
+            stopwatchStateChangedSubscription?.Dispose();
+            stopwatchStateChangedSubscription = null;
+            base.OnDestroy();
+        }
+
         private void EnsureCorrectServiceState(IStopwatchSubjectEvent stopwatchSubjectEvent)
         {
             EnsureCorrectServiceState(stopwatchSubjectEvent.IsActive);

@@ -25,7 +25,7 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Calls
 
         public static IEnumerable<CallLogEntry> GetCallLogs(DateTime? minCallEndTime, DateTime? maxCallEndTime, bool excludeNoDurationCalls = true)
         {
-            ICursor cursor = Application.Context.ContentResolver.Query(Uri, Projection, null, null, SortOrder);
+            ICursor cursor = Application.Context.ContentResolver.Query(Uri, Projection, excludeNoDurationCalls ? Selection : CallTypeInClause, null, SortOrder);
             try
             {
                 if (cursor == null)

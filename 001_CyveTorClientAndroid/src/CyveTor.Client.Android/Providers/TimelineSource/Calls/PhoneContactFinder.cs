@@ -38,12 +38,19 @@ class PhoneContactLookup
             return null;
         }
 
-        if (cursor.Count == 0)
+        try
         {
-            System.Console.WriteLine("No phone number found");
-            return null;
-        }
+            if (cursor.Count == 0)
+            {
+                System.Console.WriteLine("No phone number found");
+                return null;
+            }
 
-        return cursor.MoveToFirst() ? PhoneContact.CreateFromRowCursor(cursor) : null;
+            return cursor.MoveToFirst() ? PhoneContact.CreateFromRowCursor(cursor) : null;
+        }
+        finally
+        {
+            cursor.Close();
+        }
     }
 }

@@ -44,33 +44,28 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.DatabaseSettings
                     source = settingsSource.Settings;
                 }
 
-                try
+                string[] sourceKeys = null;
+                if (source != null)
                 {
-                    string[] sourceKeys = null;
-                    if (source != null)
-                    {
-                        sourceKeys = source.GetAllRootKeys();
-                    }
+                    sourceKeys = source.GetAllRootKeys();
+                }
 
-                    if (sourceKeys != null && sourceKeys.Any())
+                if (sourceKeys != null && sourceKeys.Any())
+                {
+                    using (var updater = await m_appSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
                     {
-                        using (var updater = await m_appSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
+                        foreach (var sourceKey in sourceKeys)
                         {
-                            foreach (var sourceKey in sourceKeys)
-                            {
-                                var sourceValue = source.Get(sourceKey);
-                                updater.Update(sourceKey, sourceValue);
-                            }
-                            updater.Update(LegacyDatabaseSettingsSourceDescriptor.SourceInfoKey, null);
-
-                            await updater.CommitAsync(cancellationToken).ConfigureAwait(false);
+                            var sourceValue = source.Get(sourceKey);
+                            updater.Update(sourceKey, sourceValue);
                         }
+                        updater.Update(LegacyDatabaseSettingsSourceDescriptor.SourceInfoKey, null);
+
+                        await updater.CommitAsync(cancellationToken).ConfigureAwait(false);
                     }
                 }
-                finally
-                {
-                    File.Delete(databaseSettingsFilePath);
-                }
+
+                File.Delete(databaseSettingsFilePath);
             }
         }
     }
