@@ -14,7 +14,7 @@ namespace CyveTor.Client.HttpRequestSending
     /// </summary>
     public class HttpRequestSenderCache
     {
-        private readonly ConcurrentDictionary<string, HttpClient> _clients = new ConcurrentDictionary<string, HttpClient>();
+        private readonly ConcurrentDictionary<object, HttpClient> _clients = new ConcurrentDictionary<object, HttpClient>();
         private readonly IHttpRequestRestrictionHandler _restrictionHandler;
 
         public HttpRequestSenderCache(IHttpRequestRestrictionHandler restrictionHandler)
@@ -24,7 +24,7 @@ namespace CyveTor.Client.HttpRequestSending
 
         public IHttpRequestSender Get(ICredentials credentials)
         {
-            var key = credentials is NetworkCredential credential ? credential.Domain + "\\" + credential.UserName : string.Empty;
+            var key = credentials is NetworkCredential credential ? (credential.Domain, credential.UserName, credential.Password) : credentials ?? (object)string.Empty;
             return new Sender(_clients.GetOrAdd(key, _ => CreateClient(credentials)), _restrictionHandler);
         }
 
