@@ -363,7 +363,7 @@ namespace CyveTor.Places.Activity
       if (moreThanOneHour == false)
         return (start, end, hasDominantPositionInterval);
 
-      if (start.MostProbableActivity().GetActivityType() != ActivityType.Unknown)
+      if (start.MostProbableActivityType() != ActivityType.Unknown)
         return (start, end, hasDominantPositionInterval);
 
       if (hasDominantPositionInterval)

@@ -200,6 +200,7 @@ namespace CyveTor.Places.Position
 								   activityIntervals,
 								   positionPoints,
 								   minTimeOnPlace));
+				result.Add(position);
 				lowAccuracies.Clear();
 			}
 
@@ -347,7 +348,7 @@ namespace CyveTor.Places.Position
 								? first
 								: second;
 
-			return reference.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) !=
+			return reference.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) ==
 				   Merge(first, second).IsMovingInHorizontal(TimeSpan.FromMinutes(7));
 		}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyveTor.Places;
 using CyveTor.Places.Models;
+using CyveTor.Places.Position;
 using Xunit;
 
 namespace CyveTor.Tests.Places
@@ -84,6 +85,30 @@ namespace CyveTor.Tests.Places
 
             Assert.Equal(10, home.Points.Count(point => point.UtcTimestamp >= Morning.AddMinutes(20) && point.UtcTimestamp < Morning.AddMinutes(40)));
             Assert.All(home.Points, point => Assert.True(point.Accuracy <= 15 && point.Location.DistanceTo(Home) < 20));
+
+            var endingInaccurate = new[] { 15, 15, 900, 900 }.Select((accuracy, minute) => new PositionPoint(Morning.AddMinutes(minute), Home, accuracy)).ToArray();
+            Assert.Equal(endingInaccurate.Select(p => p.Timestamp), FixPositionIntervals.FixPositionPoints(endingInaccurate, new ActivityInterval[0], TimeSpan.FromMinutes(7), 500).Select(p => p.Timestamp));
+        }
+
+        [Fact]
+        public void ASlowDriftAndAWalkTheSensorsCannotNameStillGiveATimeline()
+        {
+            var drifted = new GeoPoint(Home.Lat + 0.0015, Home.Lon); // 167 m north
+            Stay(Home, 0, 30);
+            for (var minute = 30; minute < 270; minute += 2)
+                events.Add(new PositionDetectionEvent(Morning.AddMinutes(minute), new GeoPoint(Home.Lat + 0.0015 * (minute - 30) / 240, Home.Lon), 10));
+            Stay(drifted, 270, 300);
+            Assert.IsType<TimelinePlace>(Assert.Single(TimelineService.GetTimeline(events.ToArray(), new KnownPlace[0], 50, null, 500)));
+
+            events.Clear();
+            Stay(Home, 0, 60);
+            for (var minute = 60; minute < 80; minute++)
+            {
+                events.Add(new PositionDetectionEvent(Morning.AddMinutes(minute), new GeoPoint(Home.Lat, Home.Lon + (Office.Lon - Home.Lon) * (minute - 60) / 20), 10));
+                events.Add(new ActivityDetectionEvent(Morning.AddMinutes(minute).AddSeconds(30), new[] { Tuple.Create("Unknown", 85), Tuple.Create("Still", 10) }));
+            }
+            Stay(Office, 80, 140);
+            Assert.NotEmpty(TimelineService.GetTimeline(events.ToArray(), new KnownPlace[0], 50, null, 500));
         }
     }
 }

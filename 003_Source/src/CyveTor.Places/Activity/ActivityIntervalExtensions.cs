@@ -41,7 +41,7 @@ namespace CyveTor.Places.Activity {
 
             ProbableActivity sensorPredictionResult
                 = normalizedActivity
-                 .SingleOrDefault(
+                 .FirstOrDefault(
                       predicate: (x) => x.Value >= matchingThreshold);
             if (sensorPredictionResult == null) {
                 return null;

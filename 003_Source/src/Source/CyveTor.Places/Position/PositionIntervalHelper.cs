@@ -89,7 +89,7 @@ namespace CyveTor.Places.Position
         public static ActivityType MostProbableActivityType(this PositionInterval interval, TimeSpan? minDuration = null)
         {
             var probableActivities = interval.CalculateProbableActivities(minDuration);
-            return probableActivities.OrderByDescending(p => p.Value).First().ActivityType;
+            return probableActivities.MostProbableActivityType();
         }
 
         public static PositionInterval CreateFromRange(DateTime start, DateTime end, PositionPoint[] positionPoints)
@@ -126,7 +126,7 @@ namespace CyveTor.Places.Position
             if (reducedProbabilitySpeeds.TryGetValue(activityType, out result))
             {
                 if (interval.Speed > result)
-                    probability *= 1.25;
+                    probability /= 1.25;
             }
 
             switch (activityType)
