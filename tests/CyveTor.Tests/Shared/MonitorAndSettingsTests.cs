@@ -33,6 +33,7 @@ namespace CyveTor.Tests.Shared
             lockSubject.Subscribe(locks.Add);
             Device.ActiveNetwork = new NetworkInfo(ConnectivityType.Wifi, true);
             Device.ScreenInteractive = true;
+            var unmonitored = Device.SendBroadcast(new Intent(Intent.ActionUserPresent));
             var monitor = new AndroidSystemEventMonitor(screenSubject, lockSubject, connectionSubject);
             monitor.StartListening();
             screens.Clear();
@@ -45,13 +46,19 @@ namespace CyveTor.Tests.Shared
             Device.SendBroadcast(new Intent(Intent.ActionScreenOn));
             Device.SendBroadcast(new Intent(Intent.ActionUserPresent));
             monitor.StopListening();
-            monitor.Dispose();
+            monitor.StopListening();
 
             var change = Assert.Single(connections);
             Assert.Equal(ConnectionStatus.Wifi, change.OldStatus);
             Assert.Equal(ConnectionStatus.Disconnected, change.NewStatus);
             Assert.Equal(new[] { ScreenState.Off, ScreenState.On }, screens.ConvertAll(s => s.NewStatus));
             Assert.Equal(new[] { true, false }, locks.ConvertAll(l => l.IsLocked));
+
+            monitor.StartListening();
+            Device.SendBroadcast(lost);
+            Assert.Equal(2, connections.Count);
+            monitor.Dispose();
+            Assert.Equal(unmonitored, Device.SendBroadcast(new Intent(Intent.ActionUserPresent)));
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace Shared.Storage.Tagging
         {
             var report = await WaitForReportAsync(timeline, cancellationToken).ConfigureAwait(false);
             var writer = new ChangeWriter(timeline);
+            var reportActivities = report.Activities.Values.ToList();
             foreach (var activity in activities)
             {
                 var tags = TagUtil.GetAllSingleTagsInSingleCasingFromTagCombination(activity.TagCombination);
@@ -54,7 +55,7 @@ namespace Shared.Storage.Tagging
 
                 if (tagMode == TagMode.Intelligent)
                 {
-                    CutOverlappedActivities(writer, report, activity);
+                    CutOverlappedActivities(writer, reportActivities, activity);
                 }
 
                 writer.Add(EntityTypes.Activity, activity.ActivityId ?? writer.NextEntityId(), new[]
@@ -89,21 +90,41 @@ namespace Shared.Storage.Tagging
             return new DeleteTagActivityResult { Timeline = saved, DeletedActivityId = activityId };
         }
 
-        private static void CutOverlappedActivities(ChangeWriter writer, Report report, TagActivityToSave activity)
+        /// <summary>
+        /// Cuts the activities the saved one overlaps; the pieces left replace them in the list, so that the later activities of the same save cut those.
+        /// </summary>
+        private static void CutOverlappedActivities(ChangeWriter writer, List<ActivityReportActivity> activities, TagActivityToSave activity)
         {
             var start = activity.Interval.Start;
             var end = activity.Interval.End;
-            foreach (var overlapped in report.Activities.Values.Where(a => a.ActivityId != activity.ActivityId && a.StartTime < end && a.EndTime > start && a.GroupListId.HasValue))
+            foreach (var overlapped in activities.Where(a => a.ActivityId != activity.ActivityId && a.StartTime < end && a.EndTime > start && a.GroupListId.HasValue).ToArray())
             {
                 var before = ActivityTimeInterval.CreateValidOrNull(overlapped.StartTime, start);
                 var after = ActivityTimeInterval.CreateValidOrNull(end, overlapped.EndTime);
                 writer.Add(EntityTypes.Activity, overlapped.ActivityId, overlapped.Values.AddOrReplaceWith(before != null ? before.CreateFieldValue() : Value(EntityPropertyNames.Deleted, true)).Values.ToArray());
+                activities.Remove(overlapped);
+                if (before != null)
+                {
+                    activities.Add(Piece(overlapped, overlapped.ActivityId, before));
+                }
+
                 if (after != null)
                 {
-                    writer.Add(EntityTypes.Activity, writer.NextEntityId(), overlapped.Values.AddOrReplaceWith(after.CreateFieldValue()).Values.ToArray());
+                    var afterId = writer.NextEntityId();
+                    writer.Add(EntityTypes.Activity, afterId, overlapped.Values.AddOrReplaceWith(after.CreateFieldValue()).Values.ToArray());
+                    activities.Add(Piece(overlapped, afterId, after));
                 }
             }
         }
+
+        private static ActivityReportActivity Piece(ActivityReportActivity activity, int activityId, ActivityTimeInterval interval) => new ActivityReportActivity
+        {
+            ActivityId = activityId,
+            StartTime = interval.Start,
+            EndTime = interval.End,
+            GroupListId = activity.GroupListId,
+            Values = activity.Values.AddOrReplaceWith(interval.CreateFieldValue())
+        };
 
         private static string ColorOf(Dictionary<string, GroupColor> groupColors, string tag)
         {

@@ -12,7 +12,7 @@ namespace Oblatix.CyveTor.Shared
         /// <summary>
         /// See <see cref="GlobalFileLock"/> used for <see cref="WaitHandles"/>.
         /// </summary>
-        private static readonly ConcurrentDictionary<string, ManualResetEventSlim> WaitHandles = new ConcurrentDictionary<string, ManualResetEventSlim>();
+        private static readonly ConcurrentDictionary<string, SemaphoreSlim> WaitHandles = new ConcurrentDictionary<string, SemaphoreSlim>();
 
         /// <summary>
         /// Instance of _filePath.
@@ -36,13 +36,13 @@ namespace Oblatix.CyveTor.Shared
         /// <exception cref="System.TimeoutException">Timeout waiting for file lock '" + _filePath + "'.</exception>
         public IDisposable Lock(TimeSpan timeout)
         {
-            ManualResetEventSlim waitHandle = WaitHandles.GetOrAdd(HashHelper.GetHashAsBase64String(_filePath), _ => new ManualResetEventSlim(true));
+            SemaphoreSlim waitHandle = WaitHandles.GetOrAdd(HashHelper.GetHashAsBase64String(_filePath), _ => new SemaphoreSlim(1, 1));
             if (!waitHandle.Wait(timeout))
             {
                 throw new TimeoutException("Timeout waiting for file lock '" + _filePath + "'.");
             }
 
-            return new Disposable(() => waitHandle.Set());
+            return new Disposable(() => waitHandle.Release());
         }
 
         /// <summary>

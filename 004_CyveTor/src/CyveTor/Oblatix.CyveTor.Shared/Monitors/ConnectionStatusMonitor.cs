@@ -77,6 +77,9 @@ namespace Oblatix.CyveTor.Shared.Monitors
 
             _listening = false;
             Application.Context.UnregisterReceiver(_broadcastReceiver);
+            _broadcastEventSubscription.Dispose();
+            _broadcastReceiver.Dispose();
+            _broadcastReceiver = null;
         }
 
         private void OnConnectionStatusChanged(BroadcastReceived changedEvent)
@@ -139,8 +142,9 @@ namespace Oblatix.CyveTor.Shared.Monitors
         /// </summary>
         public void Dispose()
         {
-            _broadcastEventSubscription.Dispose();
-            _broadcastReceiver.Dispose();
+            StopListening();
+            _broadcastEventSubscription?.Dispose();
+            _broadcastReceiver?.Dispose();
             _broadcastReceiver = null;
         }
     }

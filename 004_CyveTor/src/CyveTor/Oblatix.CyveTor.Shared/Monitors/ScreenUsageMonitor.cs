@@ -125,6 +125,9 @@ namespace Oblatix.CyveTor.Shared.Monitors
             }
 
             Application.Context.UnregisterReceiver(_broadcastReceiver);
+            _broadcastEventSubscription.Dispose();
+            _broadcastReceiver.Dispose();
+            _broadcastReceiver = null;
         }
 
         /// <summary>
@@ -173,6 +176,7 @@ namespace Oblatix.CyveTor.Shared.Monitors
         /// </summary>
         public void Dispose()
         {
+            StopListening();
             _broadcastEventSubscription?.Dispose();
             _broadcastReceiver?.Dispose();
         }
