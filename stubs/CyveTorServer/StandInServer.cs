@@ -125,9 +125,9 @@ namespace CyveTor.StandIn.Server
                 context.Response.OutputStream.Write(response.Body, 0, response.Body.Length);
                 context.Response.Close();
             }
-            catch (Exception) when (!listener.IsListening)
+            catch (Exception exception) when (!listener.IsListening || exception is ObjectDisposedException)
             {
-                // the server was stopped while it answered
+                // the server was stopped while it answered (its responses are disposed before it stops listening)
             }
         }
 
