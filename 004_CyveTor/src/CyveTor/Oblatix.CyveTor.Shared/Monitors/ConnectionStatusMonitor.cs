@@ -143,9 +143,6 @@ namespace Oblatix.CyveTor.Shared.Monitors
         public void Dispose()
         {
             StopListening();
-            _broadcastEventSubscription?.Dispose();
-            _broadcastReceiver?.Dispose();
-            _broadcastReceiver = null;
         }
     }
 }

@@ -177,8 +177,6 @@ namespace Oblatix.CyveTor.Shared.Monitors
         public void Dispose()
         {
             StopListening();
-            _broadcastEventSubscription?.Dispose();
-            _broadcastReceiver?.Dispose();
         }
     }
 }
