@@ -110,9 +110,9 @@ namespace Shared.Storage.Tagging
 
                 if (after != null)
                 {
-                    var afterId = writer.NextEntityId();
-                    writer.Add(EntityTypes.Activity, afterId, overlapped.Values.AddOrReplaceWith(after.CreateFieldValue()).Values.ToArray());
-                    activities.Add(Piece(overlapped, afterId, after));
+                    var afterPiece = Piece(overlapped, writer.NextEntityId(), after);
+                    writer.Add(EntityTypes.Activity, afterPiece.ActivityId, afterPiece.Values.Values.ToArray());
+                    activities.Add(afterPiece);
                 }
             }
         }
