@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CyveTor.Places.Helpers;
 using CyveTor.Places.Models;
 using CyveTor.Places.Position;
 
@@ -58,10 +57,10 @@ namespace CyveTor.Places.Activity
         do
         {
           merged = false;
-          var stillIntervals = objectsWithDeleteStatus.Skip(i).Where(it => it.Delete == false).TakeWhile(it => it.Object.GetActivityType() == current.Object.GetActivityType()).ToArray();
+          var stillIntervals = objectsWithDeleteStatus.Skip(i).Where(it => it.Delete == false).TakeWhile(it => it.Object.ActivityType == current.Object.ActivityType).ToArray();
           while (!merged && stillIntervals.Length != 0)
           {
-            if (!IsStillOnTrack(current.Object.GetActivityType(), stillIntervals.Select(it => it.Object).ToArray()))
+            if (!IsStillOnTrack(current.Object.ActivityType, stillIntervals.Select(it => it.Object).ToArray()))
             {
               stillIntervals = stillIntervals.Take(stillIntervals.Length - 1).ToArray();
               continue;
@@ -69,7 +68,7 @@ namespace CyveTor.Places.Activity
 
             if (stillIntervals.Length <= 1)
             {
-              current.Object.ProbableActivities = new[] { new ProbableActivity() { ActivityType = current.Object.GetActivityType(), Value = 75 }};
+              current.Object.ProbableActivities = new[] { new ProbableActivity() { ActivityType = current.Object.ActivityType, Value = 75 }};
               stillIntervals = stillIntervals.Take(stillIntervals.Length - 1).ToArray();
               continue;
             }
@@ -82,7 +81,7 @@ namespace CyveTor.Places.Activity
                 {
                   new ProbableActivity()
                   {
-                    ActivityType = current.Object.GetActivityType(),
+                    ActivityType = current.Object.ActivityType,
                     Value = 75
                   }
                 });
@@ -106,15 +105,14 @@ namespace CyveTor.Places.Activity
           case ActivityType.Running:
             return false;
           case ActivityType.Still:
-            var rangeStart = intervals.First().GetStart();
-            var rangeEnd = intervals.Last().GetEnd();
+            var rangeStart = intervals.First().Start;
+            var rangeEnd = intervals.Last().End;
             var overlappingIntervals = positionIntervals.Where(it => it.End >= rangeStart && it.Start <= rangeEnd).ToArray();
             var positionInterval = overlappingIntervals.Length == 1
               ? overlappingIntervals.Single()
-              : overlappingIntervals
+              : PositionInterval.CreateIntervalOrNull(overlappingIntervals
                 .SelectMany(it => it.Points.Where(point => point.Timestamp >= rangeStart && point.Timestamp <= rangeEnd))
-                .ToArray()
-                .ToPositionInterval();
+                .ToArray());
             if (positionInterval == null)
               return false;
 
@@ -149,10 +147,10 @@ namespace CyveTor.Places.Activity
         {
           merged = false;
           var movementIntervals = objectsWithDeleteStatus.Skip(i).Where(it => it.Delete == false)
-            .TakeWhile(it => it.Object.GetActivityType() != ActivityType.Still
-                             && it.Object.GetActivityType() != ActivityType.Unknown
-                             && (it.Object.GetStart() - current.Object.GetStart() <= minActivityDuration
-                                 || it.Object.GetEnd() - it.Object.GetStart() <= minActivityDuration))
+            .TakeWhile(it => it.Object.ActivityType != ActivityType.Still
+                             && it.Object.ActivityType != ActivityType.Unknown
+                             && (it.Object.Start - current.Object.Start <= minActivityDuration
+                                 || it.Object.End - it.Object.Start <= minActivityDuration))
             .ToArray();
 
           while (!merged && movementIntervals.Length > 1)
@@ -180,8 +178,8 @@ namespace CyveTor.Places.Activity
 
       (bool canMerge, ProbableActivity[] probableActivities) MergeMovementIntervals(ActivityInterval[] intervals)
       {
-        var windowStart = intervals.First().GetStart();
-        var windowEnd = intervals.Last().GetEnd();
+        var windowStart = intervals.First().Start;
+        var windowEnd = intervals.Last().End;
         var combined = intervals
           .Select(it => it.GetProbableActivitiesWithDuration())
           .Select(it => new ProbableActivitiesWithDuration(
@@ -192,8 +190,8 @@ namespace CyveTor.Places.Activity
 
         var mostProbable = combined.MostProbableActivity();
         var isMovement = mostProbable != null
-                         && mostProbable.GetActivityType() != ActivityType.Still
-                         && mostProbable.GetValue() >= 60;
+                         && mostProbable.ActivityType != ActivityType.Still
+                         && mostProbable.Value >= 60;
         return (isMovement, combined);
       }
     }
@@ -222,9 +220,9 @@ namespace CyveTor.Places.Activity
         {
           merged = false;
           var stillIntervals = objectsWithDeleteStatus.Skip(i).Where(it => it.Delete == false)
-            .TakeWhile(it => it.Object.GetActivityType() == ActivityType.Still
-                             && (it.Object.GetStart() - current.Object.GetStart() <= minActivityDuration
-                                 || it.Object.GetEnd() - it.Object.GetStart() <= minActivityDuration))
+            .TakeWhile(it => it.Object.ActivityType == ActivityType.Still
+                             && (it.Object.Start - current.Object.Start <= minActivityDuration
+                                 || it.Object.End - it.Object.Start <= minActivityDuration))
             .ToArray();
 
           while (!merged && stillIntervals.Length > 1)
@@ -252,8 +250,8 @@ namespace CyveTor.Places.Activity
 
       (bool canMerge, ProbableActivity[] probableActivities) MergeShortStillIntervals(ActivityInterval[] intervals)
       {
-        var windowStart = intervals.First().GetStart();
-        var windowEnd = intervals.Last().GetEnd();
+        var windowStart = intervals.First().Start;
+        var windowEnd = intervals.Last().End;
         var combined = intervals
           .Select(it => it.GetProbableActivitiesWithDuration())
           .Select(it => new ProbableActivitiesWithDuration(
@@ -279,14 +277,14 @@ namespace CyveTor.Places.Activity
     {
       foreach (var activity in activities)
       {
-        var extractPlaceThreshold = activity.GetProbableActivities().GetActivityTypeWithCertainty(placeThreshold);
+        var extractPlaceThreshold = activity.ProbableActivities.GetActivityTypeWithCertainty(placeThreshold);
         if (extractPlaceThreshold == ActivityType.Still
             && activity.Duration > nonPlaceDuration
             )
           continue;
 
-        var probableActivities = activity.GetProbableActivities()
-              .Filter(it => it.GetActivityType() != ActivityType.Still);
+        var probableActivities = activity.ProbableActivities
+              .Where(it => it.ActivityType != ActivityType.Still).ToArray();
 
         if (probableActivities.Any())
           activity.ProbableActivities = probableActivities;
@@ -313,20 +311,20 @@ namespace CyveTor.Places.Activity
     /// <param name="allowNewStillActivity"></param>
     public static ActivityInterval[] JoinMovementSensorDataWithGpxData(ActivityInterval[] activityIntervals, PositionInterval[] positionIntervals, PositionPoint[] positionPoints, bool allowNewStillActivity=false)
     {
-      foreach (var activityInterval in activityIntervals.Where(it => it.GetActivityType() != ActivityType.Still))
+      foreach (var activityInterval in activityIntervals.Where(it => it.ActivityType != ActivityType.Still))
       {
         ActivityInterval stillInterval = activityInterval.Clone();
         // Join sensor data with the copy so that the original stays untouched until the result is known
         JoinSensorDataWithGpxData(stillInterval, positionIntervals, positionPoints);
         if (!allowNewStillActivity
-            && (activityInterval.GetActivityType() == ActivityType.Still) != (stillInterval.GetActivityType() == ActivityType.Still))
+            && (activityInterval.ActivityType == ActivityType.Still) != (stillInterval.ActivityType == ActivityType.Still))
         {
           continue;
         }
 
-        if (stillInterval.GetActivityType() != ActivityType.Unknown)
+        if (stillInterval.ActivityType != ActivityType.Unknown)
         {
-          activityInterval.ProbableActivities = stillInterval.GetProbableActivities();
+          activityInterval.ProbableActivities = stillInterval.ProbableActivities;
         }
       }
       return activityIntervals;
@@ -340,7 +338,7 @@ namespace CyveTor.Places.Activity
     /// <param name="positionPoints"></param>
     public static void JoinSensorDataWithGpxData(ActivityInterval activityInterval, PositionInterval[] positionIntervals, PositionPoint[] positionPoints)
     {
-      var (startProbableActivities, endProbableActivities, _) = GetPersonAndModelForActivityInternal(activityInterval.GetStart(), activityInterval.GetEnd(), activityInterval.GetProbableActivities(), positionIntervals, positionPoints);
+      var (startProbableActivities, endProbableActivities, _) = GetPersonAndModelForActivityInternal(activityInterval.Start, activityInterval.End, activityInterval.ProbableActivities, positionIntervals, positionPoints);
 
       if (!startProbableActivities.Any())
         return;
@@ -369,10 +367,10 @@ namespace CyveTor.Places.Activity
       if (hasDominantPositionInterval)
         return (end, end, hasDominantPositionInterval);
 
-      var stillActivity = activityProbableActivities.SingleOrDefault(it => it.GetActivityType() == ActivityType.Still)
+      var stillActivity = activityProbableActivities.SingleOrDefault(it => it.ActivityType == ActivityType.Still)
                           ?? new ProbableActivity() { ActivityType = ActivityType.Still, Value = 0 };
 
-      if (activityProbableActivities.MostProbableActivity().GetValue() >= 60
+      if (activityProbableActivities.MostProbableActivity().Value >= 60
           && activityProbableActivities.MostProbableActivityType() != ActivityType.Still)
       {
         start = new ProbableActivity[] { new ProbableActivity() { ActivityType = activityProbableActivities.MostProbableActivityType(), Value = 75 } };
@@ -381,13 +379,13 @@ namespace CyveTor.Places.Activity
 
       var positionInterval = PositionInterval.Create(activityStart, activityEnd, positionPoints);
       if (positionInterval == null
-          || stillActivity.GetValue() >= 80
+          || stillActivity.Value >= 80
           || positionInterval.MostProbableActivityType() == ActivityType.Still)
       {
         return (activityProbableActivities, end, hasDominantPositionInterval);
       }
 
-      start = activityProbableActivities.Where(it => it.GetActivityType() != ActivityType.Still).ToArray();
+      start = activityProbableActivities.Where(it => it.ActivityType != ActivityType.Still).ToArray();
       return (start, end, hasDominantPositionInterval);
     }
 
@@ -395,12 +393,12 @@ namespace CyveTor.Places.Activity
      * Weighs the position intervals overlapping the given period by their share of it and gives back
      * the sensor data and the position data, each kept only where the other one agrees or where it is confident enough.
      */
-    private static (ProbableActivity[] start, ProbableActivity[] end, bool hasDominantPositionInterval) GetPersonAndModelForActivityInternal(DateTime start, DateTime end, ProbableActivity[] pas, PositionInterval[] pts, PositionPoint[] pts2)
+    private static (ProbableActivity[] start, ProbableActivity[] end, bool hasDominantPositionInterval) GetPersonAndModelForActivityInternal(DateTime start, DateTime end, ProbableActivity[] probableActivities, PositionInterval[] positionIntervals, PositionPoint[] positionPoints)
     {
       var hasDominantPositionInterval = false;
-      var sensorActivities = pas;
+      var sensorActivities = probableActivities;
 
-      var weightedIntervals = pts
+      var weightedIntervals = positionIntervals
         .Where(it => it.End >= start && it.Start <= end)
         .Select(it => new
         {
@@ -425,22 +423,22 @@ namespace CyveTor.Places.Activity
                                  .Select(it => it.Interval.CalculateProbableActivities()
                                    .Select(activity => new ProbableActivity()
                                    {
-                                     ActivityType = activity.GetActivityType(),
-                                     Value = (int) Math.Floor(activity.GetValue() * it.Weight)
+                                     ActivityType = activity.ActivityType,
+                                     Value = (int) Math.Floor(activity.Value * it.Weight)
                                    })
                                    .ToArray())
                                  .DefaultIfEmpty(sensorActivities)
                                  .Aggregate((first, second) => first.MergeProbableActivities(second));
 
-      if (sensorActivities.All(it => it.GetActivityType() == ActivityType.Unknown))
+      if (sensorActivities.All(it => it.ActivityType == ActivityType.Unknown))
         sensorActivities = positionActivities;
 
-      var activityStart = sensorActivities.Where(it => it.GetValue() >= 20).ToArray()
-        .Filter(it => (!hasDominantPositionInterval && it.GetValue() >= 50)
-                      || positionActivities.Any(other => other.GetActivityType() == it.GetActivityType()));
-      var activityEnd = positionActivities.Where(it => it.GetValue() >= 20).ToArray()
-        .Filter(it => (!hasDominantPositionInterval && it.GetValue() >= 50)
-                      || sensorActivities.Any(other => other.GetActivityType() == it.GetActivityType()));
+      var activityStart = sensorActivities.Where(it => it.Value >= 20)
+        .Where(it => (!hasDominantPositionInterval && it.Value >= 50)
+                      || positionActivities.Any(other => other.ActivityType == it.ActivityType)).ToArray();
+      var activityEnd = positionActivities.Where(it => it.Value >= 20)
+        .Where(it => (!hasDominantPositionInterval && it.Value >= 50)
+                      || sensorActivities.Any(other => other.ActivityType == it.ActivityType)).ToArray();
 
       return (activityStart, activityEnd, hasDominantPositionInterval);
     }
@@ -456,10 +454,10 @@ namespace CyveTor.Places.Activity
       var newInterval = next.Object;
       newInterval.ProbableActivities = probableActivities ?? next.Object.MergeProbableActivities(current.Object);
 
-      if (current.Object.GetStart() > next.Object.GetStart())
-        newInterval.End = current.Object.GetEnd();
+      if (current.Object.Start > next.Object.Start)
+        newInterval.End = current.Object.End;
       else
-        newInterval.Start = current.Object.GetStart();
+        newInterval.Start = current.Object.Start;
 
       current.Delete = true;
     }

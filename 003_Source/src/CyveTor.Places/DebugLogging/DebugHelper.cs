@@ -10,11 +10,5 @@ namespace CyveTor.Places.DebugLogging {
                 Format,
                 CultureInfo.GetCultureInfo("en-GB"));
         }
-
-        public static string FormatUtcTime(this DateTime dateTime) => dateTime.FormatLogDateTimeString();
-
-        public static string Utc(this DateTime dateTime) => dateTime.FormatLogDateTimeString();
-
-        public static string Local(this DateTime dateTime) => dateTime.FormatLogDateTimeString();
     }
 }

@@ -38,7 +38,7 @@ namespace CyveTor.Places.Models
 		public string Log(bool useUtcTime)
 		{
 			var activities = ProbableActivities.Select(a => a.ActivityType.ToString() + "=" + a.Value);
-			return $"Detected: {(useUtcTime ? UtcTimestamp.FormatUtcTime() : UtcTimestamp.ToLocalTime().FormatUtcTime())}, Activities: {string.Join(", ", activities)}";
+			return $"Detected: {(useUtcTime ? UtcTimestamp.FormatLogDateTimeString() : UtcTimestamp.ToLocalTime().FormatLogDateTimeString())}, Activities: {string.Join(", ", activities)}";
 		}
 
 		public string LogShort(bool useUtcTime)

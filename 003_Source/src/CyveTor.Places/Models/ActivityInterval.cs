@@ -46,15 +46,15 @@ namespace CyveTor.Places.Models
 										.Select(a => $"{a.ActivityType.ToString()}={a.Value}")
 				);
 
-			string start = (useUtcTime ? Start.FormatUtcTime() : Start.ToLocalTime().FormatUtcTime());
-			string end = (useUtcTime ? End.FormatUtcTime() : End.ToLocalTime().FormatUtcTime());
+			string start = (useUtcTime ? Start.FormatLogDateTimeString() : Start.ToLocalTime().FormatLogDateTimeString());
+			string end = (useUtcTime ? End.FormatLogDateTimeString() : End.ToLocalTime().FormatLogDateTimeString());
 			return $"start = {start} | end = {end} | duration = {End - Start} | activity = {this.ActivityType} | detected: {detectedActivities}";
 		}
 		
 		public string LogShort(bool useUtcTime)
 		{
-			return "start = " + (useUtcTime ? Start.FormatUtcTime() : Start.ToLocalTime().FormatUtcTime()) +
-			       " | end = " + (useUtcTime ? End.FormatUtcTime() : End.ToLocalTime().FormatUtcTime()) +
+			return "start = " + (useUtcTime ? Start.FormatLogDateTimeString() : Start.ToLocalTime().FormatLogDateTimeString()) +
+			       " | end = " + (useUtcTime ? End.FormatLogDateTimeString() : End.ToLocalTime().FormatLogDateTimeString()) +
 			       " | activity = " + this.ActivityType;
 		}
 

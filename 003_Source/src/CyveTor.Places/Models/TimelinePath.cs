@@ -31,8 +31,8 @@ namespace CyveTor.Places.Models
 
 		public string Log(bool useUtcTime)
 		{
-			return "start = " + (useUtcTime ? Start.FormatUtcTime() : Start.ToLocalTime().FormatUtcTime()) +
-			       " | end = " + (useUtcTime ? End.FormatUtcTime() : End.ToLocalTime().FormatUtcTime()) +
+			return "start = " + (useUtcTime ? Start.FormatLogDateTimeString() : Start.ToLocalTime().FormatLogDateTimeString()) +
+			       " | end = " + (useUtcTime ? End.FormatLogDateTimeString() : End.ToLocalTime().FormatLogDateTimeString()) +
 			       " | activity = " + this.ActivityType; 
 		}
 		

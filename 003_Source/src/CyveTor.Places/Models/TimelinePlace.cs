@@ -38,9 +38,9 @@ namespace CyveTor.Places.Models
         {
             return
                 "[" +
-                (useUtcTime ? Start.Utc() : Start.ToLocalTime().Local()) +
+                (useUtcTime ? Start.FormatLogDateTimeString() : Start.ToLocalTime().FormatLogDateTimeString()) +
                 " - " +
-                (useUtcTime ? End.Utc() : End.ToLocalTime().Local()) +
+                (useUtcTime ? End.FormatLogDateTimeString() : End.ToLocalTime().FormatLogDateTimeString()) +
                 "]";
         }
 

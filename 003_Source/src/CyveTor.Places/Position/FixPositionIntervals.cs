@@ -19,7 +19,7 @@ namespace CyveTor.Places.Position
 				var position = positionPoints[i];
 				if (previousPosition != null)
 				{
-					if ((position.DateTime - previousPosition.DateTime) <= maxSpan)
+					if ((position.Timestamp - previousPosition.Timestamp) <= maxSpan)
 						result.Add(new PositionInterval(new[] { previousPosition, position }));
 				}
 				previousPosition = position;
@@ -32,19 +32,19 @@ namespace CyveTor.Places.Position
 															double tolerance,
 															double? minAccuracy)
 		{
-			var positionIntervals2 = positionIntervals
+			var intervals = positionIntervals
 										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
 										.ToArray();
 
-			for (var i = 0; i < positionIntervals2.Length; i++)
+			for (var i = 0; i < intervals.Length; i++)
 			{
-				var previousInterval = positionIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
-				var currentInterval = positionIntervals2.Skip(i).FirstOrDefault();
+				var previousInterval = intervals.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var currentInterval = intervals.Skip(i).FirstOrDefault();
 
 				if (previousInterval == null || currentInterval == null || currentInterval.Object.Start - previousInterval.Object.End != TimeSpan.Zero)
 					continue;
 
-				if (minAccuracy != null && currentInterval.Object.EndPoint.HorizontalAccuracy > minAccuracy)
+				if (minAccuracy != null && currentInterval.Object.EndPoint.Accuracy > minAccuracy)
 					continue;
 
 				if (previousInterval.Object.StartPoint.Location.DistanceTo(currentInterval.Object.EndPoint.Location) >= tolerance)
@@ -53,24 +53,24 @@ namespace CyveTor.Places.Position
 				Merge(previousInterval, currentInterval);
 			}
 
-			positionIntervals2 = positionIntervals2
+			intervals = intervals
 									.Where(interval => interval.Delete == false)
 									.ToArray();
 
-			return positionIntervals2.Select(interval => interval.Object).ToArray();
+			return intervals.Select(interval => interval.Object).ToArray();
 		}
 
 		public static PositionInterval[] MergeUnknownMovementIntervals(PositionInterval[] positionIntervals)
 		{
-			var positionIntervals2 = positionIntervals
+			var intervals = positionIntervals
 										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
 										.ToArray();
 
-			for (var i = 0; i < positionIntervals2.Length; i++)
+			for (var i = 0; i < intervals.Length; i++)
 			{
-				var previousInterval = positionIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
-				var currentInterval = positionIntervals2.Skip(i).FirstOrDefault();
-				var endInterval = positionIntervals2.Skip(i)
+				var previousInterval = intervals.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var currentInterval = intervals.Skip(i).FirstOrDefault();
+				var endInterval = intervals.Skip(i)
 										.TakeWhile(interval => interval.Object.IsMovingInHorizontal(TimeSpan.FromMinutes(7)) != MovingInHorizontal.True)
 										.LastOrDefault();
 
@@ -91,11 +91,11 @@ namespace CyveTor.Places.Position
 				}
 			}
 
-			positionIntervals2 = positionIntervals2
+			intervals = intervals
 									.Where(interval => interval.Delete == false)
 									.ToArray();
 
-			return positionIntervals2.Select(interval => interval.Object).ToArray();
+			return intervals.Select(interval => interval.Object).ToArray();
 		}
 
 		static PositionPoint AsPositionPoint(this PositionDetectionEvent logEntry)
@@ -108,32 +108,32 @@ namespace CyveTor.Places.Position
 							PositionPoint[] positionPoints = null)
 		{
 			b.Object = new PositionInterval(positionPoints ??
-								a.Object.PositionPoints.Union(b.Object.PositionPoints).OrderBy(positionPoint => positionPoint.DateTime).ToArray());
+								a.Object.Points.Union(b.Object.Points).OrderBy(positionPoint => positionPoint.Timestamp).ToArray());
 			a.Delete = true;
 		}
 
 		static PositionInterval Merge(PositionInterval intervalA, PositionInterval intervalB)
 		{
 			return new PositionInterval(
-				intervalA.PositionPoints.Union(intervalB.PositionPoints).OrderBy(positionPoint => positionPoint.DateTime).ToArray()
+				intervalA.Points.Union(intervalB.Points).OrderBy(positionPoint => positionPoint.Timestamp).ToArray()
 			);
 		}
 
-		public static PositionInterval[] MergeSequentialIntervals(PositionInterval[] activityIntervals,
+		public static PositionInterval[] MergeSequentialIntervals(PositionInterval[] positionIntervals,
 									Func<PositionInterval, PositionInterval, IEnumerable<PositionInterval>, bool> filter)
 		{
-			var activityIntervals2 = activityIntervals
+			var intervals = positionIntervals
 										.Select(pos => new ObjectWithDeleteStatus<PositionInterval>() { Object = pos, Delete = false })
 										.ToArray();
 
-			for (var i = 0; i < activityIntervals2.Length; i++)
+			for (var i = 0; i < intervals.Length; i++)
 			{
-				var previousInterval = activityIntervals2.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
-				var remainingIntervals = activityIntervals2.Skip(i);
+				var previousInterval = intervals.Take(i).Reverse().FirstOrDefault(interval => interval.Delete == false);
+				var remainingIntervals = intervals.Skip(i);
 				if (previousInterval == null)
 					continue;
 
-				var currentInterval = activityIntervals2.Skip(i).FirstOrDefault();
+				var currentInterval = intervals.Skip(i).FirstOrDefault();
 
 				if (currentInterval == null || currentInterval.Object.Start - previousInterval.Object.End != TimeSpan.Zero)
 					continue;
@@ -144,11 +144,11 @@ namespace CyveTor.Places.Position
 				Merge(previousInterval, currentInterval);
 			}
 
-			activityIntervals2 = activityIntervals2
+			intervals = intervals
 									.Where(interval => interval.Delete == false)
 									.ToArray();
 			
-			return activityIntervals2.Select(interval => interval.Object).ToArray();
+			return intervals.Select(interval => interval.Object).ToArray();
 		}
 
 		public static PositionPoint[] CreatePositionPoints(PositionDetectionEvent[] positionLogEntries)
@@ -169,7 +169,7 @@ namespace CyveTor.Places.Position
 			{
 				position = positionPoints[i];
 
-				if (position.HorizontalAccuracy > minAccuracy)
+				if (position.Accuracy > minAccuracy)
 				{
 					lowAccuracies.Add(position);
 				}
@@ -224,8 +224,8 @@ namespace CyveTor.Places.Position
 			{
 				return GenerateFillData(new PositionInterval(points), null, null, nextPosition)
 						.Where(position =>
-							(previousPosition == null || previousPosition.DateTime < position.DateTime) &&
-							nextPosition.DateTime > position.DateTime)
+							(previousPosition == null || previousPosition.Timestamp < position.Timestamp) &&
+							nextPosition.Timestamp > position.Timestamp)
 						.ToArray();
 			}
 
@@ -261,51 +261,51 @@ namespace CyveTor.Places.Position
 
 			var leadingInterval = new PositionInterval(
 									allPositions
-										.SkipWhile(position => position.DateTime < spanInterval.Start.Subtract(TimeSpan.FromMinutes(16)))
-										.TakeWhile(position => position.DateTime <= spanInterval.Start)
+										.SkipWhile(position => position.Timestamp < spanInterval.Start.Subtract(TimeSpan.FromMinutes(16)))
+										.TakeWhile(position => position.Timestamp <= spanInterval.Start)
 										.ToArray());
 
 			var trailingInterval = new PositionInterval(
 									allPositions
-										.SkipWhile(position => position.DateTime < spanInterval.End)
-										.TakeWhile(position => position.DateTime <= spanInterval.End.Add(TimeSpan.FromMinutes(16)))
+										.SkipWhile(position => position.Timestamp < spanInterval.End)
+										.TakeWhile(position => position.Timestamp <= spanInterval.End.Add(TimeSpan.FromMinutes(16)))
 										.ToArray());
 
 			var pointGroups = activities
 								.Select(activity =>
 								{
-									var activityPositions = PositionInterval.Create(
+									var activityPositions = PositionInterval.CreateIntervalWithSinglePointOrMoreOrNull(
 															points
 																.Where(position =>
-																	position.DateTime >= activity.Start &&
-																	position.DateTime <= activity.End)
+																	position.Timestamp >= activity.Start &&
+																	position.Timestamp <= activity.End)
 																.ToArray());
 									var isStill = activity.IsStill() == StillState.True &&
 												  activity.MostProbableActivity.Value >= 16;
 
-									return new Couple<PositionInterval, bool>(activityPositions, isStill);
+									return new Tuple<PositionInterval, bool>(activityPositions, isStill);
 								})
 								.Select((pair, index) =>
-									new Duo<PositionInterval, PositionPoint[]>(
-										pair.First,
-										pair.Second
-											? GenerateFillData(pair.First, leadingInterval, trailingInterval, null)
+									new Tuple<PositionInterval, PositionPoint[]>(
+										pair.Item1,
+										pair.Item2
+											? GenerateFillData(pair.Item1, leadingInterval, trailingInterval, null)
 											: null))
 								.ToArray();
 
 			return pointGroups
 					.SelectMany((group, index) =>
-						group.Second ??
-						InterpolatePoints(group.First,
+						group.Item2 ??
+						InterpolatePoints(group.Item1,
 										  index > 0
-											? pointGroups[index - 1].Second?.LastOrDefault()
+											? pointGroups[index - 1].Item2?.LastOrDefault()
 											: anchorPoint,
 										  index + 1 < pointGroups.Length
-											? pointGroups[index + 1].Second?.FirstOrDefault()
+											? pointGroups[index + 1].Item2?.FirstOrDefault()
 											: nextPosition))
 					.Where(position =>
-						(previousPosition == null || previousPosition.DateTime < position.DateTime) &&
-						nextPosition.DateTime > position.DateTime)
+						(previousPosition == null || previousPosition.Timestamp < position.Timestamp) &&
+						nextPosition.Timestamp > position.Timestamp)
 					.ToArray();
 		}
 
@@ -317,12 +317,12 @@ namespace CyveTor.Places.Position
 								ActivityInterval[] allActivities)
 		{
 			var next = end ?? middle.Last();
-			if (next != null && next.DateTime - positionPoint.DateTime < TimeSpan.FromMinutes(7))
+			if (next != null && next.Timestamp - positionPoint.Timestamp < TimeSpan.FromMinutes(7))
 				return positionPoint;
 
 			var first = middle.First();
 			if (!start.PositionsOverlaps(first))
-				return PositionPointHelper.CalculateHalfwayPoint(start, first, positionPoint.DateTime, null);
+				return PositionPointHelper.CalculateHalfwayPoint(start, first, positionPoint.Timestamp, null);
 
 			var interval = new PositionInterval(new[] { start, positionPoint }.Union(middle).ToArray());
 			var activities = allActivities
@@ -337,9 +337,9 @@ namespace CyveTor.Places.Position
 
 			if (interval.Speed.IsStill() == StillState.True &&
 				activities.IsStill() == StillState.True)
-				return new PositionPoint(positionPoint.DateTime, start.Location, start.HorizontalAccuracy);
+				return new PositionPoint(positionPoint.Timestamp, start.Location, start.Accuracy);
 
-			return PositionPointHelper.CalculateHalfwayPoint(start, next, positionPoint.DateTime, 50);
+			return PositionPointHelper.CalculateHalfwayPoint(start, next, positionPoint.Timestamp, 50);
 		}
 
 		internal static bool AreEquivalentIntervals(PositionInterval first, PositionInterval second)
@@ -361,19 +361,19 @@ namespace CyveTor.Places.Position
 
 			var start = startPositionPoint ?? onPlaceInterval.StartPoint;
 			var end = endPositionPoint ?? onPlaceInterval.EndPoint;
-			var duration = (end.DateTime - start.DateTime).TotalSeconds;
+			var duration = (end.Timestamp - start.Timestamp).TotalSeconds;
 
-			return onPlaceInterval.PositionPoints
+			return onPlaceInterval.Points
 				.Except(new[] { end, start })
 				.Select(position =>
 				{
-					var ratio = (position.DateTime - start.DateTime).TotalSeconds / duration;
+					var ratio = (position.Timestamp - start.Timestamp).TotalSeconds / duration;
 
 					return new PositionPoint(
-						position.DateTime,
+						position.Timestamp,
 						new GeoPoint(start.Location.Lat + (end.Location.Lat - start.Location.Lat) * ratio,
 									 start.Location.Lon + (end.Location.Lon - start.Location.Lon) * ratio),
-						Math.Max(end.HorizontalAccuracy, start.HorizontalAccuracy)
+						Math.Max(end.Accuracy, start.Accuracy)
 					);
 				})
 				.ToArray();

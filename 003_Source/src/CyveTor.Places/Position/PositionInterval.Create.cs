@@ -12,16 +12,9 @@ namespace CyveTor.Places.Position
             totalDistance = new Lazy<double>(this.CalculateDistanceTotal);
         }
 
-        public PositionPoint[] PositionPoints => Points;
-
-        public static PositionInterval Create(PositionPoint[] points)
-        {
-            return CreateIntervalWithSinglePointOrMoreOrNull(points);
-        }
-
         public static PositionInterval Create(DateTime start, DateTime end, PositionPoint[] points)
         {
-            return Create(points.Where(p => p.Timestamp >= start && p.Timestamp <= end).ToArray());
+            return CreateIntervalWithSinglePointOrMoreOrNull(points.Where(p => p.Timestamp >= start && p.Timestamp <= end).ToArray());
         }
     }
 }

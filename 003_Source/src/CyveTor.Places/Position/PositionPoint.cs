@@ -16,10 +16,6 @@ namespace CyveTor.Places.Position
 
         public double Accuracy => accuracy;
 
-        public DateTime DateTime => timestamp;
-
-        public double HorizontalAccuracy => accuracy;
-
         public PositionPoint(DateTime timestamp, GeoPoint location, double accuracy)
         {
             this.timestamp = timestamp;
