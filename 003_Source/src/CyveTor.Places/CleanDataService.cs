@@ -11,10 +11,10 @@ namespace CyveTor.Places
 
         public static ILocationEvent[] CleanData(ILocationEvent[] events)
         {
-            var piEvents = events.OfType<PositionDetectionEvent>().ToArray();
+            var positionEvents = events.OfType<PositionDetectionEvent>().ToArray();
             var activityEvents = events.OfType<ActivityDetectionEvent>().ToArray();
 
-            var outlierPoints = GetOutliers(piEvents);
+            var outlierPoints = GetOutliers(positionEvents);
             var tiltingActivities = GetTiltingActivities(activityEvents);
 
             var filteredEvents = events

@@ -23,10 +23,10 @@ namespace CyveTor.Places
                     if (currentPath.ActivityType == ActivityType.Unknown)
                     {
                         var previousPlacePart = mergedParts.Take(i).LastOrDefault(o => !o.Delete);
-                        TimelinePlace previousPlace = previousPlacePart?.Object is TimelinePlace ? (TimelinePlace)previousPlacePart.Object : null;
+                        TimelinePlace previousPlace = previousPlacePart?.Object as TimelinePlace;
 
                         TimelinePlace nextPlace =
-                            (i < mergedParts.Length - 1) && (mergedParts[i + 1].Object is TimelinePlace) ? (TimelinePlace)mergedParts[i + 1].Object : null;
+                            i < mergedParts.Length - 1 ? mergedParts[i + 1].Object as TimelinePlace : null;
                         if (previousPlace == null && nextPlace == null)
                         {
                             continue;

@@ -34,7 +34,6 @@ namespace CyveTor.Places
             var data = SplitIntoParts(events).Select(CleanDataService.CleanData);
 
             return TimelinePartsExtensions.MergeSameNearParts(data
-                .Select(dataPart => dataPart)
                 .SelectMany(dataPart =>
                     GetTimelinePart(dataPart, minPlaceDistance, minTimeOnPlace ?? TimeSpan.FromMinutes(ConstantPool.GetDouble(7)),
                         knownPlaces, minAccuracy))

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CyveTor.Places.Models;
 using CyveTor.Places.Position;
-using ActivityInterval = CyveTor.Places.Models.ActivityInterval;
 
 namespace CyveTor.Places.Activity {
     public class ActivityIntervals {
@@ -44,15 +43,14 @@ namespace CyveTor.Places.Activity {
             public ActivityDetectionEvent PreviousEvent;
         }
 
-        private static void AddActivity(ActivityDetectionEvent previousHippoActivity,
+        private static void AddActivity(ActivityDetectionEvent activityEvent,
                                         ref IntervalBuilder data) {
-            List<ActivityInterval> points = data.Intervals;
+            List<ActivityInterval> intervals = data.Intervals;
             ActivityInterval interval = new ActivityInterval {
                 Start = data.PreviousEvent.UtcTimestamp,
-                End = previousHippoActivity.UtcTimestamp
+                End = activityEvent.UtcTimestamp
             };
-            ActivityInterval currentInterval = interval;
-            ProbableActivity[] array = previousHippoActivity.ProbableActivities
+            ProbableActivity[] probableActivities = activityEvent.ProbableActivities
                                                             .GroupBy(
                                                                  x => x.ActivityType,
                                                                  x => x.Value)
@@ -62,8 +60,8 @@ namespace CyveTor.Places.Activity {
                                                                      Value = x.Max()
                                                                  })
                                                             .ToArray();
-            currentInterval.ProbableActivities = array.Where(x => x.ActivityType != CyveTor.Places.Models.ActivityType.Unknown).ToArray();
-            points.Add(interval);
+            interval.ProbableActivities = probableActivities.Where(x => x.ActivityType != ActivityType.Unknown).ToArray();
+            intervals.Add(interval);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace CyveTor.Places.Activity
             }
 
             // if there are positions left for the current activity interval
-            if (Enumerable.Any(state.PendingPositions) &&
+            if (state.PendingPositions.Any() &&
                 (state.Index < activities.Length))
             {
                 AddTimelineParts(ref state);
@@ -54,22 +54,22 @@ namespace CyveTor.Places.Activity
             return state.Parts.ToArray();
         }
 
-        private static void AddTimelineParts(ref TimelineBuildState comparerState)
+        private static void AddTimelineParts(ref TimelineBuildState state)
         {
             try
             {
-                var activityType = comparerState.Activities[comparerState.Index].
+                var activityType = state.Activities[state.Index].
                     ActivityType;
 
                 ITimelinePart timelinePart = activityType == ActivityType.Still
-                    ? CreatePlace(comparerState.Activities[comparerState.Index], comparerState.PendingPositions)
-                    : CreatePath(comparerState.Activities[comparerState.Index], comparerState.PendingPositions);
+                    ? CreatePlace(state.Activities[state.Index], state.PendingPositions)
+                    : CreatePath(state.Activities[state.Index], state.PendingPositions);
 
-                var lastPart = comparerState.Parts.LastOrDefault();
+                var lastPart = state.Parts.LastOrDefault();
 
                 bool merge = false;
 
-                if (!Enumerable.Any(comparerState.PendingPositions))
+                if (!state.PendingPositions.Any())
                 {
                     merge = true;
                     if (lastPart is TimelinePlace && timelinePart is TimelinePath)
@@ -92,36 +92,36 @@ namespace CyveTor.Places.Activity
                 {
                     if (lastPart != null)
                     {
-                        comparerState.Parts.Remove(lastPart);
-                        comparerState.Parts.Add(TimelinePartsExtensions.MergeTimelineParts(lastPart, timelinePart));
+                        state.Parts.Remove(lastPart);
+                        state.Parts.Add(TimelinePartsExtensions.MergeTimelineParts(lastPart, timelinePart));
                     }
                 }
                 else
                 {
-                    comparerState.Parts.Add(timelinePart);
+                    state.Parts.Add(timelinePart);
                 }
             }
             finally
             {
                 // empty list of position events because they should be in one place and only one place
-                comparerState.PendingPositions = new List<PositionDetectionEvent>();
+                state.PendingPositions = new List<PositionDetectionEvent>();
             }
         }
-        private static ITimelinePart CreatePlace(ActivityInterval activity, List<PositionDetectionEvent> pmPositions)
+        private static ITimelinePart CreatePlace(ActivityInterval activity, List<PositionDetectionEvent> positions)
         {
             return new TimelinePlace(
-                GetBestPosition(pmPositions.ToArray()),
-                pmPositions.ToArray(),
+                GetBestPosition(positions.ToArray()),
+                positions.ToArray(),
                 activity.Start,
                 activity.End);
         }
-        private static ITimelinePart CreatePath(ActivityInterval activity, List<PositionDetectionEvent> pmPositions)
+        private static ITimelinePart CreatePath(ActivityInterval activity, List<PositionDetectionEvent> positions)
         {
             return new TimelinePath(
                 activity.ActivityType,
                 activity.Start,
                 activity.End,
-                pmPositions.ToArray());
+                positions.ToArray());
         }
 
         /// <summary>
@@ -130,22 +130,21 @@ namespace CyveTor.Places.Activity
         /// </summary>
         public static PositionDetectionEvent GetBestPosition(PositionDetectionEvent[] positions)
         {
-            (PositionDetectionEvent bestPosition, double averageAccuracy)? bestPositionCandidate = null;
+            (PositionDetectionEvent bestPosition, double totalDistance)? bestPositionCandidate = null;
             foreach (var position in positions.Where(x => x.Accuracy < 18))
             {
-                PositionDetectionEvent pp = position;
-                var averageAccuracy = positions.
-                    Sum(c => pp.Location.DistanceTo(c.Location));
+                var totalDistance = positions.
+                    Sum(c => position.Location.DistanceTo(c.Location));
 
                 if (bestPositionCandidate == null)
                 {
-                    bestPositionCandidate = (pp, averageAccuracy);
+                    bestPositionCandidate = (position, totalDistance);
                     continue;
                 }
 
-                if (averageAccuracy >= bestPositionCandidate.Value.averageAccuracy) continue;
+                if (totalDistance >= bestPositionCandidate.Value.totalDistance) continue;
 
-                bestPositionCandidate = (pp, averageAccuracy);
+                bestPositionCandidate = (position, totalDistance);
             }
 
             if (bestPositionCandidate == null)

@@ -38,13 +38,13 @@ namespace CyveTor.Places.Models
 
 		public static GeoRect GetBoundsFromPoint(GeoPoint point)
 		{
-			double radius = PositionConstants.RadiusInMeters / (111.319 * 1000);
-			double latRadius = Math.Abs((PositionConstants.RadiusInMeters / 111.319 / 1000) / Math.Cos(point.Lat * Math.PI / 180));
+			double latitudeRadius = PositionConstants.RadiusInMeters / (111.319 * 1000);
+			double longitudeRadius = Math.Abs((PositionConstants.RadiusInMeters / 111.319 / 1000) / Math.Cos(point.Lat * Math.PI / 180));
 
-			var topLeft = new GeoPoint(point.Lat + radius, point.Lon + latRadius);
-			var bottomRight = new GeoPoint(point.Lat - radius, point.Lon - latRadius);
+			var northEast = new GeoPoint(point.Lat + latitudeRadius, point.Lon + longitudeRadius);
+			var southWest = new GeoPoint(point.Lat - latitudeRadius, point.Lon - longitudeRadius);
 			
-			return new GeoRect(topLeft, bottomRight);
+			return new GeoRect(northEast, southWest);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace CyveTor.Places.Models
 		{
 			var sumDuration = probableActivitiesWithDuration.Sum(x => x.Duration.TotalSeconds);
 
-			return probableActivitiesWithDuration.SelectMany(x => x.ProbableActivities.Where(y => (int)y.ActivityType != 0).Select(y => new ProbableActivity { ActivityType = y.ActivityType, Value = (int)System.Math.Floor(y.Value * x.Duration.TotalSeconds / sumDuration) })).GroupBy(x => x.ActivityType).Where(x => (int)x.Key != 0).Select(x => new ProbableActivity { ActivityType = x.Key, Value = x.Sum(y => y.Value) }).ToArray();
+			return probableActivitiesWithDuration.SelectMany(x => x.ProbableActivities.Where(y => y.ActivityType != ActivityType.Unknown).Select(y => new ProbableActivity { ActivityType = y.ActivityType, Value = (int)System.Math.Floor(y.Value * x.Duration.TotalSeconds / sumDuration) })).GroupBy(x => x.ActivityType).Where(x => x.Key != ActivityType.Unknown).Select(x => new ProbableActivity { ActivityType = x.Key, Value = x.Sum(y => y.Value) }).ToArray();
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace CyveTor.Places.Models
             var normalizedProbableActivities = probableActivities.Select(x => new ProbableActivity { ActivityType = x.ActivityType, Value = (int)Math.Floor(x.Value * otherWeightModifier) }).ToArray();
             var normalizedOtherProbableActivities = otherProbableActivities.Select(x => new ProbableActivity { ActivityType = x.ActivityType, Value = (int)Math.Floor(x.Value * weightModifier) }).ToArray();
 
-            return normalizedProbableActivities.Concat(normalizedOtherProbableActivities).GroupBy(x => x.ActivityType).Where(x => (int)x.Key != 0).Where(x => conjunctionThreshold == null || (x.Count() > 1 || x.Single().Value > conjunctionThreshold) && x.All(y => y.Value >= 0)).Select(x => new ProbableActivity { ActivityType = x.Key, Value = x.Sum(y => y.Value) }).ToArray().AnyOrDefault();
+            return normalizedProbableActivities.Concat(normalizedOtherProbableActivities).GroupBy(x => x.ActivityType).Where(x => x.Key != ActivityType.Unknown).Where(x => conjunctionThreshold == null || (x.Count() > 1 || x.Single().Value > conjunctionThreshold) && x.All(y => y.Value >= 0)).Select(x => new ProbableActivity { ActivityType = x.Key, Value = x.Sum(y => y.Value) }).ToArray().AnyOrDefault();
         }
 
         public static ProbableActivity[] AnyOrDefault(this ProbableActivity[] probableActivities)

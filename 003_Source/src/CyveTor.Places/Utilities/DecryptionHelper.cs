@@ -8,7 +8,7 @@ internal class DecryptionHelper {
 		MemoryStream memoryStream = new MemoryStream();
 		var binaryReader = new BinaryReader(fileStream);
 		
-		var ecnryptionSupported = binaryReader.ReadBoolean();
+		var encryptionSupported = binaryReader.ReadBoolean();
 		var compressed = binaryReader.ReadBoolean();
 		int headerLength = binaryReader.ReadUInt16();
 
@@ -41,7 +41,7 @@ internal class DecryptionHelper {
 				aes.Key = key;
 			}
 
-			if (ecnryptionSupported)
+			if (encryptionSupported)
 			{
 				using (CryptoStream cryptoStream = new CryptoStream(fileStream, aes.CreateDecryptor(), CryptoStreamMode.Read))
 				{
