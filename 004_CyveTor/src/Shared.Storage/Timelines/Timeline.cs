@@ -9,6 +9,8 @@ namespace Shared.Storage.Timelines
     /// </summary>
     public class Timeline
     {
+        private readonly RandomSequence _lastChangeId;
+
         public Timeline(string timelineKey, string publishKey, ChangeLogSchema schema, string environmentId, bool isSynchronized,
             int entityId, long version, IReadOnlyDictionary<string, TimelineProperty> properties, RandomSequence lastChangeId,
             RandomSequence lastCommittedChangeId, long? lastMasterChangeSequence)
@@ -20,7 +22,7 @@ namespace Shared.Storage.Timelines
             EntityId = entityId;
             Timestamp = new RandomSequence(timelineKey, version);
             Properties = properties;
-            LastChangeId = lastChangeId;
+            _lastChangeId = lastChangeId;
             LastMasterChangeSequence = lastMasterChangeSequence;
             PrivateChangeLog = isSynchronized ? new PrivateChangeLog() : null;
             PublicChangeLog = new PublicChangeLog(lastCommittedChangeId);
@@ -50,8 +52,6 @@ namespace Shared.Storage.Timelines
         /// <summary>The last sequence of the master's change log that synchronization has seen.</summary>
         public long? LastMasterChangeSequence { get; }
 
-        internal RandomSequence LastChangeId { get; }
-
-        public RandomSequence GetLastChangeId() => LastChangeId;
+        public RandomSequence GetLastChangeId() => _lastChangeId;
     }
 }

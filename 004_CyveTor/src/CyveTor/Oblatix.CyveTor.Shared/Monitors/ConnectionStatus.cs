@@ -1,5 +1,3 @@
-using Oblatix.CyveTor.Shared.Monitors;
-
 namespace Oblatix.CyveTor.Shared.Monitors
 {
     public enum ConnectionStatus

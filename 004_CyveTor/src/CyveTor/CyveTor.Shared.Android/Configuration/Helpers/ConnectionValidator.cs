@@ -62,11 +62,11 @@ namespace CyveTor.Shared.Android.Configuration.Helpers
         /// <summary>
         /// Returns false if a given value is not an Oauth refresh token string.
         /// </summary>
-        /// <param name="accessToken">The refresh token string to validate.</param>
+        /// <param name="refreshToken">The refresh token string to validate.</param>
         /// <returns>True if valid, false otherwise.</returns>
-        public static bool ValidateRefreshToken(string accessToken)
+        public static bool ValidateRefreshToken(string refreshToken)
         {
-            return ValidateString(accessToken);
+            return ValidateString(refreshToken);
         }
 
         private static bool ValidateString(string value)
