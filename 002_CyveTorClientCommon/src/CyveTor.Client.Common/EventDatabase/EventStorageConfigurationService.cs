@@ -31,12 +31,12 @@ namespace CyveTor.Client.Common.EventDatabase
         {
             var builder = new ContainerBuilder();
 
-            var dynamicAssemblies = AppDomain.CurrentDomain.GetAssemblies()
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(n => !n.IsDynamic).ToArray();
 
             DatabaseServiceProviderHelper.RegisterAssemblyServices(
                 builder,
-                dynamicAssemblies,
+                assemblies,
                 appSettingsSnapshot,
                 StringTable.GetString(33600),
                 DatabaseTypes.Other,

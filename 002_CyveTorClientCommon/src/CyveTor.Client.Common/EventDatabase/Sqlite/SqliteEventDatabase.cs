@@ -50,15 +50,13 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
             using (var connection = await this.sqlDatabase.OpenConnectionAsync(cancellationToken).ConfigureAwait(false))
             {
                 var sql = this.sqliteEventStorageDatabaseProvider.GetEventsSql(orderAscending);
-                var parameterEnumeration = connection.EnumerateValues(
+                var rows = connection.EnumerateValues(
                                                       sql,
                                                       DbQueryParameter.Create(nameof(fromUtcTimestamp), fromUtcTimestamp),
                                                       DbQueryParameter.Create(nameof(toUtcTimestamp), toUtcTimestamp));
 
-                var result = parameterEnumeration
+                return rows
                              .Select(x => new Tuple<string, string>(x[0].AsString(), x[1].AsString())).ToArray();
-
-                return result;
             }
         }
 

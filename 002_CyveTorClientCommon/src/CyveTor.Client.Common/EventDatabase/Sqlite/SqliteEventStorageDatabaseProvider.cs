@@ -22,27 +22,23 @@ namespace CyveTor.Client.Common.EventDatabase.Sqlite
 
         public string CreateEventSql()
         {
-            var sql = @"
+            return @"
 INSERT INTO Events (UtcTimestamp, Name, Content) VALUES (@utcTimestamp, @name, @content)";
-            return sql;
         }
 
         public string GetEventsSql(bool orderAscending)
         {
-            var sql =
+            return
                 @"
 SELECT Name, Content FROM Events WHERE UtcTimestamp >= @fromUtcTimestamp AND UtcTimestamp <= @toUtcTimestamp ORDER BY UtcTimestamp"
                 + (orderAscending ? " ASC, Id ASC" : " DESC, Id DESC");
-
-            return sql;
         }
 
         public string DeleteEventsSql()
         {
-            var sql =
+            return
                 @"
 DELETE FROM Events WHERE UtcTimestamp <= @toUtcTimestamp";
-            return sql;
         }
     }
 }

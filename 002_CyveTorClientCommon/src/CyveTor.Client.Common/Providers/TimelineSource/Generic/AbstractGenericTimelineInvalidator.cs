@@ -37,9 +37,9 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
 
         public async Task<string[]> InvalidateAsync(Timeline[] localTimelines, ChangeLogSchema[] trackedSchemas, ChangeLogSchema[] ownedSchemas, bool allowCreate, CancellationToken cancellationToken)
         {
-            var currentVersion = await deviceInfoReader.GetDeviceInfoAsync(cancellationToken).ConfigureAwait(false);
+            var deviceInfo = await deviceInfoReader.GetDeviceInfoAsync(cancellationToken).ConfigureAwait(false);
             var currentInfo = SystemInfo.Current;
-            var currentEnvironment = SystemEnvironment.CreateCurrent(currentInfo, currentVersion);
+            var currentEnvironment = SystemEnvironment.CreateCurrent(currentInfo, deviceInfo);
 
             var deletedSchemas = new List<ChangeLogSchema>();
             var createSchemas = new List<ChangeLogSchema>();

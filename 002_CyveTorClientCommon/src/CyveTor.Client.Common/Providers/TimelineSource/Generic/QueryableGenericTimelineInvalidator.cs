@@ -9,7 +9,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
   public class QueryableGenericTimelineInvalidator :
     AbstractGenericTimelineInvalidator
   {
-    #region .et
+    #region Constructors
 
     public QueryableGenericTimelineInvalidator(
       GlobalAppSettings appSettings,

@@ -7,7 +7,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
   public class QueryableGenericTimelineUpdateState :
     IQueryableTimelineUpdateState
   {
-    #region crap
+    #region Fields
 
     private readonly DateTime m_UpdateStartUtcTime;
     private Timeline[] m_Timelines;
@@ -36,7 +36,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
 
     #endregion
 
-    #region .et
+    #region Constructors
 
     public QueryableGenericTimelineUpdateState(DateTime updateStartUtcTime, Timeline[] timelines)
     {
@@ -46,7 +46,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
 
     #endregion
 
-    #region Stuff
+    #region Methods
 
     public void SetTimelines(Timeline[] updatedTimelines)
     {

@@ -13,7 +13,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations
             switch (group.GroupType)
             {
                 case "g:lat-lng":
-                    var latLongProperties = EntityValues.CreateNonNullValues(group.Other.ToArray().ToArray());
+                    var latLongProperties = EntityValues.CreateNonNullValues(group.Other.ToArray());
                     return LatLngBoundaries.Create(latLongProperties);
             }
             return null;

@@ -38,7 +38,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Query
 					return e.EndUtcTime <= minEventTime;
 				})
 				.TakeWhile(e => e.StartUtcTime < maxEventTime)
-				.Select((e, i) => e.WithUtcTimes(MaxNonNullTime(e.StartUtcTime, minEventTime), 
+				.Select(e => e.WithUtcTimes(MaxNonNullTime(e.StartUtcTime, minEventTime), 
 					MinNonNullTime(e.EndUtcTime, maxEventTime)));	
 		}
 		

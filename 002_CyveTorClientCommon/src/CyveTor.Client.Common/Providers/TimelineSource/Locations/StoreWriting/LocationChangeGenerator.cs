@@ -18,7 +18,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
 
     public class LocationChangeGenerator
     {
-        private readonly LocationChangeFactory createChanges;
+        private readonly LocationChangeFactory changeFactory;
         private readonly global::Shared.Storage.TimelineEntities.GroupReader groupReader;
         private readonly TimelineLockService lockService;
         private LocationProcessingTimelineState timelineState;
@@ -28,7 +28,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
             global::Shared.Storage.TimelineEntities.GroupReader groupReader,
             TimelineLockService timelineLockService)
         {
-            this.createChanges = changeFactory;
+            this.changeFactory = changeFactory;
             this.groupReader = groupReader;
             this.lockService = timelineLockService;
         }
@@ -41,13 +41,12 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                     timelineKeys.FirstOrDefault()
                     ?? throw new InvalidOperationException("Can't get any timeline key");
 
-                var @lock =
+                return
                     await this.lockService.LockAndGetTimelineForUpdateAsync(
                             timelineKey,
                             TimeSpan.FromSeconds(2),
                             cancellationToken)
                         .ConfigureAwait(false);
-                return @lock;
             }
         }
 
@@ -70,11 +69,11 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                 true,
                 cancellationToken).ConfigureAwait(false);
             var updatedState = new LocationProcessingTimelineState(timeline);
-            groupsResult.Groups.Each(ReportGroup);
+            groupsResult.Groups.Each(AddGroup);
 
             return updatedState;
 
-            void ReportGroup(KeyValuePair<int, ReportGroup> group)
+            void AddGroup(KeyValuePair<int, ReportGroup> group)
             {
                 updatedState.UpdateGroup(group.Value.Key, group.Value.GroupId, ((bool?)group.Value.Other.GetValueOrDefault(WellKnownProperties.Grouper_HasUserProperties)).GetValueOrDefault());
                 updatedState.UpdatePlaceLocation(group.Value.GroupType == "g:lat-lng" ? LocationDocumentTypes.Place : LocationDocumentTypes.Movement, group.Value.Key, group.Value.ExtractLocations());
@@ -124,7 +123,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                         if (!timelineState.SkipActivityJoin
                             && TryGetLastChangeForActivity(groupId.Value, out var lastChange, out var lastInterval))
                         {
-                            activityChange = this.createChanges.UpdatePlaceActivityChange(
+                            activityChange = this.changeFactory.UpdatePlaceActivityChange(
                                 lastChange,
                                 timelineState.UpdateLastChangeId,
                                 lastInterval.StartLocal,
@@ -137,7 +136,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                         }
                         else
                         {
-                            activityChange = this.createChanges.CreatePlaceActivityChange(
+                            activityChange = this.changeFactory.CreatePlaceActivityChange(
                                 timelineState.TimelineSchema,
                                 timelineState.UpdateLastChangeId,
                                 timelineState.UpdateLastEntityId,
@@ -150,7 +149,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                         break;
 
                     case LocationDocumentTypes.Movement:
-                        activityChange = this.createChanges.CreateMovementActivityChange(
+                        activityChange = this.changeFactory.CreateMovementActivityChange(
                             timelineState.TimelineSchema,
                             timelineState.UpdateLastChangeId,
                             timelineState.UpdateLastEntityId,
@@ -208,7 +207,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
             switch (groupType)
             {
                 case LocationDocumentTypes.Place:
-                    groupChange = this.createChanges.CreatePlaceGroupChange(
+                    groupChange = this.changeFactory.CreatePlaceGroupChange(
                         timelineState.UpdateLastChangeId(),
                         timelineState.UpdateLastEntityId(),
                         groupEntity.Name,
@@ -222,7 +221,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.StoreWriting
                     break;
 
                 case LocationDocumentTypes.Movement:
-                    groupChange = this.createChanges.CreateMovementGroupChange(
+                    groupChange = this.changeFactory.CreateMovementGroupChange(
                         timelineState.UpdateLastChangeId(),
                         timelineState.UpdateLastEntityId(),
                         groupEntity.Name,
