@@ -1,91 +1,111 @@
 using System;
-using System.Threading;
-using System.Threading.Tasks;
-
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using Oblatix.CyveTor.Shared;
-using Oblatix.CyveTor.Shared.StartupServices;
+using Oblatix.CyveTor.Shared.Helpers;
+using CyveTor.Client.Android.Providers.TimelineSource.LocalStoreTimelines;
+using CyveTor.Client.Android.Timelines.ServerTagTimeline.Events;
+using Shared.Storage.Timelines.ChangeLogs.Schema;
 
-using CyveTor.Client.Android.Timelines.ServerTagTimeline;
-
-using Shared.Storage.Timelines;
-
-internal class ServerTagTimelineStartupService : IStartupService
+namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
 {
-    private readonly ITimelineService _timelineService;
-    private readonly CyveTor.Client.Android.Timelines.ServerTagTimeline.TimelineProvider _timelineProvider;
-
-    private readonly IObserver<TimelineCreatedEvent> _timelineCreatedEventObserver;
-    private readonly IObserver<TimelineDeletedEvent> _timelineDeletedEventObserver;
-
-    private readonly IDisposable _observableTimelineSavedEventSubscription;
-
-    public ServerTagTimelineStartupService(ITimelineService timelineService,
-                            CyveTor.Client.Android.Timelines.ServerTagTimeline.TimelineProvider timelineProvider,
-                            IObservable<TimelineSavedEvent> observableTimelineSavedEvent,
-                            IObserver<TimelineCreatedEvent> timelineCreatedEventObserver,
-                            IObserver<TimelineDeletedEvent> timelineDeletedEventObserver)
+    public class TimelineProvider : IDisposable
     {
-        _timelineService = timelineService;
-        _timelineProvider = timelineProvider;
+        public TimelineInfo? ServerTagTimeline { get; private set; }
 
-        _timelineCreatedEventObserver = timelineCreatedEventObserver;
-        _timelineDeletedEventObserver = timelineDeletedEventObserver;
+        public TimelineInfo? PhoneCallsTimeline { get; private set; }
 
-        _observableTimelineSavedEventSubscription = observableTimelineSavedEvent
-                                                    .SafeSubscribe(OnTimelineSavedEvent);
-    }
+        public TimelineInfo? LocationsTimeline { get; private set; }
 
-    public async Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
-    {
-        await InitializeTimelinesAsync().ConfigureAwait(false);
+        public List<TimelineInfo> LocalStoreTimelines { get; } = new List<TimelineInfo>();
 
-        return StartupServiceStartResult.Success;
-    }
+        private readonly QueryableLocalStoreTimeline _queryableLocalStoreTimeline;
 
-    public Task StopAsync(CancellationToken cancellationToken)
-    {
-        _observableTimelineSavedEventSubscription.Dispose();
+        private readonly IDisposable? _changeLogDeletedEventDisposable;
 
-        return Task.FromResult(true);
-    }
+        private readonly Subject<TimelineInitializedEvent> _initializedEventSubject = new Subject<TimelineInitializedEvent>();
 
-    private async Task InitializeTimelinesAsync()
-    {
-        var timelines = await _timelineService.GetTimelinesAsync(CancellationToken.None)
-                                              .ConfigureAwait(false);
-
-        foreach (var timelineInDatabase in timelines)
+        public IObservable<TimelineInitializedEvent> Observe(params string[] schemaNames)
         {
-            _timelineProvider.Initialize(new TimelineInfo(timelineInDatabase.Schema,
-                                                          timelineInDatabase.TimelineKey,
-                                                          timelineInDatabase.PublishKey));
-        }
-    }
-
-    private void OnTimelineSavedEvent(TimelineSavedEvent timelineSavedEvent)
-    {
-        var timeline = timelineSavedEvent.TimelineBeforeSave ?? timelineSavedEvent.TimelineAfterSave;
-        var timelineAfterSaveExists = timelineSavedEvent.TimelineAfterSave != null;
-        var timelineBeforeSaveExists = timelineSavedEvent.TimelineBeforeSave != null;
-
-        if (!timelineBeforeSaveExists && timelineAfterSaveExists)
-        {
-            var timelineInfo = new TimelineInfo(timeline.Schema,
-                                                timeline.TimelineKey,
-                                                timeline.PublishKey);
-
-            _timelineProvider.Initialize(timelineInfo);
-
-            _timelineCreatedEventObserver.OnNext(new TimelineCreatedEvent(timelineInfo));
-        }
-        else if (timelineBeforeSaveExists && !timelineAfterSaveExists)
-        {
-            var timelineInfo = new TimelineInfo(timeline.Schema,
-                                                timeline.TimelineKey,
-                                                timeline.PublishKey);
-
-            _timelineDeletedEventObserver.OnNext(new TimelineDeletedEvent(timelineInfo));
+            return _initializedEventSubject
+                .Where(x => x.TimelineInfo.Schema.Type.Name.IsAnyOf(StringComparer.OrdinalIgnoreCase, schemaNames));
         }
 
+        public TimelineProvider
+        (
+            QueryableLocalStoreTimeline queryableLocalStoreTimeline,
+            IObservable<TimelineDeletedEvent> timelineDeletedEventObservable
+        )
+        {
+            _queryableLocalStoreTimeline = queryableLocalStoreTimeline;
+            _changeLogDeletedEventDisposable = timelineDeletedEventObservable
+                .SafeSubscribe(timelineDeletedEvent =>
+                {
+                    var timelineInfo = timelineDeletedEvent.TimelineInfo;
+                    if (timelineInfo.Schema.Type.Name == ChangeLogSchemas.Tag.Type.Name)
+                    {
+                        this.ServerTagTimeline = null;
+                        return;
+                    }
+
+                    if (timelineInfo.Schema.Type.Name == ChangeLogSchemas.PhoneCalls.Type.Name)
+                    {
+                        this.PhoneCallsTimeline = null;
+                        return;
+                    }
+
+                    if (timelineInfo.Schema.Type.Name == ChangeLogSchemas.Locations.Type.Name)
+                    {
+                        this.LocationsTimeline = null;
+                        return;
+                    }
+
+                    if (timelineInfo.Schema.Type.Name.IsAnyOfIgnoringCase(_queryableLocalStoreTimeline
+                        .Schemas.Select(x => x.Type.Name).ToArray()))
+                    {
+                        this.LocalStoreTimelines.RemoveAll(x => x.Schema.Type.Name.EqualsIgnoringCase(timelineInfo.Schema.Type.Name));
+                    }
+                });
+        }
+
+        public void Initialize(TimelineInfo timelineInfo)
+        {
+            switch (timelineInfo.Schema.Type.Name)
+            {
+                case string name when name == ChangeLogSchemas.Tag.Type.Name:
+                    this.ServerTagTimeline = timelineInfo;
+                    break;
+
+                case string name when name == ChangeLogSchemas.PhoneCalls.Type.Name:
+                    this.PhoneCallsTimeline = timelineInfo;
+                    break;
+
+                case string name when name == ChangeLogSchemas.Locations.Type.Name:
+                    this.LocationsTimeline = timelineInfo;
+                    break;
+
+                case string name when name
+                    .IsAnyOfIgnoringCase(_queryableLocalStoreTimeline.Schemas.Select(x => x.Type.Name).ToArray()):
+
+                    this.LocalStoreTimelines
+                        .RemoveAll(x => x.Schema.Type.Name.EqualsIgnoringCase(timelineInfo.Schema.Type.Name));
+
+                    this.LocalStoreTimelines.Add(timelineInfo);
+                    break;
+
+                default:
+                    return;
+            }
+
+            _initializedEventSubject.OnNext(new TimelineInitializedEvent(timelineInfo));
+        }
+
+        public void Dispose()
+        {
+            _initializedEventSubject?.Dispose();
+            _changeLogDeletedEventDisposable?.Dispose();
+        }
     }
 }
