@@ -1,20 +1,7 @@
 using CyveTor.Client.Android.Timelines.QueryableTimeline.Locations.LocationSuggestions;
-using Autofac;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared.StartupServices;
-
-class ServiceRegistrationModule : Module
-{
-    protected override void Load(ContainerBuilder builder)
-    {
-        builder.RegisterType<LocationEventRecorder>().SingleInstance();
-        builder.RegisterType<ServerTagTimelineSync>().SingleInstance();
-        builder.RegisterType<LocationUpdatesTracker>().SingleInstance();
-        builder.RegisterType<ActivityUpdatesTracker>().SingleInstance();
-        builder.RegisterType<SyncOperationRunner>().SingleInstance();
-    }
-}
 
 class StartupService : IStartupService
 {
