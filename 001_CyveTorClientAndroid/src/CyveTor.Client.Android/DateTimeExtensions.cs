@@ -7,11 +7,6 @@ namespace CyveTor.Client.Android
         /// <summary>
         /// The UTC time of an Android timestamp (milliseconds since 1970).
         /// </summary>
-        public static DateTime CreateDate(long unixMilliseconds)
-        {
-            return unixMilliseconds.FromUnixMilliseconds();
-        }
-
         public static DateTime FromUnixMilliseconds(this long unixMilliseconds)
         {
             return DateTimeOffset.FromUnixTimeMilliseconds(unixMilliseconds).UtcDateTime;

@@ -76,7 +76,7 @@ namespace CyveTor.Client.Android.LocationTracking
                         foreach (global::Android.Locations.Location location in locations ?? Enumerable.Empty<global::Android.Locations.Location>())
                         {
                             positionDetectionEventObserver.OnNext(new PositionDetectionEvent(
-                                DateTimeExtensions.CreateDate(location.Time),
+                                location.Time.FromUnixMilliseconds(),
                                 new GeoPoint(location.Latitude, location.Longitude),
                                 location.Accuracy));
                         }
@@ -107,7 +107,7 @@ namespace CyveTor.Client.Android.LocationTracking
                     try
                     {
                         activityDetectionEventObserver.OnNext(new ActivityDetectionEvent(
-                            DateTimeExtensions.CreateDate(activityResult.Time),
+                            activityResult.Time.FromUnixMilliseconds(),
                             activityResult.ProbableActivities.Select(GetConfidence).ToArray()));
                     }
                     finally

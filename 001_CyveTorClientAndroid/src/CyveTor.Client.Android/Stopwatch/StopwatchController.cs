@@ -75,7 +75,7 @@ namespace CyveTor.Client.Android.Stopwatch
                 {
                     this.stopwatchState.UpdateRunningStopwatch(currentContext);
 
-                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(currentContext.Context.GetTagCombination(), CancellationToken.None).ConfigureAwait(false);
+                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(currentContext.Context.TagCombination, CancellationToken.None).ConfigureAwait(false);
                     var started = currentContext.Start(color);
                     this.broadcaster.OnNext(started);
                 }
@@ -116,7 +116,7 @@ namespace CyveTor.Client.Android.Stopwatch
 
         private async Task CreateStopwatchAsync(StopwatchContext stopwatchContext, string color)
         {
-            var startTime = stopwatchContext.GetStartTime();
+            var startTime = stopwatchContext.StartTime;
             var currentStopwatchInstance = this.stopwatchState.CurrentStopwatchInstance;
 
             if (currentStopwatchInstance != null)
@@ -183,15 +183,15 @@ namespace CyveTor.Client.Android.Stopwatch
 
             if (stopwatchContext != null)
             {
-                if ((!tagCombination.Equals(StopwatchContextExtensions.GetTagCombination(stopwatchContext)))
-                    || (!string.Equals(notes, StopwatchContextExtensions.GetNotes(stopwatchContext))))
+                if ((!tagCombination.Equals(stopwatchContext.TagCombination))
+                    || (!string.Equals(notes, stopwatchContext.Notes)))
                 {
-                    stopwatchContext = StopwatchContextExtensions.WithTagCombination(stopwatchContext, tagCombination)
+                    stopwatchContext = stopwatchContext.WithTagCombination(tagCombination)
                         .WithNotes(notes);
 
-                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(StopwatchContextExtensions.GetTagCombination(stopwatchContext), CancellationToken.None).ConfigureAwait(false);
+                    var color = await this.serverTagRepository.GetGroupCombinationColorAsync(stopwatchContext.TagCombination, CancellationToken.None).ConfigureAwait(false);
                     if ((this.stopwatchState.CurrentStopwatchInstance != null)
-                        && (!string.IsNullOrEmpty(Oblatix.CyveTor.Shared.Tags.TagUtil.GetDisplayName(StopwatchContextExtensions.GetTagCombination(stopwatchContext)))))
+                        && (!string.IsNullOrEmpty(Oblatix.CyveTor.Shared.Tags.TagUtil.GetDisplayName(stopwatchContext.TagCombination))))
                     {
                         var updatedStopwatch = new StopwatchInstance(stopwatchContext, color);
 
@@ -237,9 +237,9 @@ namespace CyveTor.Client.Android.Stopwatch
                 }
 
                 var saveTagResult = await this.serverTagRepository.SaveTagAsync(
-                    stopwatchContext.GetTagCombination(),
-                    stopwatchContext.GetNotes(),
-                    stopwatchContext.GetStartTime(),
+                    stopwatchContext.TagCombination,
+                    stopwatchContext.Notes,
+                    stopwatchContext.StartTime,
                     endTime,
                     cancellationToken).ConfigureAwait(false);
                 await this.stopwatchDatabase.ClearContextAsync(cancellationToken).ConfigureAwait(false);
@@ -247,8 +247,8 @@ namespace CyveTor.Client.Android.Stopwatch
                 if (saveTagResult?.ActivitiesAfterUpdate.Activities.Any() == true)
                 {
                     var updatedInterval = saveTagResult.GetTagResultInterval(
-                        stopwatchContext.GetStartTime().Date,
-                        stopwatchContext.GetStartTime().Date.AddDays(1));
+                        stopwatchContext.StartTime.Date,
+                        stopwatchContext.StartTime.Date.AddDays(1));
 
                     this.dayActivitiesChangedObserver.OnNext(new DayActivitiesChanged<ServerTagActivity>(updatedInterval));
                     this.scrollToPositionRequestObserver.OnNext(ScrollToPositionRequest.ScrollToTop);

@@ -38,7 +38,7 @@ namespace CyveTor.Client.Android.Timelines
             var localStoreTimelineTypes = localStoreTimelineSchemas
                 .Select(it => LocalStoreTimeline.Create(it.Type.Name))
                 .ToArray();
-            var localStoreTimelines2 = LocalStoreTimelineHelper.AddLocalStoreTimeline(localStoreTimelines, localStoreTimelineTypes);
+            var updatedLocalStoreTimelines = LocalStoreTimelineHelper.AddLocalStoreTimeline(localStoreTimelines, localStoreTimelineTypes);
 
             var localStoreChangeLogsStore = new ChangeLogSchema[]
             {
@@ -48,16 +48,13 @@ namespace CyveTor.Client.Android.Timelines
 
             var settingsServer = updater.GetServer();
             var localStoreServerTimelines = settingsServer.Timelines;
-            var localStoreHome = timelineHome;
             foreach (var schema in localStoreChangeLogsStore)
             {
-                localStoreServerTimelines = localStoreServerTimelines.AddServerTimeline(new SettingsServerTimeline(schema.Type.Name, localStoreHome));
+                localStoreServerTimelines = localStoreServerTimelines.AddServerTimeline(new SettingsServerTimeline(schema.Type.Name, timelineHome));
             }
 
-            var localServerTimelines2 = settingsServer.SetTimelines(localStoreServerTimelines);
-
-            updater.SetServer(localServerTimelines2);
-            updater.SetLocalStoreTimelines(localStoreTimelines2);
+            updater.SetServer(settingsServer.SetTimelines(localStoreServerTimelines));
+            updater.SetLocalStoreTimelines(updatedLocalStoreTimelines);
 
             return localStoreChangeLogsStore;
         }
@@ -92,15 +89,13 @@ namespace CyveTor.Client.Android.Timelines
                     .Select(it => LocalStoreTimeline.Create(it.Type.Name))
                     .ToArray();
 
-                var localStoreTimelines2 = localStoreTimelines.Where(it => !localStoreTimelineTypes.Contains(it)).ToArray();
-                updater.SetLocalStoreTimelines(localStoreTimelines2);
+                var remainingLocalStoreTimelines = localStoreTimelines.Where(it => !localStoreTimelineTypes.Contains(it)).ToArray();
+                updater.SetLocalStoreTimelines(remainingLocalStoreTimelines);
 
                 var settingsServer = updater.GetServer();
                 var localStoreServerTimelines = settingsServer.Timelines.RemoveServerTimeline(new SettingsServerTimeline(ChangeLogSchemas.Application.Type.Name, timelineHome)).RemoveServerTimeline(new SettingsServerTimeline(ChangeLogSchemas.ComputerUsage.Type.Name, timelineHome));
 
-                var localServerTimelines2 = settingsServer.SetTimelines(localStoreServerTimelines);
-
-                updater.SetServer(localServerTimelines2);
+                updater.SetServer(settingsServer.SetTimelines(localStoreServerTimelines));
 
                 await updater.CommitAsync(cancellationToken).ConfigureAwait(false);
             }

@@ -33,15 +33,14 @@ namespace CyveTor.Client.Android.Timelines
 
 		public ChangeLogSchema[] ConfigureSettings(IGlobalAppSettingsUpdater updater)
 		{
-			var length = updater.GetLocalStoreTimelines().Concat(new LocalStoreTimeline[]
+			var localStoreTimelines = updater.GetLocalStoreTimelines().Concat(new LocalStoreTimeline[]
 			{
 				LocalStoreTimeline.Create(this.schema.Type.Name)
 			}).ToArray();
-			updater.SetLocalStoreTimelines(length);
+			updater.SetLocalStoreTimelines(localStoreTimelines);
 			var server = updater.GetServer();
-			var configuration = server.Timelines.Append(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey)).ToArray();
-			var server2 = server.SetTimelines(configuration);
-			updater.SetServer(server2);
+			var timelines = server.Timelines.Append(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey)).ToArray();
+			updater.SetServer(server.SetTimelines(timelines));
 			return new ChangeLogSchema[]
 			{
 				this.schema
@@ -52,7 +51,7 @@ namespace CyveTor.Client.Android.Timelines
 		{
 			using (var updater = await globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
 			{
-				var schemas = ConfigureSettings(updater);
+				ConfigureSettings(updater);
 				await updater.CommitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 			}
 			queryableTimelineService.InvalidateQueryableTimelineCacheAsync(new TimelineInitializedEvent[]
@@ -65,14 +64,13 @@ namespace CyveTor.Client.Android.Timelines
 		{
 			using (var updater = await globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
 			{
-				var source = updater.GetLocalStoreTimelines();
-				var value = LocalStoreTimelineHelper.RemoveLocalStoreTimeline(source,
+				var localStoreTimelines = updater.GetLocalStoreTimelines();
+				var remainingLocalStoreTimelines = LocalStoreTimelineHelper.RemoveLocalStoreTimeline(localStoreTimelines,
 					LocalStoreTimeline.Create(this.schema.Type.Name));
-				updater.SetLocalStoreTimelines(value);
+				updater.SetLocalStoreTimelines(remainingLocalStoreTimelines);
 				var server = updater.GetServer();
-				var configuration = server.Timelines.RemoveServerTimeline(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey));
-				var server2 = server.SetTimelines(configuration);
-				updater.SetServer(server2);
+				var timelines = server.Timelines.RemoveServerTimeline(new SettingsServerTimeline(this.schema.Type.Name, this.serverTimelineKey));
+				updater.SetServer(server.SetTimelines(timelines));
 				await updater.CommitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 			}
 			queryableTimelineService.InvalidateQueryableTimelineCacheAsync(new TimelineInitializedEvent[]

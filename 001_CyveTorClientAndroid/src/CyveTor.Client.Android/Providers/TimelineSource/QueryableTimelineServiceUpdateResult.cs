@@ -6,10 +6,8 @@ namespace CyveTor.Client.Android.Providers.TimelineSource
 {
     public class QueryableTimelineServiceUpdateResult
     {
-        public bool RequiresSynchronization { get; private set; }
+        public bool HasAnyChanges { get; private set; }
         public Dictionary<string, Exception> ErrorsByTimelineKey = new Dictionary<string, Exception>();
-
-        public bool HasAnyChanges => RequiresSynchronization;
 
         /// <summary>
         /// Takes in how the update of the given timelines went.
@@ -18,7 +16,7 @@ namespace CyveTor.Client.Android.Providers.TimelineSource
         {
             foreach (var timelineKey in exception != null ? timelineKeys : new string[0])
                 ErrorsByTimelineKey[timelineKey] = exception;
-            RequiresSynchronization |= updateState?.RequiresSynchronization == true;
+            HasAnyChanges |= updateState?.RequiresSynchronization == true;
         }
     }
 }

@@ -130,8 +130,8 @@ namespace CyveTor.Client.Android.ServerCommunication.ClientState
                 stopwatchState = new StopwatchStateResource
                 {
                     Tags = stopwatch.GetTagNames(),
-                    Notes = stopwatch.GetNotes() ?? string.Empty,
-                    StartTime = stopwatch.GetStartTime(),
+                    Notes = stopwatch.Notes ?? string.Empty,
+                    StartTime = stopwatch.StartTime,
                 };
             }
 

@@ -63,7 +63,7 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
                     }
 
                     if (timelineInfo.Schema.Type.Name.IsAnyOfIgnoringCase(_queryableLocalStoreTimeline
-                        .Schemas.Select(x => x.Type.Name).ToArray()))
+                        .GetOwnedSchemas().Select(x => x.Type.Name).ToArray()))
                     {
                         this.LocalStoreTimelines.RemoveAll(x => x.Schema.Type.Name.EqualsIgnoringCase(timelineInfo.Schema.Type.Name));
                     }
@@ -87,7 +87,7 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
                     break;
 
                 case string name when name
-                    .IsAnyOfIgnoringCase(_queryableLocalStoreTimeline.Schemas.Select(x => x.Type.Name).ToArray()):
+                    .IsAnyOfIgnoringCase(_queryableLocalStoreTimeline.GetOwnedSchemas().Select(x => x.Type.Name).ToArray()):
 
                     this.LocalStoreTimelines
                         .RemoveAll(x => x.Schema.Type.Name.EqualsIgnoringCase(timelineInfo.Schema.Type.Name));

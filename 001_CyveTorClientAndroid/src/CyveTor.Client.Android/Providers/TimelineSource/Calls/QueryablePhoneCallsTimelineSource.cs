@@ -16,36 +16,27 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.Calls
       DateTime utcNow,
       CancellationToken cancellationToken)
     {
-      ApplicationLog.WriteDebug(string.Format("QueryablePhoneCallsTimelineSource.Query({0},{1})", (object) lastUpdateTime, (object) utcNow), Array.Empty<object>());
-      DateTime? nullable;
-      if (!lastUpdateTime.HasValue)
+      ApplicationLog.WriteDebug(string.Format("QueryablePhoneCallsTimelineSource.Query({0},{1})", lastUpdateTime, utcNow), Array.Empty<object>());
+      DateTime? from = lastUpdateTime?.AddSeconds(1.0);
+      return CallLogQuery.GetCallLogs(from, utcNow, true).Select(t =>
       {
-        nullable = new DateTime?();
-      }
-      else
-      {
-        DateTime valueOrDefault = lastUpdateTime.GetValueOrDefault();
-        nullable = new DateTime?(valueOrDefault.AddSeconds(1.0));
-      }
-      return (IEnumerable<object>) CallLogQuery.GetCallLogs(nullable, new DateTime?(utcNow), true).Select<CallLogEntry, QueriedActivity>((Func<CallLogEntry, QueriedActivity>) (t =>
-      {
-        string str = t.NormalizedNumber ?? t.Number;
+        string number = t.NormalizedNumber ?? t.Number;
         string description;
         if (t.ContactName == null)
         {
-          description = str ?? string.Empty;
+          description = number ?? string.Empty;
         }
         else
         {
-          description = t.ContactName + "\r\nOn the phone: " + str + ".";
+          description = t.ContactName + "\r\nOn the phone: " + number + ".";
         }
         return new QueriedActivity(
-          string.Format("{0} {1}", (object) (t.Type == CallType.Missed ? "Missed" : (t.Type != CallType.Incoming ? "Dialed" : "Called")), (object) description),
-          new QueriedActivityIdentifier(str, description),
+          string.Format("{0} {1}", t.Type == CallType.Missed ? "Missed" : (t.Type != CallType.Incoming ? "Dialed" : "Called"), description),
+          new QueriedActivityIdentifier(number, description),
           true,
           t.StartUtcTime,
-          t.StartUtcTime.AddSeconds((double) t.Duration));
-      }));
+          t.StartUtcTime.AddSeconds(t.Duration));
+      });
     }
   }
 }

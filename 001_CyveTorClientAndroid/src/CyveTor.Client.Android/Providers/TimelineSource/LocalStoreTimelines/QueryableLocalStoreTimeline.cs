@@ -22,8 +22,6 @@ namespace CyveTor.Client.Android.Providers.TimelineSource.LocalStoreTimelines
             _timelineInvalidator = timelineInvalidator;
         }
 
-        public global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] Schemas => GetOwnedSchemas();
-
         public global::Shared.Storage.Timelines.ChangeLogs.Schema.ChangeLogSchema[] GetOwnedSchemas()
         {
             return new [] 

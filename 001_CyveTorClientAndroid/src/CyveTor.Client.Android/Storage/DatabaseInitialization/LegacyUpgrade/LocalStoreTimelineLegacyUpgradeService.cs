@@ -63,10 +63,9 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.LegacyUpgrade
                     return;
                 }
 
-                var timelines1 = settingsServer.Timelines;
-                var timelines2 = timelines1.Concat(new[] { new SettingsServerTimeline(ChangeLogSchemas.Application.Type.Name, TimelineHome.Device) });
+                var timelines = settingsServer.Timelines.Concat(new[] { new SettingsServerTimeline(ChangeLogSchemas.Application.Type.Name, TimelineHome.Device) });
 
-                var settingsServerTimelines = timelines2
+                var settingsServerTimelines = timelines
                     .Concat(new[] { new SettingsServerTimeline(ChangeLogSchemas.ComputerUsage.Type.Name, TimelineHome.Device) });
 
                 settingsUpdater.SetLocalStoreTimelines(localStoreTimelines);
