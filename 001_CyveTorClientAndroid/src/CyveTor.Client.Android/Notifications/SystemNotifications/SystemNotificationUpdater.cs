@@ -26,8 +26,8 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
             _stopwatchIconResource = stopwatchIconResource;
             _stopStopwatchIconResource = stopStopwatchIconResource;
             launchActivityIntent.PutExtra("isFromNotification", 0);
-            LaunchAppPendingIntent = PendingIntent.GetActivity(Application.Context.ApplicationContext, 0, launchActivityIntent, PendingIntentFlags.UpdateCurrent);
-            _stopStopwatchPendingIntent = PendingIntent.GetBroadcast(Application.Context.ApplicationContext, 1, new Intent(Monitors.StopwatchIntentMonitor.StopStopwatchIntent), PendingIntentFlags.UpdateCurrent);
+            LaunchAppPendingIntent = PendingIntent.GetActivity(Application.Context.ApplicationContext, SystemNotificationBuilder.PendingIntentIds.LaunchApp, launchActivityIntent, PendingIntentFlags.UpdateCurrent);
+            _stopStopwatchPendingIntent = PendingIntent.GetBroadcast(Application.Context.ApplicationContext, SystemNotificationBuilder.PendingIntentIds.StopStopwatch, new Intent(Monitors.StopwatchIntentMonitor.StopStopwatchIntent), PendingIntentFlags.UpdateCurrent);
         }
         private readonly IDisposable _disposables;
         
@@ -55,14 +55,14 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
                 _notificationManager.CreateNotificationChannel(channel);
             }
             
-            _notificationManager.Notify(1, SystemNotificationBuilder.CreateTimerNotification(Application.Context, ClientResourceStrings.NotificationSystemTitle, notificationTitle,
+            _notificationManager.Notify((int)SystemNotificationIds.Timer, SystemNotificationBuilder.CreateTimerNotification(Application.Context, ClientResourceStrings.NotificationSystemTitle, notificationTitle,
                 @event.DisplayName ?? "", ClientResourceStrings.NotificationSystemStopAction, _stopwatchIconResource, _stopStopwatchIconResource, LaunchAppPendingIntent, _stopStopwatchPendingIntent,
                 NotificationPriority.Low, notificationChannel));
         }
 
         public void ClearTimerSystemNotification()
         {
-            _notificationManager.Cancel(1);
+            _notificationManager.Cancel((int)SystemNotificationIds.Timer);
         }
 
         private void OnNext(IStopwatchNotificationEvent stopwatchEvent)
