@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 internal class ServerTagTimelineSync
 {
-    private readonly SyncOperationRunner _owner;
+    private readonly SyncOperationRunner _syncOperationRunner;
     private readonly IObservable<TimelineDeletedEvent> _timelineDeleted;
     private readonly IObservable<TimelineCreatedEvent> _timelineCreated;
     private readonly IObservable<PermissionGrantedEvent> _onPermissionGranted;
@@ -24,12 +24,12 @@ internal class ServerTagTimelineSync
     private IDisposable _timelineCreatedSubscription;
     private IDisposable _permissionGrantedSubscription;
 
-    public ServerTagTimelineSync(SyncOperationRunner owner, TimelineProvider provider,
+    public ServerTagTimelineSync(SyncOperationRunner syncOperationRunner, TimelineProvider provider,
         IObservable<TimelineDeletedEvent> timelineDeleted,
         IObservable<TimelineCreatedEvent> timelineCreated,
         IObservable<PermissionGrantedEvent> onPermissionGranted)
     {
-        _owner = owner;
+        _syncOperationRunner = syncOperationRunner;
         _timelineDeleted = timelineDeleted;
         _timelineCreated = timelineCreated;
         _onPermissionGranted = onPermissionGranted;
@@ -88,7 +88,7 @@ internal class ServerTagTimelineSync
         {
             if (!_loaded)
             {
-                await _owner.PostSyncAsync(cancellationToken).ConfigureAwait(false);
+                await _syncOperationRunner.PostSyncAsync(cancellationToken).ConfigureAwait(false);
                 _loaded = true;
             }
         }
@@ -100,7 +100,7 @@ internal class ServerTagTimelineSync
         {
             if (_loaded)
             {
-                await _owner.SendSync(cancellationToken).ConfigureAwait(false);
+                await _syncOperationRunner.SendSync(cancellationToken).ConfigureAwait(false);
                 _loaded = false;
             }
         }

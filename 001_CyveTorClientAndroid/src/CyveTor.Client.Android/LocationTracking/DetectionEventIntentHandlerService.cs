@@ -20,7 +20,7 @@ namespace CyveTor.Client.Android.LocationTracking
         public const int System_LocationTracking_DetectionEventSource_GoogleServices_DetectedActivityUpdate_RequestCode = SystemNotificationBuilder.PendingIntentIds.ActivityDetection;
 
         private IObserver<PositionDetectionEvent> positionDetectionEventObserver;
-        private IObserver<PositionDetectionUnavailableEvent> positionDetectionUnvailableEventObserver;
+        private IObserver<PositionDetectionUnavailableEvent> positionDetectionUnavailableEventObserver;
         private IObserver<ActivityDetectionEvent> activityDetectionEventObserver;
 
         public DetectionEventIntentHandlerService()
@@ -28,7 +28,7 @@ namespace CyveTor.Client.Android.LocationTracking
             positionDetectionEventObserver =
                 ServiceLocator.Current.GetInstance<IObserver<PositionDetectionEvent>>();
             
-            positionDetectionUnvailableEventObserver =
+            positionDetectionUnavailableEventObserver =
                 ServiceLocator.Current.GetInstance<IObserver<PositionDetectionUnavailableEvent>>();
             
             activityDetectionEventObserver =
@@ -58,7 +58,7 @@ namespace CyveTor.Client.Android.LocationTracking
         protected override void Dispose(bool disposing)
         {
             positionDetectionEventObserver = null;
-            positionDetectionUnvailableEventObserver = null;
+            positionDetectionUnavailableEventObserver = null;
             activityDetectionEventObserver = null;
             base.Dispose(disposing);
         }
@@ -92,7 +92,7 @@ namespace CyveTor.Client.Android.LocationTracking
                     {
                         if (locationAvailability != null && !locationAvailability.IsLocationAvailable)
                         {
-                            positionDetectionUnvailableEventObserver.OnNext(new PositionDetectionUnavailableEvent(DateTime.UtcNow));
+                            positionDetectionUnavailableEventObserver.OnNext(new PositionDetectionUnavailableEvent(DateTime.UtcNow));
                         }
                     }
                     finally
