@@ -36,26 +36,24 @@ namespace CyveTor.Places
             return ev.Where(m => m.Accuracy < MaximalVelocity).ToArray();
         }
 
-        static PositionDetectionEvent[] RemoveMultiupliedPoints(PositionDetectionEvent[] events)
+        static PositionDetectionEvent[] RemoveMultipliedPoints(PositionDetectionEvent[] events)
         {
             if (events.Length == 0)
                 return events;
 
-            var multipliedEvents = new List<PositionDetectionEvent>();
-            var earleEvents = new List<PositionDetectionEvent>();
+            var keptEvents = new List<PositionDetectionEvent>();
             PositionDetectionEvent lastEvent = events[0];
-            earleEvents.Add(lastEvent);
+            keptEvents.Add(lastEvent);
             for (int i = 1; i < events.Length - 1; i++)
             {
                 if (events[i].Equals(lastEvent))
                 {
-                    multipliedEvents.Add(events[i]);
                     continue;
                 }
                 lastEvent = events[i];
-                earleEvents.Add(lastEvent);
+                keptEvents.Add(lastEvent);
             }
-            return earleEvents.ToArray();
+            return keptEvents.ToArray();
         }
 
         public static PositionDetectionEvent[] RemoveOutliersByAngle(PositionDetectionEvent[] points)
@@ -88,7 +86,6 @@ namespace CyveTor.Places
                 var currentDistance = points[i].Location.DistanceTo(points[i - 1].Location);
                 var nextDistance = points[i].Location.DistanceTo(points[i + 1].Location);
                 var betweenPointDistance = points[i - 1].Location.DistanceTo(points[i + 1].Location);
-                var timeDiff = points[i + 1].UtcTimestamp - points[i - 1].UtcTimestamp;
 
                 if (currentDistance > 100 && nextDistance > 100
                     && betweenPointDistance * Math.Sqrt(2) < currentDistance
@@ -108,7 +105,7 @@ namespace CyveTor.Places
             {
                 velocities.Add(new Velocitiy()
                 {
-                    Velocity = GeoLocationCalculator.GetVelocityInStepps(points[i], points[i + 1]),
+                    Velocity = GeoLocationCalculator.GetVelocityInMetersPerSecond(points[i], points[i + 1]),
                     Seconds = (int)(points[i + 1].UtcTimestamp - points[i].UtcTimestamp).TotalSeconds
                 });
             }

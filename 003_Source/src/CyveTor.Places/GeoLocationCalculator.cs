@@ -7,7 +7,7 @@ namespace CyveTor.Places
         /// <summary>
         /// Metres per second from one detection to the next.
         /// </summary>
-        public static double GetVelocityInStepps(PositionDetectionEvent from, PositionDetectionEvent to)
+        public static double GetVelocityInMetersPerSecond(PositionDetectionEvent from, PositionDetectionEvent to)
         {
             return from.Location.DistanceTo(to.Location) / (to.UtcTimestamp - from.UtcTimestamp).TotalSeconds;
         }

@@ -190,16 +190,16 @@ namespace CyveTor.Places
                     return false;
                 }
 
-                var opens = following
+                var stillIntervals = following
                     .TakeWhile(interval => interval.ProbableActivities.IsOneOfOptions(ActivityType.Still, ConstantPool.GetDouble(17)))
                     .ToArray();
-                if (!opens.Any())
+                if (!stillIntervals.Any())
                 {
                     return false;
                 }
 
-                var from = opens.First().Start;
-                var to = opens.Last().End;
+                var from = stillIntervals.First().Start;
+                var to = stillIntervals.Last().End;
                 if (to - from < minTimeOnPlace)
                 {
                     return false;
@@ -213,7 +213,7 @@ namespace CyveTor.Places
                     return false;
                 }
 
-                foreach (var interval in opens)
+                foreach (var interval in stillIntervals)
                 {
                     interval.ProbableActivities = new[]
                         {new ProbableActivity {ActivityType = ActivityType.Still, Value = ConstantPool.GetInt32(12)}};
