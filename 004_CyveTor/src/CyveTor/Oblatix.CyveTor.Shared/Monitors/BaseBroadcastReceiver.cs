@@ -12,7 +12,7 @@ namespace Oblatix.CyveTor.Shared.Monitors
     [BroadcastReceiver]
     public class BaseBroadcastReceiver : BroadcastReceiver
     {
-        private readonly Subject<BroadcastReceived> _broadcastReceievedSubject = new Subject<BroadcastReceived>();
+        private readonly Subject<BroadcastReceived> _broadcastReceivedSubject = new Subject<BroadcastReceived>();
 
         /// <summary>
         /// Gets observable that produce broadcast receiver events.
@@ -20,13 +20,13 @@ namespace Oblatix.CyveTor.Shared.Monitors
         /// <returns>Observable that produce broadcast receiver events.</returns>
         public IObservable<BroadcastReceived> Observe()
         {
-            return _broadcastReceievedSubject;
+            return _broadcastReceivedSubject;
         }
 
         /// <inheritdoc />
         public override void OnReceive(Context context, Intent intent)
         {
-            _broadcastReceievedSubject?.OnNext(new BroadcastReceived(context, intent));
+            _broadcastReceivedSubject?.OnNext(new BroadcastReceived(context, intent));
         }
     }
 }
