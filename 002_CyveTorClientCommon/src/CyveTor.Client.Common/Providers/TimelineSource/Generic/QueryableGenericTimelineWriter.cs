@@ -33,7 +33,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
         public async Task FlushAsync(IQueryableTimelineUpdateState updateState, DateTime? lastActivityUtcTime = null, IEnumerable<object> activities = null,
             CancellationToken cancellationToken = new CancellationToken())
         {
-            var queryableUpdateState = ((QueryableGenericTimelineUpdateState)updateState);
+            var queryableUpdateState = (QueryableGenericTimelineUpdateState)updateState;
             var timeline = queryableUpdateState.Timelines.Single();
             var queryableActivities = activities.Cast<QueriedActivity>().ToArray();
             var changesToInsert = new List<Change>();

@@ -93,7 +93,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
                 ? (int?)(RandomSequence.Parse(remoteTimelineResource.LastChangeId).Sequence)
                 : null;
 
-            TimelineSynchronizationState syncronizationState = await localSynchronization
+            TimelineSynchronizationState synchronizationState = await localSynchronization
                 .CreateTimelineReplicaAsync(
                     remoteTimelineResource.TimelineKey,
                     timelineName: null,
@@ -103,10 +103,10 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
                     cancellationToken: cancellationToken)
                 .ConfigureAwait(false);
 
-            if (syncronizationState == null)
+            if (synchronizationState == null)
                 throw new ArgumentException(@"Creating timeline sync failed");
 
-            return syncronizationState.TimelineKey;
+            return synchronizationState.TimelineKey;
         }
 
         public Task EnsureTimelinesOfSchemaDoesNotExistAsync(string schemaName, SystemEnvironment systemEnvironment, string reason, CancellationToken cancellationToken)
