@@ -125,7 +125,7 @@ namespace CyveTor.Client.Tracker.EventTracking.ValueProviders
 
             try
             {
-                return (int)Build.VERSION.SdkInt <= 23 ?
+                return Build.VERSION.SdkInt <= BuildVersionCodes.M ?
                     _packageManager.GetResourcesForApplication(applicationInfo).GetDrawableForDensity(applicationInfo.Icon, 240) :
                     _packageManager.GetResourcesForApplication(applicationInfo).GetDrawableForDensity(applicationInfo.Icon, 240, null);
             }
