@@ -67,7 +67,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
 
         public Task<IQueryableTimelineUpdateState> PrepareAsync(string[] timelineKeys, DateTime updateStartUtcTime, CancellationToken cancellationToken)
         {
-            async Task<IQueryableTimelineUpdateState> Async()
+            async Task<IQueryableTimelineUpdateState> LoadTimelinesAsync()
             {
                 var timelines = new List<Timeline>();
                 foreach (var timelineKey in timelineKeys)
@@ -78,7 +78,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Generic
                 return new QueryableGenericTimelineUpdateState(updateStartUtcTime, timelines.ToArray());
             }
 
-            return Async();
+            return LoadTimelinesAsync();
         }
 
         private async Task<Dictionary<string, int>> PlaceQueriedActivity(Timeline timeline, QueriedActivityIdentifier[] activities, 
