@@ -45,11 +45,19 @@ namespace Shared.Storage.Sqlite
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(_connectionInfo.FilePath));
                 var connection = new SqliteConnection(_connectionInfo.ConnectionString);
-                await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
                 var sqlConnection = new SqliteSqlConnection(connection);
-                foreach (var updater in _updaters)
+                try
                 {
-                    await updater.EnsureUpdatedAsync(sqlConnection, cancellationToken).ConfigureAwait(false);
+                    await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
+                    foreach (var updater in _updaters)
+                    {
+                        await updater.EnsureUpdatedAsync(sqlConnection, cancellationToken).ConfigureAwait(false);
+                    }
+                }
+                catch
+                {
+                    sqlConnection.Dispose();
+                    throw;
                 }
 
                 return sqlConnection;

@@ -34,10 +34,18 @@ namespace Shared.Storage.Databases.Sql.Timelines
         private async Task<ISqlConnection> OpenAsync(CancellationToken cancellationToken)
         {
             var connection = await _database.OpenConnectionAsync(cancellationToken).ConfigureAwait(false);
-            if (!_tablesCreated)
+            try
             {
-                await connection.ExecuteNonQueryAsync(_createTablesSql, null, cancellationToken).ConfigureAwait(false);
-                _tablesCreated = true;
+                if (!_tablesCreated)
+                {
+                    await connection.ExecuteNonQueryAsync(_createTablesSql, null, cancellationToken).ConfigureAwait(false);
+                    _tablesCreated = true;
+                }
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
             }
 
             return connection;
