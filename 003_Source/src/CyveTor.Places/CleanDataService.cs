@@ -44,9 +44,9 @@ namespace CyveTor.Places
             var keptEvents = new List<PositionDetectionEvent>();
             PositionDetectionEvent lastEvent = events[0];
             keptEvents.Add(lastEvent);
-            for (int i = 1; i < events.Length - 1; i++)
+            for (int i = 1; i < events.Length; i++)
             {
-                if (events[i].Equals(lastEvent))
+                if (events[i].Location.Equals(lastEvent.Location))
                 {
                     continue;
                 }
