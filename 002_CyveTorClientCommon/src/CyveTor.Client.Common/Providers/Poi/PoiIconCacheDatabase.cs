@@ -27,7 +27,7 @@ namespace CyveTor.Client.Common.Providers.Poi
         {
             try
             {
-                using (FileStream stream = File.OpenWrite(Path.Combine(dir, fileName)))
+                using (FileStream stream = File.Create(Path.Combine(dir, fileName)))
                 {
                     await stream.WriteAsync(image, 0, image.Length).ConfigureAwait(false);
                 }

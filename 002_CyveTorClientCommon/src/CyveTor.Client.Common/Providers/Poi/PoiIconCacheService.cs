@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.CyveTor.Shared;
+using Oblatix.CyveTor.Shared.AsyncHelpers;
 using Oblatix.CyveTor.Shared.Helpers;
 
 namespace CyveTor.Client.Common.Providers.Poi
@@ -11,6 +12,7 @@ namespace CyveTor.Client.Common.Providers.Poi
     {
         private readonly PoiIconCacheDatabase _iconCacheDatabase;
         private readonly IconHttpClientFactory _iconHttpClientFactory;
+        private readonly AsyncLock _cacheLock = new AsyncLock();
         private LruCache<string, byte[]> _lruCache;
 
         public PoiIconCacheService(
@@ -37,13 +39,16 @@ namespace CyveTor.Client.Common.Providers.Poi
         private async Task<LruCache<string, byte[]>> GetCacheAsync(
             CancellationToken cancellationToken)
         {
-            if (_lruCache != null)
-                return _lruCache;
+            using (await _cacheLock.LockAsync(cancellationToken).ConfigureAwait(false))
+            {
+                if (_lruCache != null)
+                    return _lruCache;
 
-            var cachedImages = await _iconCacheDatabase.LoadImagesAsync(cancellationToken).ConfigureAwait(false);
-            _lruCache = new LruCache<string, byte[]>();
-            cachedImages.Each(tuple => _lruCache.Add(tuple.Item1, tuple.Item2));
-            return _lruCache;
+                var cachedImages = await _iconCacheDatabase.LoadImagesAsync(cancellationToken).ConfigureAwait(false);
+                _lruCache = new LruCache<string, byte[]>();
+                cachedImages.Each(tuple => _lruCache.Add(tuple.Item1, tuple.Item2));
+                return _lruCache;
+            }
         }
 
         private async Task<byte[]> LoadIconUsingHttpClientAsync(

@@ -1,4 +1,5 @@
 using System;
+using Oblatix.CyveTor.Shared;
 
 namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 {
@@ -23,7 +24,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 
 		protected bool Equals(LatLngGeometry other)
 		{
-			return Type == other.Type && Equals(Points, other.Points);
+			return Type == other.Type && (Points?.IsEquivalentTo(other.Points) ?? other.Points == null);
 		}
 
 		public override bool Equals(object obj)
@@ -38,7 +39,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 		{
 			unchecked
 			{
-				return ((int) Type * 397) ^ (Points != null ? Points.GetHashCode() : 0);
+				return ((int) Type * 397) ^ (Points != null ? Points.Length : 0);
 			}
 		}
 	}

@@ -47,7 +47,7 @@ namespace CyveTor.Client.Common.Providers.TimelineSource.Locations.Entities
 
 		public override int GetHashCode()
 		{
-			return this.Points == null ? 0 : Points.GetHashCode();
+			return this.Points == null ? 0 : Points.Length;
 		}
 
 		internal static string[] ToStrings(LatLngPoint[] movement)
