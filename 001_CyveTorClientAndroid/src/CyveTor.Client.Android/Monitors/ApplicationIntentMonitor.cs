@@ -65,6 +65,7 @@ namespace CyveTor.Client.Android.Monitors
         public void Dispose()
         {
             _stopwatchContextChange.Dispose();
+            _stopwatchIntentMonitor.Dispose();
         }
     }
 }

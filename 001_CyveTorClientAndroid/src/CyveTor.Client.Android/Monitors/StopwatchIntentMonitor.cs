@@ -57,6 +57,9 @@ namespace CyveTor.Client.Android.Monitors
 
             Application.Context.UnregisterReceiver(
                 _stopwatchChangeBroadcastReceiver);
+            _stopwatchChangeObserver.Dispose();
+            _stopwatchChangeBroadcastReceiver.Dispose();
+            _stopwatchChangeBroadcastReceiver = null;
         }
 
         private void OnBroadcastReceived(
@@ -88,7 +91,7 @@ namespace CyveTor.Client.Android.Monitors
 
         public void Dispose()
         {
-            _stopwatchChangeObserver.Dispose();
+            _stopwatchChangeObserver?.Dispose();
 
             if (_stopwatchChangeBroadcastReceiver != null)
             {

@@ -368,6 +368,7 @@ namespace CyveTor.Client.Android.Synchronization {
             reloadLocationsCompletedSubscription.Dispose();
             reloadCallsCompletedSubscription.Dispose();
             conditionChangedSubscription.Dispose();
+            reloadCompletedEvent.Dispose();
         }
 
         private Exception GetSynchronizationError(Exception exception, QueryableTimelineServiceUpdateResult synchronizationResult) {

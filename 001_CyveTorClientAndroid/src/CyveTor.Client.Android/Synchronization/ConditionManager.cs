@@ -119,14 +119,17 @@ namespace CyveTor.Client.Android.Synchronization
 
         private void Update(SynchronizationCondition condition, bool isOn)
         {
-            var oldValue = CurrentConditions;
-            CurrentConditions =
-                isOn
-                    ? EnumHelper.Add(CurrentConditions, condition)
-                    : EnumHelper.Remove(CurrentConditions, condition);
-            var newValue = CurrentConditions;
+            lock (_conditionChangedSubject)
+            {
+                var oldValue = CurrentConditions;
+                CurrentConditions =
+                    isOn
+                        ? EnumHelper.Add(CurrentConditions, condition)
+                        : EnumHelper.Remove(CurrentConditions, condition);
+                var newValue = CurrentConditions;
 
-            Check(oldValue, newValue);
+                Check(oldValue, newValue);
+            }
         }
 
 

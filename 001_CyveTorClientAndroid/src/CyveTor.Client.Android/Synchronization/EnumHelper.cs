@@ -20,7 +20,7 @@ namespace CyveTor.Client.Android.Synchronization
 			// return all of the values for the specified enum when the given value has the respective flag set.
 			foreach ( object value in Enum.GetValues(input.GetType()) )
 			{
-				if ( !input.ConvertTo<Enum>().HasFlag((Enum) value) )
+				if ( Convert.ToInt64(value) == 0 || !input.ConvertTo<Enum>().HasFlag((Enum) value) )
 					continue;
 				yield return value.ConvertTo<T>();
 			}

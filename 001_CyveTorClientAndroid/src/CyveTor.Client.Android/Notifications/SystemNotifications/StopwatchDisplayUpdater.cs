@@ -45,6 +45,7 @@ namespace CyveTor.Client.Android.Notifications.SystemNotifications
         public void Dispose()
         {
             _disposables.Dispose();
+            _timer.Dispose();
         }
     }
 }

@@ -135,7 +135,7 @@ namespace CyveTor.Client.Android.Providers.Plugins
                     {
                         return null;
                     }
-                }).Where(info => info != null).OrderByDescending(info => info.VersionName)
+                }).Where(info => info != null).OrderByDescending(info => Version.TryParse(info.VersionName, out var version) ? version : null)
                 .ThenByDescending(info => info.VersionCode).FirstOrDefault();
         }
 

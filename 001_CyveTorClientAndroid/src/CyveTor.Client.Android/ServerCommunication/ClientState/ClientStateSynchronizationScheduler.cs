@@ -31,6 +31,7 @@ namespace CyveTor.Client.Android.ServerCommunication.ClientState
         public void Stop()
         {
             _stopwatchSubscription?.Dispose();
+            _timer.Stop();
         }
 
         private void OnTimerTick(object sender, ElapsedEventArgs elapsedEventArgs)

@@ -52,12 +52,6 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
             DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken cancellationToken,
             int? activityId = null)
         {
-            var tagCombinationList = _tagCombinationListCache.TagCombinationLists.SingleOrDefault();
-            if (tagCombinationList != null)
-            {
-                TagCombinationListService.RegisterGroup(tagCombinationList, tagCombination);
-            }
-
             var fromToInterval = ActivityTimeInterval.CreateValidOrNull(fromTime, toTime);
             if (fromToInterval == null)
             {
@@ -67,6 +61,12 @@ namespace CyveTor.Client.Android.Timelines.ServerTagTimeline
             {
                 // ReSharper disable once LocalizableElement
                 throw new ArgumentException("Invalid usage: trying to save without tag combination on server");
+            }
+
+            var tagCombinationList = _tagCombinationListCache.TagCombinationLists.SingleOrDefault();
+            if (tagCombinationList != null)
+            {
+                TagCombinationListService.RegisterGroup(tagCombinationList, tagCombination);
             }
 
             var fromDate = fromTime.Date;

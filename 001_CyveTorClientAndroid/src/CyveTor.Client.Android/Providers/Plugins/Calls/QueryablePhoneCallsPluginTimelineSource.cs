@@ -54,6 +54,8 @@ namespace CyveTor.Client.Android.Providers.Plugins.Calls
                 _canConnect = false;
                 return new object[0];
             }
+
+            _canConnect = true;
             
             return result.Resource.Select(entry =>
             {

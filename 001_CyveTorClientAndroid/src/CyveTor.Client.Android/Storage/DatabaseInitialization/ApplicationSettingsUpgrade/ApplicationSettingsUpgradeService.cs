@@ -41,7 +41,7 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.ApplicationSetti
       await UpdateSetting(globalAppSettingsSnapshot, cancellationToken).ConfigureAwait(false);
 
       if (!FeatureConfiguration.PhoneCallsEnabled)
-        await RemovePhoneCallsTimeline(globalAppSettingsSnapshot, cancellationToken).ConfigureAwait(false);
+        await RemovePhoneCallsTimeline(_appSettings.GetSnapshot(), cancellationToken).ConfigureAwait(false);
     }
 
     private async Task EnsurePhoneCallsTimeline(

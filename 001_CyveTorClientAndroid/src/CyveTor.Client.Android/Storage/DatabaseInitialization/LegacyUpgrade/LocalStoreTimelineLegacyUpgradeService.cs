@@ -55,7 +55,7 @@ namespace CyveTor.Client.Android.Storage.DatabaseInitialization.LegacyUpgrade
 
             using (var settingsUpdater = await m_appSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
             {
-                var localStoreTimelines = settingsUpdater.GetLocalStoreTimelines().Concat(availableChangeLogSchema.Select(schema => LocalStoreTimeline.Create(schema.Type.Name))).ToArray();
+                var localStoreTimelines = settingsUpdater.GetLocalStoreTimelines().Concat(availableChangeLogSchema.Where(schema => !knownTimelines.Timelines.Contains(schema.Type.Name, StringComparer.OrdinalIgnoreCase)).Select(schema => LocalStoreTimeline.Create(schema.Type.Name))).ToArray();
 
                 var settingsServer = settingsUpdater.GetServer();
                 if (settingsServer == null)

@@ -52,7 +52,7 @@ namespace CyveTor.Client.Tracker.EventTracking.Publishers.ApplicationTracking
 
             
 
-            return uri;
+            return null;
 
         }
 

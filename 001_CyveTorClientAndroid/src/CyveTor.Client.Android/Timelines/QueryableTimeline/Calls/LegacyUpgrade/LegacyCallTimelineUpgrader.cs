@@ -89,7 +89,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Calls.LegacyUpgrade
             if (localCallLegacyTimelineStateLastSynchronized is null)
                 throw new System.ArgumentException("Local legacy call timeline state is null for legacy timelineKey");
 
-            StoreLocalLegacyTimelineKey(targetTimelineKey);
+            StoreLocalLegacyTimelineKey(localCallLegacyTimelineStateLastSynchronized.TimelineKey);
             await SynchronizeAsync(remoteLegacyTimelineDatabase, localLegacyTimelineDatabase, new TimelineSynchronizationStates(localCallLegacyTimelineStateLastSynchronized, remoteLegacyTimelineStateLastSynchronized), ResourceArrays.GetInt(35), cancellationToken).ConfigureAwait(false);
 
             // state of local timeline from server
@@ -195,7 +195,7 @@ namespace CyveTor.Client.Android.Timelines.QueryableTimeline.Calls.LegacyUpgrade
                 }
 
                 var lastSynchronizedRemoteTimelineState = publicChanges.TimelineSynchronizationState;
-                if (!IsNotMissingGarbageCollectedChanges(synchronizationStates.Local.LastPublicChangeId, synchronizationStates.Remote.LastGarbageCollectedChangeId))
+                if (!IsNotMissingGarbageCollectedChanges(synchronizationStates.Local.LastPublicChangeId, lastSynchronizedRemoteTimelineState.LastGarbageCollectedChangeId))
                 {
                     throw new TimelineSynchronizationException("Client is missing some changes that are already garbage collected. Client must be reset and synchronized again.");
                 }
